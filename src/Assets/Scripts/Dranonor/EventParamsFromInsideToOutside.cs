@@ -1,0 +1,13 @@
+using UnityEngine;
+namespace Dranonor
+{
+    public class EventParamsFromInsideToOutside : EventParams
+    {
+        public BaseObject baseObject;
+        public EventParamsFromInsideToOutside(BaseObject bo)
+        {
+            baseObject = bo;
+        }
+    }
+
+}

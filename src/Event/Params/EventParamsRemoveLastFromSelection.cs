@@ -1,0 +1,13 @@
+namespace Dranonor
+{
+    public class EventParamsRemoveLastFromSelection : EventParams
+    {
+        public BaseObject baseObject = null;
+
+        public EventParamsRemoveLastFromSelection(BaseObject bo)
+        {
+            baseObject = bo;
+
+        }
+    }
+}

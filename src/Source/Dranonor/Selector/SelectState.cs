@@ -1,0 +1,418 @@
+namespace Dranonor
+{
+    using UnityEngine;
+    using UnityEngine.EventSystems;
+
+    public class SelectState : MonoBehaviour
+    {
+        private Camera cam;
+        protected GameObject pickedObj; //当前拾取的部品
+        protected Vector3 pickedPos = Vector3.zero; //射线和碰撞体的交点。
+        private GameObject mouseDownObj;
+        private Vector3 mouseDownPos = Vector3.zero;
+        public bool showHandle; //显示操作柄
+
+        public static SelectState Instance { get; private set; }
+
+        void Awake()
+        {
+            Instance = this;
+            showHandle = false;
+            cam = Camera.main;
+        }
+
+        void OnEnable()
+        {
+            Selector.Instance.enabled = true;
+
+            if (BaseApp.Instance.IsEditing)
+            {
+                MainPanel.Instance.CurrentStage = 0;
+            }
+
+            //当相应的物体创建好后，更新可选物体的列表。
+            ObjectManager.Instance.OnCreateObject += OnCreateObject;
+
+            Selector.Instance.Snapshot();
+
+            //显示鼠标提示
+            PromptPanel.Instance.ShowImage(PromptImageType.Mouse);
+
+            if (BaseApp.Instance.IsEditing)
+            {
+                ToolBoxPanel.Instance.CurrentStage = -1;
+            }
+            PickManager.Instance.OnMouseClick += OnRightClick;
+        }
+
+        //创建新物体的时候调用，把新物体添加到可选物体列表里面。
+        void OnCreateObject(BaseObject bo)
+        {
+            if (bo.ClsID == 1 && LevelController.Instance.isInner == false) //摆楼宇
+            {
+                Selector.Instance.AddCandidate(bo.gameObject);
+            }
+            if (bo.ClsID == 10)
+            {
+                if (bo.ParentObject.ParentObject == FloorPlan.current)
+                {
+                    Selector.Instance.AddCandidate(bo.gameObject);
+                }
+            }
+            else if (
+                    bo.ClsID == 15 ||
+                    bo.ClsID == 23 ||
+                    bo.ClsID == 21 ||
+                    bo.ClsID == 24
+                    )
+            {
+                Selector.Instance.AddCandidate(bo.gameObject);
+            }
+            else if (bo.ClsID == 17) //3DText
+            {
+                Selector.Instance.AddCandidate(bo.gameObject);
+            }
+            else if (bo.ClsID == 1)
+            {
+                if (LevelController.Instance.isInner == false)
+                    Selector.Instance.AddCandidate(bo.gameObject);
+            }
+            else if (
+                      bo.ClsID == 11 ||
+                      bo.ClsID == 13 ||
+                      bo.ClsID == 12
+                    )
+            {
+                if (bo.ParentObject.ParentObject == FloorPlan.current)
+                {
+                    Selector.Instance.AddCandidate(bo.gameObject);
+                }
+            }
+            else if (FloorPlan.current == bo.ParentObject)
+            {
+                Selector.Instance.AddCandidate(bo.gameObject);
+            }
+            else if (bo.ClsID == 18)
+            {
+                Selector.Instance.AddCandidate(bo.gameObject);
+            }
+            else if (bo.ClsID == 19)
+            {
+                Selector.Instance.AddCandidate(bo.gameObject);
+            }
+        }
+
+        void OnDisable()
+        {
+            if (Selector.Instance) Selector.Instance.enabled = false;
+            if (ObjectManager.Instance) ObjectManager.Instance.OnCreateObject -= OnCreateObject;
+            if (PromptPanel.Instance) PromptPanel.Instance.ShowImage(PromptImageType.Hide);
+            if (PickManager.Instance) PickManager.Instance.OnMouseClick -= OnRightClick;
+        }
+
+        void Update()
+        {
+            if (Selector.Instance.delayUpdateTime > 0) return;
+            bool IsOverGUI = GUIManager.Instance.isMouseOverAny();
+            int selectionCount = Selector.Instance.SelectedList.Count;
+            if (showHandle)
+            {
+                CtrlHandle.Instance.SetTargets(Selector.Instance.SelectedList);
+                if (!CtrlHandle.Instance.UpdateProcess()) 
+                {
+                    Selector.Instance.enabled = false;
+                    return;
+                }
+                else 
+                {
+                    Selector.Instance.enabled = true;
+                }
+            }
+            else
+            {
+                Selector.Instance.enabled = true;
+            }
+
+            Pick(); //更新当前拾取物体。
+
+            #region 左键
+            //判断鼠标是否移动
+            float mx = Input.GetAxis("Mouse X");
+            float my = Input.GetAxis("Mouse Y");
+            bool isMouseMove = !mx.Equals(0f) || !my.Equals(0f);
+            if (Input.GetMouseButtonDown(0)) //按下
+            {
+                Pick();
+                mouseDownPos = Input.mousePosition;
+                mouseDownObj = pickedObj;
+            }
+            //判断是否为拖拽
+            if (!IsOverGUI && (Input.GetMouseButton(0) && isMouseMove && pickedObj && pickedObj == mouseDownObj && !Selector.Instance.drawRectangle))
+            {
+                if (pickedObj.CompareTag("Placement") ||
+                    pickedObj.CompareTag("PlacementGroup") ||
+                    pickedObj.CompareTag("Wall") ||
+                    pickedObj.CompareTag("WallCorner") ||
+                    pickedObj.CompareTag("Loft") ||
+                    pickedObj.CompareTag("LoftPoint") ||
+                    pickedObj.CompareTag("Text3D") ||
+                    pickedObj.CompareTag("Building") ||
+                    pickedObj.CompareTag("DoorOrWindow") ||
+                    pickedObj.CompareTag("WayPoint") ||
+                    pickedObj.CompareTag("PosPoint")
+                    )
+                {
+                    //如果拾取到已选物体
+                    if (Selector.Instance.IsSelected(pickedObj))
+                    {
+                        ChangeDragState();          
+                    }
+                    //如果拾取到可选物体
+                    else if (Selector.Instance.IsCandidate(pickedObj))
+                    {
+                        if ((pickedObj.CompareTag("Placement") || pickedObj.CompareTag("PlacementGroup")) && !Selector.Instance.drawRectangle)
+                        {
+                            Selector.Instance.Reselect(pickedObj);//重新选择
+                            ChangeDragState();
+                        }
+                        else
+                        {
+                            Selector.Instance.ClearSelection();//清空障碍物选择列表
+                        }
+                    }
+                }
+            }
+
+            if (IsOverGUI) mouseDownObj = null;
+            if (Input.GetMouseButtonUp(0) && !IsOverGUI) //鼠标左键弹起
+            {
+                if (Selector.Instance.CompareSnapshot())
+                {
+                    if (BaseApp.Instance.IsEditing) //在编辑模式且有改变。
+                    {
+                        CommandManager.Instance.Push(new CmdChangeSelection(Selector.Instance.SnapSelection, Selector.Instance.SelectedList));
+                        
+                        Selector.Instance.Snapshot();
+                    }
+                }
+            }
+            #endregion
+
+            // 删除物体
+            if ( GUIUtility.hotControl == 0 && Input.GetKeyUp(KeyCode.Delete) && selectionCount > 0)
+            {
+                bool canDelete = true;
+                if (selectionCount == 1)
+                {
+                    GameObject go = Selector.Instance.SelectedList[0];
+                    if (go.CompareTag("Floor") || go.CompareTag("Roof") || go.CompareTag("Ceiling"))
+                    {
+                        canDelete = false;
+                    }
+                }
+                if (EventSystem.current.IsPointerOverGameObject()) canDelete = false;
+                if(canDelete) CommandManager.Instance.Execute(new CmdDestroySelection());
+            }
+
+            UpdateArrowKey();
+
+            if (pickedObj == null)
+            {
+                TooltipPanel.Instance.Description = string.Empty;
+            }
+            else if(pickedObj != null && !pickedObj.CompareTag("Untagged")) 
+            {
+                BaseObject bo = pickedObj.GetComponent<BaseObject>();
+
+                if(!bo.Selected && !string.IsNullOrEmpty(bo.UserID)) 
+                {
+                    TooltipPanel.Instance.Description = bo.UserID;
+                }
+                else
+                {
+                    TooltipPanel.Instance.Description = string.Empty;
+                }
+            }
+        }
+
+        void UpdateArrowKey()
+        {
+            bool pressed = false;
+            Vector3 move = Vector3.zero;
+            float arrowSpeed = 0.1f;
+            if (Input.GetKey(KeyCode.UpArrow))
+            {
+                move.z = arrowSpeed * Time.deltaTime;
+                pressed = true;
+            }
+            if (Input.GetKey(KeyCode.DownArrow))
+            {
+                move.z = -arrowSpeed * Time.deltaTime;
+                pressed = true;
+            }
+            if (Input.GetKey(KeyCode.LeftArrow))
+            {
+                move.x = -arrowSpeed * Time.deltaTime;
+                pressed = true;
+            }
+            if (Input.GetKey(KeyCode.RightArrow))
+            {
+                move.x = arrowSpeed * Time.deltaTime;
+                pressed = true;
+            }
+
+            if (pressed)
+            {
+                int selectionCount = Selector.Instance.SelectedList.Count;
+                for (int i = 0; i < selectionCount; i++)
+                {
+                    GameObject go = Selector.Instance.SelectedList[i];
+                    if (!go.CompareTag("Placement") && !go.CompareTag("PlacementGroup")) continue;
+                    Vector3 pos = go.transform.position + move;
+                    go.transform.position = pos;
+                }
+            }
+        }
+
+        void ChangeDragState()
+        {
+            if (BaseApp.Instance.IsEditing == false)
+            {
+                if (DeployManager.Instance == null || DeployManager.Instance.IsDeploying == false) return;
+            }
+
+            if (Selector.Instance.IsSingleSelected())
+            {
+                GameObject lastSelectedObj = Selector.Instance.SelectedList[0];
+                BaseObject bo = lastSelectedObj.GetComponent<BaseObject>();
+                if (bo.ClsID == 3 ||
+                    bo.ClsID == 4 ||
+                    bo.ClsID == 25 ||
+                    bo.ClsID == 1)
+                {
+                    StateManager.Instance.ChangeState("MovePlacementState", pickedPos);
+                }
+                else if (bo.ClsID == 10)
+                {
+                    StateManager.Instance.ChangeState("EditDoorOrWinState");
+                }
+                else if (bo.CompareTag("Wall") || bo.CompareTag("WallCorner"))
+                {
+                    if (!cam.orthographic) return;
+                    StateManager.Instance.ChangeState("MoveWallState");
+                }
+                if (bo.ClsID == 15 || 
+                    bo.ClsID == 21
+                    || bo.ClsID == 24)
+                {
+                    StateManager.Instance.ChangeState("MoveRouteState");
+                }
+                if (bo.ClsID == 23)
+                {
+                    StateManager.Instance.ChangeState("MoveRoutePointState");
+                }
+                if (bo.ClsID == 17)
+                {
+                    StateManager.Instance.ChangeState("MoveText3DState");
+                }
+                if (bo.ClsID == 18)
+                {
+                    StateManager.Instance.ChangeState("EditWayPointState", 1);
+                }
+                if (bo.ClsID == 19)
+                {
+                    StateManager.Instance.ChangeState("EditPosPointState", 1);
+                }
+            }
+            else
+            {
+                StateManager.Instance.ChangeState("MovePlacementState", pickedPos);
+            }
+        }
+
+        //拾取物体
+        void Pick()
+        {
+            Vector3 mp = Input.mousePosition;
+            mp.z = 0f;
+            Ray ray = Global.mainCamera.ScreenPointToRay(mp);
+            pickedObj = null;
+            if (Global.mainCamera.orthographic)
+            {
+                RaycastHit[] hits = Physics.RaycastAll(ray, float.PositiveInfinity);
+                foreach (RaycastHit raycastHit in hits)
+                {
+                    Transform trans = raycastHit.transform;
+                    bool isFitted = false;
+                    while (trans != null)
+                    {
+                        if (trans.CompareTag("Placement") || trans.CompareTag("PlacementGroup"))
+                        {
+                            if (!trans.parent.CompareTag("Untagged"))
+                            {
+                                trans = trans.parent;
+                                continue;
+                            }
+                        }
+                        
+                        if (Selector.Instance.IsCandidate(trans.gameObject)) //过滤物体
+                        {
+                            isFitted = true;
+                            break;
+                        }
+                        trans = trans.parent;
+                    }
+                    if (!isFitted) continue;
+                    GameObject go = trans.gameObject;
+                    bool isValid = pickedObj == null // 为空
+                        || Selector.Instance.IsSelected(go); //是选择
+                    if (isValid)
+                    {
+                        pickedObj = go;
+                        pickedPos = raycastHit.point;
+                    }
+                }
+            }
+            else
+            {
+                RaycastHit hit;
+                
+                if (Physics.Raycast(ray, out hit, float.PositiveInfinity))
+                {
+                    Transform trans = hit.transform;
+                    bool isFitted = false;
+                    while (trans != null)
+                    {
+                        if (trans.CompareTag("Placement") || trans.CompareTag("PlacementGroup"))
+                        {
+                            if (!trans.parent.CompareTag("Untagged"))
+                            {
+                                trans = trans.parent;
+                                continue;
+                            }
+                        }
+                        if (Selector.Instance.IsCandidate(trans.gameObject)) //过滤物体
+                        {
+                            isFitted = true;
+                            break;
+                        }
+                        trans = trans.parent;
+                    }
+                    if (isFitted)
+                    {
+                        pickedObj = trans.gameObject;
+                        pickedPos = hit.point;
+                    }
+                }
+            }
+        }
+
+        void OnRightClick(int btn, Vector3 cursorPos, GameObject pickObj)
+        {
+            if (btn == 1)
+            {
+                Selector.Instance.ClearSelection();
+            }
+        }
+    }
+}
