@@ -367,8 +367,8 @@ namespace Dranonor
 
         public override void SaveJson(JsonWriter jsonWriter)
         {
-            jsonWriter.WritePropertyName("id");
-            jsonWriter.Write(this.ID);
+            jsonWriter.WritePropertyName("ID");
+            jsonWriter.Write(this.name);
 
             jsonWriter.WritePropertyName("pos");
             jsonWriter.Write(StringConverter.ToString(transform.position));
@@ -421,6 +421,10 @@ namespace Dranonor
                 {
                     mPos = StringConverter.ParseVector3(kvp.Value.ToString());                    
                 }
+                else if (skey.Equals("rot"))
+                {
+                    transform.rotation = StringConverter.ParseQuaternion(kvp.Value.ToString());
+                }
                 else if (skey.Equals("text"))
                 {
                     mText = kvp.Value.ToString();
@@ -434,6 +438,8 @@ namespace Dranonor
 
         public override void SaveJson_Simplify(JsonWriter jsonWriter)
         {
+            jsonWriter.WritePropertyName("ID");
+            jsonWriter.Write(this.name);
             jsonWriter.WritePropertyName("pos");
             jsonWriter.Write(StringConverter.ToString(transform.position));
 
@@ -478,6 +484,10 @@ namespace Dranonor
                 else if (skey.Equals("pos"))
                 {
                     mPos = StringConverter.ParseVector3(kvp.Value.ToString());
+                }
+                else if (skey.Equals("rot"))
+                {
+                    transform.rotation = StringConverter.ParseQuaternion(kvp.Value.ToString());
                 }
                 else if (skey.Equals("text"))
                 {

@@ -96,7 +96,7 @@ namespace Dranonor
             mName = "建筑";
             mCls = "Building";
             mData = data;
-            mParent = mParent;
+            mParent = parent;
             //解析所有楼层
             float offset = 0;
             foreach (KeyValuePair<string, JsonData> item in mData.Inst_Object)

@@ -6,8 +6,6 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using LitJson;
-using Dranonor.DataModel.Form;
-using Dranonor.DataModel;
 using UnityEngine.EventSystems;
 
 namespace Dranonor

@@ -180,7 +180,7 @@ namespace Dranonor
         void OnGUI()
         {
             Event ev = Event.current;
-            if (ev.isMouse && ev.type == EventType.MouseDown)
+            if (ev.isMouse && ev.type == UnityEngine.EventType.MouseDown)
             {
                 if (ev.button == 0)
                 {

@@ -4,6 +4,7 @@ using UnityEngine;
 
 namespace Dranonor {
     public abstract class BaseObject : MonoBehaviour {
+        public enum ClassIndex { World = 0, Floor = 2, Placement = 3, PlacementGroup = 4, VideoProbe = 25 } // views of ObjectFactory.CLSID_*
 
         public bool IsInCandidate = false;
         protected string userID;

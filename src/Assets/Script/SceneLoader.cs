@@ -147,7 +147,7 @@ namespace Dranonor
                     var worldValue = worldJsonData.Value;
                     BaseObject bo = ObjectManager.Instance.CreateObject<World>(worldId, null);
                     World world = bo as World;
-                    world.LoadSelfJson(worldValue);
+                    world.LoadSelfJson_Simplify(worldValue);
 
 
                     //楼列表
@@ -159,7 +159,7 @@ namespace Dranonor
                             var bdValue = bdJsonData.Value;
 
                             Building bd = ObjectManager.Instance.CreateObject<Building>(bdId, bo);
-                            bd.LoadSelfJson(bdValue);
+                            bd.LoadSelfJson_Simplify(bdValue);
 
                             //楼层列表
                             foreach (KeyValuePair<string, JsonData> planData in bdValue["plans"].Inst_Object)
@@ -319,7 +319,7 @@ namespace Dranonor
             List < BaseObject > objList = new List<BaseObject>();
             for (int i = 0; i < plan.groupList.Count; i++)
             {
-                Group group = plan.groupList[i];
+                PlacementGroup group = plan.groupList[i];
                 objList.Add(group);
             }
 

@@ -664,7 +664,7 @@ namespace Dranonor
                 color.a = 0.15f + prog * 0.75f;
                 dumpMaterial.color = color;
             }
-            else if (state == BundleState.Done)
+            else if (state == BundleState.Complete)
             {
                 if (dumpObject)
                 {
@@ -1249,9 +1249,8 @@ namespace Dranonor
 
             public void SerializeToJson(JsonWriter jsonWriter)
             {
-                isWindow = false;
-                openDirIndex = 0;
-                mIsClosed = true;
+                jsonWriter.WritePropertyName("type");
+                jsonWriter.Write(10);
                 jsonWriter.WritePropertyName("id");
                 jsonWriter.Write(_id);
                 jsonWriter.WritePropertyName("name");

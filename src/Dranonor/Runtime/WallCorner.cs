@@ -536,24 +536,22 @@ namespace Dranonor
 		
 		private void SetCornersVertices (ref StraightManualWall wall, float x, float y, float z, bool flag)
 		{
-			Vector3 v;
+			int v;
 			if (wall.StartCorner.Equals (this)) {
 				if (flag) {
-					v = wall.CornersVertices [0];			
+					v = 0;			
 				} else {
-					v = wall.CornersVertices [1];
+					v = 1;
 
 				}
 			} else {
 				if (flag) {
-					v = wall.CornersVertices [2];					
+					v = 2;					
 				} else {
-					v = wall.CornersVertices [3];
+					v = 3;
 				}
 			}		
-			v.x = x;
-			v.y = y;
-			v.z = z;
+			wall.CornersVertices [v] = new Vector3 (x, y, z);
 		}
 		
 		protected float GetMaxHeightOfWalls ()

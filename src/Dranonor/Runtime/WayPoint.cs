@@ -50,7 +50,7 @@ namespace Dranonor
 			public void SerializeToJson(JsonWriter jsonWriter)
 			{
 				jsonWriter.WritePropertyName("type");
-				jsonWriter.Write(2);
+				jsonWriter.Write(ObjectFactory.CLSID_WAYPOINT);
 				
 				jsonWriter.WritePropertyName("id");
 				jsonWriter.Write(_id);

@@ -523,7 +523,7 @@ namespace Dranonor
 			GUI.SetNextControlName("SearchText");
 			string tmpTxt = GUI.TextField(new Rect(rect.x + 25, rect.y+10,
 			                                       rect.width - 25 - 35, 25), searchText, 30,guiSkin.customStyles[2]);
-			if (Event.current.type == EventType.Repaint)
+			if (Event.current.type == UnityEngine.EventType.Repaint)
 			{
 				if (GUI.GetNameOfFocusedControl() == "SearchText")
 				{

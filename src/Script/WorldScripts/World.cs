@@ -117,6 +117,11 @@ namespace Dranonor
             base.LoadJson(jsonData);
             current = this;
         }
+        public void LoadSelfJson_Simplify(JsonData jsonData)
+        {
+            base.LoadJson_Simplify(jsonData);
+            current = this;
+        }
         public override void LoadJson(JsonData jsonData)
         {
             base.LoadJson(jsonData);

@@ -424,7 +424,7 @@ namespace Dranonor
 		}
 		
 		// 颜色闪烁
-		public void ColorFlash(Color color, float val1, float val2, float time) {
+		public void ColorFlash(Color color, float val1, float val2, float time = 1f) {
 			StopColorFade();
 
 			_colorFlash_actived = true;

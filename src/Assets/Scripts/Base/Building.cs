@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using Common;
 
 namespace Dranonor { 
 	public class Building : BaseObject
@@ -635,7 +634,7 @@ namespace Dranonor {
 
 			public void SerializeToJson (LitJson.JsonWriter jsonWriter)
 			{
-				List<IMemento> mems = new List<IMemento> (); 
+				List<IMemento> mems = _planMemsList; 
  		
 				jsonWriter.WritePropertyName ("type");
 				jsonWriter.Write ((int)BaseObjectType.Building);
@@ -661,7 +660,7 @@ namespace Dranonor {
 				jsonWriter.WritePropertyName ("Mems");
 				jsonWriter.WriteArrayStart ();
 				for (int i = 0; i < mems.Count; i++) {
-					mems [i].SerializeToJson (jsonWriter);
+					jsonWriter.WriteObjectStart (); mems [i].SerializeToJson (jsonWriter); jsonWriter.WriteObjectEnd ();
 				}
 				jsonWriter.WriteArrayEnd ();    
 			}
@@ -679,7 +678,7 @@ namespace Dranonor {
 				for (int i = 0; i < jsonTmp.Count; i++) {
 					LitJson.JsonData t = jsonTmp [i];
 					IMemento mem = ObjectFactory.CreateMemento (t ["type"].ToString ());
-					mem.DeseriallizeFromJson (t.ToString ());
+					mem.DeseriallizeFromJson (t);
 					_planMemsList.Add (mem);
 				} 
 			}

@@ -587,7 +587,7 @@ namespace Dranonor
         }
         protected virtual void BundleCallback(BundleState state, float prog, string msg)
         {
-            if (state == BundleState.Success)
+            if (state == BundleState.Complete)
             {
                 texture = bundleObj.texture;
 

@@ -223,7 +223,7 @@ public class RegType {
 
 public class ConfigManager {
 	public string name;
-	private Dictionary<string,object> _configLib = new Dictionary<string, object>();
+	protected Dictionary<string,object> _configLib = new Dictionary<string, object>();
 	public ConfigManager (string name) {
 		this.name = name;
 	}

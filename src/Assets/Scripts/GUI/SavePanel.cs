@@ -225,7 +225,7 @@ namespace Dranonor
                 GUI.Box(rect, string.Empty, nullSaveAsStyle);
             }
 
-            if (Event.current.type == EventType.Repaint)
+            if (Event.current.type == UnityEngine.EventType.Repaint)
             {
                 // 检测A
                 if (GUI.GetNameOfFocusedControl().Equals("sceneNameInput"))

@@ -325,7 +325,7 @@ namespace Dranonor
 				color.a = 0.15f + prog * 0.75f;
 			}
 
-			if (state == BundleState.Request && this.mMeshRender != null) {
+			if (state == BundleState.Complete && this.mMeshRender != null) {
 				this.InitMaterial ();
 			}
 
@@ -343,7 +343,7 @@ namespace Dranonor
 				color.a = 0.15f + prog * 0.75f;
 			}
 
-			if (state == BundleState.Request && this.mMeshRender != null) {
+			if (state == BundleState.Complete && this.mMeshRender != null) {
 				this.InitMaterial ();
 			}
 
@@ -359,7 +359,7 @@ namespace Dranonor
 		/// <param name="bundleID">Bundle标识ID</param>
 		protected BundleObj GetBundleObj(string bundleID, bool rightOrLeft)
 		{
-			BundleObj bundleObj = BundleLibrary.Instance.FindOrCreateBundleObj (bundleID, BundleType.Material);
+			BundleObj bundleObj = BundleLibrary.Instance.FindOrCreateBundleObj (bundleID, BundleContentType.tex_2d);
 			if (bundleObj == null) {
 				Debug.LogWarning (bundleID + " not found in BundleLibrary!");
 				bundleObj = BundleLibrary.Instance.FindBundleObj (DefaultWallBundleID);
@@ -1029,7 +1029,7 @@ namespace Dranonor
 			Vector3 wallEdgeInvVec3 = halfThick * wallEdgeDirInv;
 			
 			Vector3 cornerVertices0;
-			if (mCornersVertices != null && Util.IsVector3ApproximatelyEqual(mCornersVertices [0], Vector3.zero))
+			if (mCornersVertices == null || Util.IsVector3ApproximatelyEqual(mCornersVertices [0], Vector3.zero))
 			{
 				cornerVertices0 = mSelfPathPoints [0] + wallEdgeVec3;
 			}
@@ -1039,7 +1039,7 @@ namespace Dranonor
 			}
 			
 			Vector3 cornerVertices3;
-			if (mCornersVertices != null && Util.IsVector3ApproximatelyEqual(mCornersVertices [3], Vector3.zero))
+			if (mCornersVertices == null || Util.IsVector3ApproximatelyEqual(mCornersVertices [3], Vector3.zero))
 			{
 				cornerVertices3 = mSelfPathPoints [(1)] + wallEdgeVec3;
 			}
@@ -1049,7 +1049,7 @@ namespace Dranonor
 			}
 			
 			Vector3 cornerVertices1;
-			if (mCornersVertices != null && Util.IsVector3ApproximatelyEqual(mCornersVertices [1], Vector3.zero))
+			if (mCornersVertices == null || Util.IsVector3ApproximatelyEqual(mCornersVertices [1], Vector3.zero))
 			{
 				cornerVertices1 = mSelfPathPoints [0] + wallEdgeInvVec3;
 			}
@@ -1059,7 +1059,7 @@ namespace Dranonor
 			}
 			
 			Vector3 cornerVertices2;
-			if (mCornersVertices != null && Util.IsVector3ApproximatelyEqual(mCornersVertices [2], Vector3.zero))
+			if (mCornersVertices == null || Util.IsVector3ApproximatelyEqual(mCornersVertices [2], Vector3.zero))
 			{
 				cornerVertices2 = mSelfPathPoints [1] + wallEdgeInvVec3;
 			}

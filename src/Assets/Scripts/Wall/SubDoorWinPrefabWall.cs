@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using THING_FRAME;
 
 namespace Dranonor
 {
@@ -20,7 +19,7 @@ namespace Dranonor
                 return;
 
             if (state == BundleState.Progress){
-            }else if (state == BundleState.Ready){
+            }else if (state == BundleState.Complete){
                 if (dumpObject){
                     for (int i=0; i<mWallObjList.Count; i++){
                         Destroy(mWallObjList[i]);

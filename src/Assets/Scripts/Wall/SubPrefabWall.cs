@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using THING_FRAME;
 using LitJson;
-using RTEditor;
 
 namespace Dranonor
 {

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using THING_FRAME;
-using RTEditor;
 
 namespace Dranonor
 {

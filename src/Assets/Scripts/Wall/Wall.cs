@@ -342,7 +342,7 @@ namespace Dranonor
                     jsonWriter.WriteArrayStart();
                     foreach (var key in mDoorOrWinMems.Keys)
                     {
-                        mDoorOrWinMems[key].SerializeToJson(jsonWriter);
+                        jsonWriter.WriteObjectStart(); mDoorOrWinMems[key].SerializeToJson(jsonWriter); jsonWriter.WriteObjectEnd();
                     }
                     jsonWriter.WriteArrayEnd();
                 }

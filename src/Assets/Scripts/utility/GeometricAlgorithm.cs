@@ -4,6 +4,7 @@ using UnityEngine;
 
 public class GeometricAlgorithm
 {
+    public static class RelationType { public const int INSIDE = 0, OUTSIDE = 2; } // the values InsidePolygon returns
     #region utility functions
 
     private static double ERR = 1e-6;
@@ -1262,7 +1263,7 @@ public class GeometricAlgorithm
     /// <param name="area">the area of the polygon</param>
     /// <param name="vertex_index"> the index of vertex for each polygon, in which the number is vertex_list.count</param>
     /// <param name="tri">the point array of the triangelation, which is assumed to be in the shape of counter clockwise</param>
-    public static void Triangulation_new(List<DVector3> vertex_list, double area, List<int> vertex_index, ref int[] tri, int n_i)
+    public static void Triangulation_new(List<DVector3> vertex_list, double area, List<int> vertex_index, ref int[] tri, int n_i = 0)
     {
         if (IsEqualDouble(area, 0) || IsLessDouble(area, 0))
             return;

@@ -94,7 +94,7 @@ namespace Dranonor
         static public void GenerateAllRooms(FloorPlan floorPlan)
         {
             List<Wall> walls = floorPlan.wallList;
-            List<Corner> corners = floorPlan.cornerList;
+            List<WallCorner> corners = floorPlan.cornerList;
 
             List<RoomAlgoritmData> roomAlgoritmDatas;
             RoomAlgorithm.AutoDetectRoomCorners(walls, corners, out roomAlgoritmDatas);

@@ -187,6 +187,7 @@ namespace Dranonor
         public override void RestoreMemento(IMemento mem)
         {
             LoftMemento mom = mem as LoftMemento;
+            if (mom == null) { JsonWriter w = new JsonWriter(); w.WriteObjectStart(); mem.SerializeToJson(w); w.WriteObjectEnd(); mom = new LoftMemento(); mom.DeseriallizeFromJson(JsonMapper.ToObject(w.ToString())); }
             mom.Restore(this);
         }
         #endregion
@@ -274,7 +275,7 @@ namespace Dranonor
                 color.a = 0.15f + prog * 0.75f;
             }
 
-            if (state == BundleState.Ready)
+            if (state == BundleState.Complete)
             {
                 SetTexture(mTextureBundleObj.texture);
             }
@@ -752,6 +753,7 @@ namespace Dranonor
             private string mID;
             private string mParentID;
             private Vector3 mPos;
+            private int mType = 15;
 
             private List<IMemento> mRoutePointsIMemList = new List<IMemento>();
             private List<Vector3> mPathPoint = new List<Vector3>();
@@ -766,6 +768,7 @@ namespace Dranonor
                 mID = m.ID;
                 mParentID = m.ParentObject.ID;
                 mPos = m.transform.position;
+                mType = m.ClsID;
                 for (int i = 0; i < m.PathPoints.Count; ++i)
                 {
                     mPathPoint.Add(m.PathPoints[i]);
@@ -786,7 +789,7 @@ namespace Dranonor
 
             public string MementoType()
             {
-                return "Loft";
+                return mType == 21 ? "PipeLine" : (mType == 24 ? "LeakWaterLine" : "Route");
             }
 
 
@@ -794,13 +797,26 @@ namespace Dranonor
             public void SerializeToJson(JsonWriter jsonWriter)
             {
                 jsonWriter.WritePropertyName("type");
-                jsonWriter.Write(15);
+                jsonWriter.Write(mType);
                 jsonWriter.WritePropertyName("pID");
                 jsonWriter.Write(mParentID);
                 jsonWriter.WritePropertyName("id");
                 jsonWriter.Write(mID);
                 jsonWriter.WritePropertyName("pos");
                 jsonWriter.Write(StringConverter.ToString(mPos));
+                jsonWriter.WritePropertyName("secTp");
+                jsonWriter.Write(mSectionType.ToString());
+                jsonWriter.WritePropertyName("rds");
+                jsonWriter.Write(mSectionRadius.ToString());
+                jsonWriter.WritePropertyName("col");
+                jsonWriter.Write(StringConverter.ToString(mColor));
+                jsonWriter.WritePropertyName("bodyScale");
+                jsonWriter.Write(mBodyMatScale.x + " " + mBodyMatScale.y);
+                if (mTexBundleID != null)
+                {
+                    jsonWriter.WritePropertyName("texBID");
+                    jsonWriter.Write(mTexBundleID);
+                }
 
                 jsonWriter.WritePropertyName("path");
                 jsonWriter.WriteArrayStart();
@@ -814,7 +830,9 @@ namespace Dranonor
                 jsonWriter.WriteArrayStart();
                 for (int i = 0; i < mRoutePointsIMemList.Count; ++i)
                 {
+                    jsonWriter.WriteObjectStart();
                     mRoutePointsIMemList[i].SerializeToJson(jsonWriter);
+                    jsonWriter.WriteObjectEnd();
 
                 }
                 jsonWriter.WriteArrayEnd();
@@ -829,6 +847,21 @@ namespace Dranonor
                 mID = jsonData["id"].ToString();
                 mParentID = jsonData["pID"].ToString();
                 mPos = StringConverter.ParseVector3(jsonData["pos"].ToString());
+                if (jsonData.ContainsKey("type"))
+                    mType = int.Parse(jsonData["type"].ToString());
+                if (jsonData.ContainsKey("secTp"))
+                    mSectionType = (LoftSection.SectionType)Enum.Parse(typeof(LoftSection.SectionType), jsonData["secTp"].ToString());
+                if (jsonData.ContainsKey("rds"))
+                    mSectionRadius = float.Parse(jsonData["rds"].ToString());
+                if (jsonData.ContainsKey("col"))
+                    mColor = StringConverter.ParseColor(jsonData["col"].ToString());
+                if (jsonData.ContainsKey("bodyScale"))
+                {
+                    string[] parts = jsonData["bodyScale"].ToString().Split(' ');
+                    mBodyMatScale = new Vector2(float.Parse(parts[0]), float.Parse(parts[1]));
+                }
+                if (jsonData.ContainsKey("texBID"))
+                    mTexBundleID = jsonData["texBID"].ToString();
 
                 JsonData path = jsonData["path"];
                 for (int i = 0; i < path.Count; ++i)

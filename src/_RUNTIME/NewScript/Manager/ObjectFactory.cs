@@ -157,6 +157,9 @@ namespace Dranonor
                 case CLS_LEAKWATERLINE:
                     baseObj = obj.AddComponent<LeakWaterLine>();
                     break;
+                case CLS_PIPELINE:
+                    baseObj = obj.AddComponent<PipeLine>();
+                    break;
                 case ClS_LINE:
                     baseObj = obj.AddComponent<Line>();
                     break;
@@ -244,6 +247,9 @@ namespace Dranonor
                 case CLSID_LEAKWATERLINE:
                     baseObj = obj.AddComponent<LeakWaterLine>();
                     break;
+                case CLSID_PIPELINE:
+                    baseObj = obj.AddComponent<PipeLine>();
+                    break;
                 case CLSID_LINE:
                     baseObj = obj.AddComponent<Line>();
                     break;
@@ -297,7 +303,13 @@ namespace Dranonor
                 case CLSID_LOFTPOINT:
                     return new LoftPoint.LoftPointMemento();
                 case CLSID_LEAKWATERLINE:
-                    return new LoftPoint.LoftPointMemento();
+                    return new LeakWaterLine.LeakWaterLineMemento();
+                case CLSID_PIPELINE:
+                    return new PipeLine.PipeLineMemento();
+                case CLSID_HEATMAPOBJ:
+                    return new HeatmapObj.HeatmapObjMemento();
+                case CLSID_LINE:
+                    return new Line.LineMemento();
                 default:
                     Debug.LogError("MementoType Not found: " + memType);
                     return null;

@@ -25,7 +25,7 @@ namespace Dranonor.Export
         public static string ExportToString()
         {
 
-            World worldcopy = new World(World.current);
+            World worldcopy = new World(Dranonor.World.current);
 
             JsonData data = new JsonData();
             worldcopy.Export(ref data);
@@ -36,7 +36,7 @@ namespace Dranonor.Export
         public static string ExportOnlyBuildingsToString()
         {
 
-            World worldcopy = new World(World.current);
+            World worldcopy = new World(Dranonor.World.current);
 
             JsonData data = new JsonData();
             worldcopy.ExportOnlyBuildings(ref data);

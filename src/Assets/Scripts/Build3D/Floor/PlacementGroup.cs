@@ -455,7 +455,7 @@ namespace Dranonor
         //从Json反序列化.简化
         public override void LoadJson_Simplify(JsonData jsonData)
         {
-            base.LoadJson(jsonData);
+            base.LoadJson_Simplify(jsonData);
 
             if (jsonData.ContainsKey("desc"))
             {

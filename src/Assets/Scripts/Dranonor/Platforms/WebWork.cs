@@ -1,4 +1,3 @@
-using MaterialUI;
 using System.Collections;
 using LitJson;
 using System.Collections.Generic;

@@ -336,7 +336,7 @@ namespace Dranonor
                 return;
             }
 
-            if (state == BundleState.Loaded)
+            if (state == BundleState.Complete)
             {                
                 if (dumpObject)
                 {

@@ -1,4 +1,3 @@
-using Common.Tables.Building;
 using UnityEngine;
 
 namespace Dranonor {

@@ -1,5 +1,3 @@
-using Common.Tables.Building;
-using Common.Tables.FloorPlan;
 using UnityEngine;
 
 namespace Dranonor

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using LitJson;
-using SimpleJSON;
 using System;
 using System.Collections.Generic;
 

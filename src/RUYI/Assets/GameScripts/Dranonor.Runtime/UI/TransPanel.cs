@@ -187,7 +187,7 @@ namespace Dranonor
             }
 
 
-            if (Event.current.type == EventType.MouseDown)
+            if (Event.current.type == UnityEngine.EventType.MouseDown)
             {
                 if (handleRect.Contains(Event.current.mousePosition))
                 {
@@ -201,7 +201,7 @@ namespace Dranonor
                 }
             }
 
-            if (Event.current.type == EventType.MouseDrag)
+            if (Event.current.type == UnityEngine.EventType.MouseDrag)
             {
                 if (Event.current.button == 0)
                 {
@@ -260,7 +260,7 @@ namespace Dranonor
             }
 
             // mouse up
-            if (Event.current.type == EventType.MouseUp)
+            if (Event.current.type == UnityEngine.EventType.MouseUp)
             {
                 if (handlePressed)
                 {

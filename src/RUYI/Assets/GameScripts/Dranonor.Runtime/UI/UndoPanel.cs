@@ -75,7 +75,7 @@ namespace Dranonor
             TooltipPanel.Instance.ToolTip = GUI.tooltip.ToString();
 
             Event e = Event.current;
-            if (e.type == EventType.KeyDown)
+            if (e.type == UnityEngine.EventType.KeyDown)
             {
                 if (e.control)
                 {

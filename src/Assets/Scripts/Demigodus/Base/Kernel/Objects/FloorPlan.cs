@@ -183,7 +183,7 @@ namespace Dranonor
                 jsonWriter.WriteArrayStart();
                 for (int i = 0; i < _groupMemList.Count; i++)
                 {
-                    _groupMemList[i].SerializeToJson(jsonWriter);
+                    jsonWriter.WriteObjectStart(); _groupMemList[i].SerializeToJson(jsonWriter); jsonWriter.WriteObjectEnd();
                 }
                 jsonWriter.WriteArrayEnd();
 
@@ -191,7 +191,7 @@ namespace Dranonor
                 jsonWriter.WriteArrayStart();
                 for (int i = 0; i < _placeMemList.Count; i++)
                 {
-                    _placeMemList[i].SerializeToJson(jsonWriter);
+                    jsonWriter.WriteObjectStart(); _placeMemList[i].SerializeToJson(jsonWriter); jsonWriter.WriteObjectEnd();
                 }
                 jsonWriter.WriteArrayEnd();
 
@@ -199,7 +199,7 @@ namespace Dranonor
                 jsonWriter.WriteArrayStart();
                 for (int i = 0; i < _cornerMemList.Count; i++)
                 {
-                    _cornerMemList[i].SerializeToJson(jsonWriter);
+                    jsonWriter.WriteObjectStart(); _cornerMemList[i].SerializeToJson(jsonWriter); jsonWriter.WriteObjectEnd();
                 }
                 jsonWriter.WriteArrayEnd();
 
@@ -207,7 +207,7 @@ namespace Dranonor
                 jsonWriter.WriteArrayStart();
                 for (int i = 0; i < _wallMemList.Count; i++)
                 {
-                    _wallMemList[i].SerializeToJson(jsonWriter);
+                    jsonWriter.WriteObjectStart(); _wallMemList[i].SerializeToJson(jsonWriter); jsonWriter.WriteObjectEnd();
                 }
                 jsonWriter.WriteArrayEnd();
 
@@ -215,7 +215,7 @@ namespace Dranonor
                 jsonWriter.WriteArrayStart();
                 for (int i = 0; i < _roomMemList.Count; i++)
                 {
-                    _roomMemList[i].SerializeToJson(jsonWriter);
+                    jsonWriter.WriteObjectStart(); _roomMemList[i].SerializeToJson(jsonWriter); jsonWriter.WriteObjectEnd();
                 }
                 jsonWriter.WriteArrayEnd();
 
@@ -223,7 +223,7 @@ namespace Dranonor
                 jsonWriter.WriteArrayStart();
                 for (int i = 0; i < _routeMemList.Count; i++)
                 {
-                    _routeMemList[i].SerializeToJson(jsonWriter);
+                    jsonWriter.WriteObjectStart(); _routeMemList[i].SerializeToJson(jsonWriter); jsonWriter.WriteObjectEnd();
                 }
                 jsonWriter.WriteArrayEnd();
 
@@ -231,7 +231,7 @@ namespace Dranonor
                 jsonWriter.WriteArrayStart();
                 for (int i = 0; i < _pipeLineMemList.Count; i++)
                 {
-                    _pipeLineMemList[i].SerializeToJson(jsonWriter);
+                    jsonWriter.WriteObjectStart(); _pipeLineMemList[i].SerializeToJson(jsonWriter); jsonWriter.WriteObjectEnd();
                 }
                 jsonWriter.WriteArrayEnd();
 
@@ -239,7 +239,7 @@ namespace Dranonor
                 jsonWriter.WriteArrayStart();
                 for (int i = 0; i < _leakWaterLineMemList.Count; i++)
                 {
-                    _leakWaterLineMemList[i].SerializeToJson(jsonWriter);
+                    jsonWriter.WriteObjectStart(); _leakWaterLineMemList[i].SerializeToJson(jsonWriter); jsonWriter.WriteObjectEnd();
                 }
                 jsonWriter.WriteArrayEnd();
 
@@ -247,7 +247,7 @@ namespace Dranonor
                 jsonWriter.WriteArrayStart();
                 for (int i = 0; i < _lineMemList.Count; i++)
                 {
-                    _lineMemList[i].SerializeToJson(jsonWriter);
+                    jsonWriter.WriteObjectStart(); _lineMemList[i].SerializeToJson(jsonWriter); jsonWriter.WriteObjectEnd();
                 }
                 jsonWriter.WriteArrayEnd();
 
@@ -255,7 +255,7 @@ namespace Dranonor
                 jsonWriter.WriteArrayStart();
                 for (int i = 0; i < _text3DMemList.Count; i++)
                 {
-                    _text3DMemList[i].SerializeToJson(jsonWriter);
+                    jsonWriter.WriteObjectStart(); _text3DMemList[i].SerializeToJson(jsonWriter); jsonWriter.WriteObjectEnd();
                 }
                 jsonWriter.WriteArrayEnd();
 
@@ -263,7 +263,7 @@ namespace Dranonor
                 jsonWriter.WriteArrayStart();
                 for (int i = 0; i < _wayPointMemList.Count; i++)
                 {
-                    _wayPointMemList[i].SerializeToJson(jsonWriter);
+                    jsonWriter.WriteObjectStart(); _wayPointMemList[i].SerializeToJson(jsonWriter); jsonWriter.WriteObjectEnd();
                 }
                 jsonWriter.WriteArrayEnd();
             }
@@ -286,7 +286,7 @@ namespace Dranonor
                 {
                     JsonData temp = jsonListGroup[i];
                     IMemento groupMem = ObjectFactory.CreateMemento(temp["type"].ToString());
-                    groupMem.DeseriallizeFromJson(temp.ToString());
+                    groupMem.DeseriallizeFromJson(temp);
                     _groupMemList.Add(groupMem);
                 }
 
@@ -296,7 +296,7 @@ namespace Dranonor
                 {
                     JsonData temp = jsonList[i];
                     IMemento placeMem = ObjectFactory.CreateMemento(temp["type"].ToString());
-                    placeMem.DeseriallizeFromJson(temp.ToString());
+                    placeMem.DeseriallizeFromJson(temp);
                     _placeMemList.Add(placeMem);
                 }
 
@@ -306,7 +306,7 @@ namespace Dranonor
                 {
                     JsonData temp = cornerjsonList[i];
                     IMemento cornerMem = ObjectFactory.CreateMemento(temp["type"].ToString());
-                    cornerMem.DeseriallizeFromJson(temp.ToString());
+                    cornerMem.DeseriallizeFromJson(temp);
                     _cornerMemList.Add(cornerMem);
                 }
 
@@ -316,7 +316,7 @@ namespace Dranonor
                 {
                     JsonData temp = walljsonList[i];
                     IMemento wallMem = ObjectFactory.CreateMemento(temp["type"].ToString());
-                    wallMem.DeseriallizeFromJson(temp.ToString());
+                    wallMem.DeseriallizeFromJson(temp);
                     _wallMemList.Add(wallMem);
                 }
 
@@ -326,7 +326,7 @@ namespace Dranonor
                 {
                     JsonData temp = roomjsonList[i];
                     IMemento roomMem = ObjectFactory.CreateMemento(temp["type"].ToString());
-                    roomMem.DeseriallizeFromJson(temp.ToString());
+                    roomMem.DeseriallizeFromJson(temp);
                     _roomMemList.Add(roomMem);
                 }
 
@@ -336,7 +336,7 @@ namespace Dranonor
                 {
                     JsonData temp = routejsonList[i];
                     IMemento routeMem = ObjectFactory.CreateMemento(temp["type"].ToString());
-                    routeMem.DeseriallizeFromJson(temp.ToString());
+                    routeMem.DeseriallizeFromJson(temp);
                     _routeMemList.Add(routeMem);
                 }
 
@@ -346,7 +346,7 @@ namespace Dranonor
                 {
                     JsonData temp = pipeLinejsonList[i];
                     IMemento pipeLineMem = ObjectFactory.CreateMemento(temp["type"].ToString());
-                    pipeLineMem.DeseriallizeFromJson(temp.ToString());
+                    pipeLineMem.DeseriallizeFromJson(temp);
                     _pipeLineMemList.Add(pipeLineMem);
                 }
 
@@ -356,7 +356,7 @@ namespace Dranonor
                 {
                     JsonData temp = leakWaterLinejsonList[i];
                     IMemento leakWaterLineMem = ObjectFactory.CreateMemento(temp["type"].ToString());
-                    leakWaterLineMem.DeseriallizeFromJson(temp.ToString());
+                    leakWaterLineMem.DeseriallizeFromJson(temp);
                     _leakWaterLineMemList.Add(leakWaterLineMem);
                 }
 
@@ -365,7 +365,7 @@ namespace Dranonor
                 {
                     JsonData temp = linejsonList[i];
                     IMemento lineMem = ObjectFactory.CreateMemento(temp["type"].ToString());
-                    lineMem.DeseriallizeFromJson(temp.ToString());
+                    lineMem.DeseriallizeFromJson(temp);
                     _lineMemList.Add(lineMem);
                 }
 
@@ -375,7 +375,7 @@ namespace Dranonor
                 {
                     JsonData temp = text3DjsonList[i];
                     IMemento text3DMem = ObjectFactory.CreateMemento(temp["type"].ToString());
-                    text3DMem.DeseriallizeFromJson(temp.ToString());
+                    text3DMem.DeseriallizeFromJson(temp);
                     _text3DMemList.Add(text3DMem);
                 }
 
@@ -385,7 +385,7 @@ namespace Dranonor
                 {
                     JsonData temp = wayPointjsonList[i];
                     IMemento wayPointMem = ObjectFactory.CreateMemento(temp["type"].ToString());
-                    wayPointMem.DeseriallizeFromJson(temp.ToString());
+                    wayPointMem.DeseriallizeFromJson(temp);
                     _wayPointMemList.Add(wayPointMem);
                 }
             }

@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Dranonor.Player
+{
+    // The scenes of the program: the GameObjects that each scene holds and that no code adds.
+    public static class Scenes
+    {
+        public const string Page = "Page";
+
+        public static void RegisterAll()
+        {
+            Host.RegisterScene(Page, BuildPage);
+            Host.RegisterScene("EditScene", () => BuildApp("EditApp", "BuildingState"));
+            Host.RegisterScene("ViewScene", () => BuildApp("ViewApp", "SelectState"));
+            Host.RegisterScene("Welcome", BuildWelcome);
+            Host.RegisterScene("MobileScene", () => BuildApp("MobileApp"));
+            Host.RegisterScene("RmkScene", () => BuildApp("RmkApp", "FillWallState", "FillFloorState", "FillRouteState",
+                "FillPipeLineState", "ChangeTextureState", "CreateDoorOrWinState", "CreateBuildingState", "DragTextState",
+                "DrawLeakWaterLineState", "EditWayPointState", "PreviewState"));
+        }
+
+        // The page's first scene: what the page talks to, and the welcome panel's canvas.
+        static void BuildPage()
+        {
+            Common();
+            Add(new GameObject("WebCall"), "WebCall");
+        }
+
+        static void BuildWelcome()
+        {
+            Common();
+            Add(new GameObject("Welcome"), "Welcome");
+        }
+
+        // An app scene: the managers on "Singleton", the states the app switches to without registering them, the camera and the app.
+        static void BuildApp(string app, params string[] sceneStates)
+        {
+            Common();
+            GameObject singleton = new GameObject("Singleton");
+            foreach (string manager in new[] { "ObjectManager", "CommandManager", "GUIManager", "Selector", "BundleLibrary",
+                "SnapshotManager", "LevelController", "MonitorManager", "MobileProgressBar", "SoundManager", "TimerManager",
+                "WebService", "SnapshotAnimTools", "PuttingCursor", "WayPointManager", "Compass", "TransPanel" })
+            {
+                Add(singleton, manager);
+            }
+            GameObject states = new GameObject("StateManager");
+            foreach (string state in sceneStates)
+            {
+                GameObject child = new GameObject(state);
+                child.SetActive(false);
+                child.transform.parent = states.transform;
+                Add(child, state);
+            }
+            Add(states, "StateManager");
+            GameObject camera = new GameObject("Main Camera");
+            camera.tag = "MainCamera";
+            camera.AddComponent<Camera>();
+            Add(camera, "OrbitCamera");
+            GameObject ground = GameObject.CreatePrimitive(PrimitiveType.Plane);
+            ground.name = "Ground";
+            Add(ground, "Ground");
+            Add(new GameObject("WebCall"), "WebCall");
+            Add(new GameObject(app), app);
+        }
+
+        static void Common()
+        {
+            GameObject canvas = new GameObject("uGUI", typeof(RectTransform));
+            canvas.AddComponent<Canvas>();
+            canvas.AddComponent<UnityEngine.UI.GraphicRaycaster>();
+            new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+            new GameObject("Billboards");
+            new GameObject("Directional light").AddComponent<Light>();
+        }
+
+        // Components by their class name in the program, so a scene names its parts as the editor did.
+        static Component Add(GameObject go, string typeName)
+        {
+            Type type = typeof(Dranonor.BaseObject).Assembly.GetType("Dranonor." + typeName) ?? typeof(Dranonor.BaseObject).Assembly.GetType(typeName);
+            if (type == null)
+            {
+                Debug.LogWarning("scene: no class " + typeName);
+                return null;
+            }
+            return go.AddComponent(type);
+        }
+    }
+}

@@ -1,0 +1,52 @@
+namespace Dranonor
+{
+    // The "type" names of BundleLib.json entries (parsed ignoring case); Wall is 0, the wall material
+    // that BundleLibrary.InitTexture tests for; Count ends the list (RmkApp uses it for its view point).
+    public enum BundleType
+    {
+        Wall,
+        Floor,
+        WallPrefab,
+        Door,
+        Window,
+        Placement,
+        Shape,
+        Material,
+        Building,
+        Route,
+        PipeLine,
+        LeakWaterLine,
+        Test3D,
+        WayPoint,
+        PosPoint,
+        Custom,
+        VideoProbe,
+        DataPoint,
+        Count,
+    }
+
+    // What BundleLibrary reports to a bundle's callbacks.
+    public enum BundleState
+    {
+        Progress,
+        Complete,
+        Error,
+        Expires,
+    }
+
+    // BundleObj.contentType: how a bundle's file is read (BundleLibrary.AddBundleRequest).
+    public static class BundleContentType
+    {
+        public const int Prefab = 0;
+        public const int ParameterizedPrefab = 1;
+        public const int tex_2d = 2;
+    }
+
+    public static class ZZBundle
+    {
+        public static class ZZBundleType
+        {
+            public const int Texture = BundleContentType.tex_2d;
+        }
+    }
+}
