@@ -58,9 +58,7 @@ namespace Dranonor.Player
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
             Add(camera, "OrbitCamera");
-            GameObject ground = GameObject.CreatePrimitive(PrimitiveType.Plane);
-            ground.name = "Ground";
-            Add(ground, "Ground");
+            Add(new GameObject("Ground"), "Ground");
             Add(new GameObject("WebCall"), "WebCall");
             Add(new GameObject(app), app);
         }

@@ -225,7 +225,7 @@ namespace UnityEngine
             {
                 foreach (Type r in rc.m_Types)
                 {
-                    if (r != null && GetComponent(r) == null)
+                    if (r != null && typeof(Component).IsAssignableFrom(r) && GetComponent(r) == null)
                     {
                         AddComponent(r);
                     }

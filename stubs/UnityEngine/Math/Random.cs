@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Random (Unity engine): seeded pseudo-random numbers.
+// Stand-in for UnityEngine.Random (Unity engine): pseudo-random numbers (int range exclusive, float range and value in [0, 1)).
 namespace UnityEngine
 {
     public static class Random

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Vector4 (Unity engine): a 4D vector (matrix rows/columns, shader values).
+// Stand-in for UnityEngine.Vector4 (Unity engine): a 4D vector (matrix products, colour conversion).
 using System;
 using System.Globalization;
 
