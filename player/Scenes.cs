@@ -38,13 +38,19 @@ namespace Dranonor.Player
         static void BuildApp(string app, params string[] sceneStates)
         {
             Common();
+            GameObject camera = new GameObject("Main Camera");
+            camera.tag = "MainCamera";
+            camera.AddComponent<Camera>();
+            Add(camera, "OrbitCamera");
+            Compass();
             GameObject singleton = new GameObject("Singleton");
             foreach (string manager in new[] { "ObjectManager", "CommandManager", "GUIManager", "Selector", "BundleLibrary",
-                "SnapshotManager", "LevelController", "MonitorManager", "MobileProgressBar", "SoundManager", "TimerManager",
-                "WebService", "SnapshotAnimTools", "PuttingCursor", "WayPointManager", "Compass", "TransPanel" })
+                "SnapshotManager", "LevelController", "MonitorManager", "SoundManager", "TimerManager",
+                "WebService", "SnapshotAnimTools", "PuttingCursor", "WayPointManager", "TransPanel" })
             {
                 Add(singleton, manager);
             }
+            ProgressBar();
             GameObject states = new GameObject("StateManager");
             foreach (string state in sceneStates)
             {
@@ -54,13 +60,43 @@ namespace Dranonor.Player
                 Add(child, state);
             }
             Add(states, "StateManager");
-            GameObject camera = new GameObject("Main Camera");
-            camera.tag = "MainCamera";
-            camera.AddComponent<Camera>();
-            Add(camera, "OrbitCamera");
             Add(new GameObject("Ground"), "Ground");
             Add(new GameObject("WebCall"), "WebCall");
             Add(new GameObject(app), app);
+        }
+
+        // The compass: its own small camera looking at a 2D and a 3D axis model.
+        static void Compass()
+        {
+            GameObject go = new GameObject("Compass");
+            go.SetActive(false);
+            Compass compass = go.AddComponent<Compass>();
+            compass.cam = new GameObject("CompassCamera").AddComponent<Camera>();
+            compass.cam.transform.parent = go.transform;
+            compass._2D = new GameObject("2D").transform;
+            compass._3D = new GameObject("3D").transform;
+            compass._2D.parent = compass._3D.parent = go.transform;
+            go.SetActive(true);
+        }
+
+        // The loading screen: a bar, its percentage and a tip.
+        static void ProgressBar()
+        {
+            GameObject go = new GameObject("MobileProgressBar", typeof(RectTransform));
+            go.SetActive(false);
+            go.transform.SetParent(GameObject.Find("uGUI").transform, false);
+            MobileProgressBar bar = go.AddComponent<MobileProgressBar>();
+            bar.progressBg = UI<UnityEngine.UI.Image>(go, "Bar");
+            bar.progressPercent = UI<UnityEngine.UI.Text>(go, "Percent");
+            bar.progressInfo = UI<UnityEngine.UI.Text>(go, "Info");
+            go.SetActive(true);
+        }
+
+        static T UI<T>(GameObject parent, string name) where T : Component
+        {
+            GameObject go = new GameObject(name, typeof(RectTransform));
+            go.transform.SetParent(parent.transform, false);
+            return go.AddComponent<T>();
         }
 
         static void Common()

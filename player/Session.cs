@@ -36,7 +36,6 @@ namespace Dranonor.Player
                 Host.HostMap[named] = host;
             }
             Host.DataPath = Path.Combine(dataFolder, "Data");
-            Host.StreamingAssetsPath = Path.Combine(dataFolder, "Data", "StreamingAssets");
             Host.PersistentDataPath = Path.Combine(dataFolder, "PersistentData");
             Directory.CreateDirectory(Host.PersistentDataPath);
             log = (level, text) => Print(level == "Log" ? text : level.ToLowerInvariant() + ": " + text);
@@ -70,6 +69,11 @@ namespace Dranonor.Player
         {
             for (int i = 0; i < count && !Host.QuitRequested; i++)
             {
+                // the network answers between two frames, however long it takes
+                for (int wait = 0; Host.RequestsInFlight > 0 && wait < 5000; wait++)
+                {
+                    Thread.Sleep(2);
+                }
                 Host.Frame(Step);
             }
         }
@@ -260,9 +264,10 @@ namespace Dranonor.Player
             {
                 Print("gui " + c);
             }
-            foreach (var e in Host.UIElements())
+            foreach (Host.UIElement e in Host.UIElements())
             {
-                Print("ui " + e);
+                Rect r = e.screenRect;
+                Print(string.Format("ui {0} [{1:0},{2:0} {3:0}x{4:0}] \"{5}\" ({6})", e.kind, r.x, Screen.height - r.yMax, r.width, r.height, e.text, e.gameObject.name));
             }
         }
 

@@ -11,7 +11,6 @@ namespace Dranonor
         Window,
         Placement,
         Shape,
-        Material,
         Building,
         Route,
         PipeLine,
@@ -23,6 +22,8 @@ namespace Dranonor
         VideoProbe,
         DataPoint,
         Count,
+        // the wall material's other name (StraightManualWall tests wall textures for it)
+        Material = Wall,
     }
 
     // What BundleLibrary reports to a bundle's callbacks.

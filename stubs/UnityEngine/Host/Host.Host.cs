@@ -20,6 +20,8 @@ namespace UnityEngine
         public static readonly Dictionary<string, string> HostMap = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
         public static event Action<string> PageCall;
+        // WWW requests not answered yet: the player lets them finish before it runs the next frame.
+        public static int RequestsInFlight;
         public static bool QuitRequested;
 
         internal static void RaisePageCall(string text)

@@ -213,7 +213,8 @@ namespace UnityEngine
         {
             string primitive = Str(view, "primitive");
             GameObject go = primitive != null
-                ? GameObject.CreatePrimitive((PrimitiveType)Enum.Parse(typeof(PrimitiveType), primitive, true)) : new GameObject();
+                ? GameObject.CreatePrimitive((PrimitiveType)Enum.Parse(typeof(PrimitiveType), primitive, true))
+                : parent is RectTransform || IsUI(view) ? new GameObject(null, typeof(RectTransform)) : new GameObject();
             go.name = Str(view, "name") ?? "GameObject";
             go.SetActive(false);
             go.transform.SetParent(parent, false);
@@ -253,6 +254,22 @@ namespace UnityEngine
             }
             go.SetActive(!view.TryGetProperty("active", out e) || e.GetBoolean());
             return go;
+        }
+
+        // A UI object (RectTransform) is one that holds, or has below it, a uGUI component.
+        private static bool IsUI(JsonElement view)
+        {
+            JsonElement e;
+            if (view.TryGetProperty("components", out e) && e.EnumerateArray().Any(c =>
+            {
+                Type t = FindType(Str(c, "type"));
+                return t != null && (t.Namespace == "UnityEngine.UI" || t.Namespace == "UnityEngine.EventSystems" || typeof(Canvas).IsAssignableFrom(t)
+                    || (t.BaseType != null && t.BaseType.Namespace == "UnityEngine.UI"));
+            }))
+            {
+                return true;
+            }
+            return view.TryGetProperty("children", out e) && e.EnumerateArray().Any(IsUI);
         }
 
         internal static string Str(JsonElement obj, string key)

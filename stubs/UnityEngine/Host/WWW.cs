@@ -37,6 +37,7 @@ namespace UnityEngine
         {
             this.url = url;
             m_Frame = Time.frameCount;
+            System.Threading.Interlocked.Increment(ref Host.RequestsInFlight);
             Task.Run(() => Fetch(url, postData, headers));
         }
 
@@ -173,6 +174,7 @@ namespace UnityEngine
             finally
             {
                 m_Done = true;
+                System.Threading.Interlocked.Decrement(ref Host.RequestsInFlight);
             }
         }
 

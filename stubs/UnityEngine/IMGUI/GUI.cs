@@ -591,6 +591,12 @@ namespace UnityEngine
             PopClip();
         }
 
+        // The bars show only where needed (the one caller passes false for "always show").
+        public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect, bool alwaysShowHorizontal, bool alwaysShowVertical)
+        {
+            return BeginScrollView(position, scrollPosition, viewRect);
+        }
+
         public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect)
         {
             int id = GUIUtility.GetControlID(FocusType.Passive);

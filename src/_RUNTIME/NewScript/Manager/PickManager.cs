@@ -186,7 +186,7 @@ namespace Dranonor
             lastPickedObj = pickedObj;
         }
 
-        private bool FindTopObjectTransform(ref Transform trans)
+        public static bool FindTopObjectTransform(ref Transform trans)
         {
             bool ret = false;
             while (trans != null) {

@@ -49,16 +49,16 @@ namespace Dranonor
 
             if (jsonData.ContainsKey("id"))
             {
-                id = jsonData["id"].ToString();
+                eq = jsonData["id"].ToString();
             }
             else
             {
-                id = string.Empty;
+                eq = string.Empty;
             }
 
             if (jsonData.ContainsKey("uid"))
             {
-                uid = jsonData["uid"].ToString();
+                er = jsonData["uid"].ToString();
             }
 
             if (jsonData.ContainsKey("templateName"))

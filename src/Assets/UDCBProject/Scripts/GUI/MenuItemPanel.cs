@@ -32,7 +32,7 @@ namespace Dranonor
 
             show = true;
         }
-        public MenuItem(string title, Texture icon)
+        public MenuItem(string title, Texture icon = null)
         {
             this.icon = icon;
             this.title = title;

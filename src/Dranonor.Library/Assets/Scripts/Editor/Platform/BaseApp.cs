@@ -113,6 +113,7 @@ namespace Dranonor
             this.customTexUrl = this.hostUrl + "/rest/web/image/list/" + curUserId + "/CustomTexture";
             this.customBaseMapUrl = this.hostUrl + "/rest/web/image/list/current/BaseMap";
             this.userConfigUrl = this.hostUrl + "/models/" + UserInfo.sceneID + ".config?" + dtTicks;
+            this.monitorSettingUrl = this.hostUrl + "/AssetBundles" + type + "/Setting.json?" + dtTicks;
             BundleLibrary.Instance.HostUrl = this.hostUrl + "/AssetBundles" + type;
             Debug.Log("UserInfo.stype =" + UserInfo.stype + ";BundleLibrary.Instance.HostUrl =" + BundleLibrary.Instance.HostUrl);
 
