@@ -12,10 +12,10 @@ namespace Dranonor.Player
         public static void RegisterAll()
         {
             Host.RegisterScene(Page, BuildPage);
-            Host.RegisterScene("EditScene", () => BuildApp("EditApp", "BuildingState"));
+            Host.RegisterScene("EditScene", () => { BuildApp("EditApp", "BuildingState"); ConvertTool(); });
             Host.RegisterScene("ViewScene", () => BuildApp("ViewApp", "SelectState"));
             Host.RegisterScene("Welcome", BuildWelcome);
-            Host.RegisterScene("MobileScene", () => BuildApp("MobileApp"));
+            Host.RegisterScene("MobileScene", BuildMobile);
             Host.RegisterScene("RmkScene", () => BuildApp("RmkApp", "FillWallState", "FillFloorState", "FillRouteState",
                 "FillPipeLineState", "ChangeTextureState", "CreateDoorOrWinState", "CreateBuildingState", "DragTextState",
                 "DrawLeakWaterLineState", "EditWayPointState", "PreviewState"));
@@ -46,11 +46,17 @@ namespace Dranonor.Player
             GameObject singleton = new GameObject("Singleton");
             foreach (string manager in new[] { "ObjectManager", "CommandManager", "GUIManager", "Selector", "BundleLibrary",
                 "SnapshotManager", "LevelController", "MonitorManager", "SoundManager", "TimerManager",
-                "WebService", "SnapshotAnimTools", "PuttingCursor", "WayPointManager", "TransPanel" })
+                "WebService", "SnapshotAnimTools", "PuttingCursor", "WayPointManager" })
             {
                 Add(singleton, manager);
             }
+            if (app == "EditApp")
+            {
+                // the selection's move handle lays itself out beside MainPanel and CatalogPanel, which only the editor has
+                Add(singleton, "TransPanel");
+            }
             ProgressBar();
+            Tooltips();
             GameObject states = new GameObject("StateManager");
             foreach (string state in sceneStates)
             {
@@ -63,6 +69,24 @@ namespace Dranonor.Player
             Add(new GameObject("Ground"), "Ground");
             Add(new GameObject("WebCall"), "WebCall");
             Add(new GameObject(app), app);
+        }
+
+        // The mobile scene: the app and its two canvases, the loading background it hides once the scene is built and the help view.
+        static void BuildMobile()
+        {
+            BuildApp("MobileApp");
+            MobileApp app = GameObject.Find("MobileApp").GetComponent<MobileApp>();
+            app.loadingBgView = View("loadingBgView", true);
+            app.helpView = View("helpView", false);
+        }
+
+        static Canvas View(string name, bool active)
+        {
+            GameObject go = new GameObject(name, typeof(RectTransform));
+            Canvas canvas = go.AddComponent<Canvas>();
+            UI<UnityEngine.UI.Image>(go, "Background");
+            go.SetActive(active);
+            return canvas;
         }
 
         // The compass: its own small camera looking at a 2D and a 3D axis model.
@@ -92,11 +116,30 @@ namespace Dranonor.Player
             go.SetActive(true);
         }
 
+        // The uGUI tooltip: a hint box with its text, shown over the control under the mouse.
+        static void Tooltips()
+        {
+            GameObject go = new GameObject("Tooltips", typeof(RectTransform));
+            go.transform.SetParent(GameObject.Find("uGUI").transform, false);
+            UI<UnityEngine.UI.Text>(UI<UnityEngine.UI.Image>(go, "Hints").gameObject, "Text");
+            go.AddComponent<Tooltips>();
+        }
+
         static T UI<T>(GameObject parent, string name) where T : Component
         {
             GameObject go = new GameObject(name, typeof(RectTransform));
             go.transform.SetParent(parent.transform, false);
             return go.AddComponent<T>();
+        }
+
+        // The developer's RoomMaker/UDCB converter (TestConvertData: IMGUI buttons ConvertData, LoadAllConvertedData), in the
+        // editor scene when its input folder Data/RoommakerData is there.
+        static void ConvertTool()
+        {
+            if (System.IO.Directory.Exists(Application.dataPath + "/RoommakerData"))
+            {
+                Add(new GameObject("TestConvertData"), "TestConvertData");
+            }
         }
 
         static void Common()
@@ -105,6 +148,12 @@ namespace Dranonor.Player
             canvas.AddComponent<Canvas>();
             canvas.AddComponent<UnityEngine.UI.GraphicRaycaster>();
             new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+            GameObject tips = new GameObject("Tooltips", typeof(RectTransform));
+            tips.SetActive(false);
+            tips.transform.SetParent(canvas.transform, false);
+            UI<UnityEngine.UI.Text>(UI<UnityEngine.UI.Image>(tips, "Hints").gameObject, "Text");
+            Add(tips, "Tooltips");
+            tips.SetActive(true);
             new GameObject("Billboards");
             new GameObject("Directional light").AddComponent<Light>();
         }

@@ -38,6 +38,7 @@ namespace Dranonor.Player
             Host.DataPath = Path.Combine(dataFolder, "Data");
             Host.PersistentDataPath = Path.Combine(dataFolder, "PersistentData");
             Directory.CreateDirectory(Host.PersistentDataPath);
+            Directory.CreateDirectory(Path.Combine(Host.StreamingAssetsPath, "Scenes")); // the shipped folder SettingPanel saves into
             log = (level, text) => Print(level == "Log" ? text : level.ToLowerInvariant() + ": " + text);
             page = text => Print("page: " + text);
             Host.Log += log;
@@ -130,6 +131,12 @@ namespace Dranonor.Player
                 case "cmd":
                     Send("WebCall", "SetCommand", rest);
                     break;
+                case "open":
+                    // a host opening a scene with its scene data, as the RMK host opens RmkScene
+                    SceneData.jsonString = rest.Substring(w[1].Length).Trim();
+                    Application.LoadLevel(w[1]);
+                    Frames(1);
+                    break;
                 case "frames":
                     Frames(int.Parse(w[1]));
                     break;
@@ -213,6 +220,10 @@ namespace Dranonor.Player
                     Host.Touch(int.Parse(w[1]), (TouchPhase)Enum.Parse(typeof(TouchPhase), w[2], true), ScreenPoint(w[3], w[4]));
                     Frames(1);
                     break;
+                case "publish":
+                    Publish(w[1], rest.Substring(w[1].Length).Trim());
+                    Frames(1);
+                    break;
                 case "screen":
                     PrintScreen();
                     break;
@@ -225,6 +236,18 @@ namespace Dranonor.Player
                 default:
                     Print("script: unknown action " + w[0]);
                     break;
+            }
+        }
+
+        // An outside publisher (a device or data server) sends one message to the MQTT broker on this machine.
+        static void Publish(string topic, string payload)
+        {
+            using (MQTTnet.IMqttClient client = new MQTTnet.MqttClientFactory().CreateMqttClient())
+            {
+                client.ConnectAsync(new MQTTnet.MqttClientOptionsBuilder().WithTcpServer("127.0.0.1", 1883).Build()).GetAwaiter().GetResult();
+                client.PublishAsync(new MQTTnet.MqttApplicationMessageBuilder().WithTopic(topic).WithPayload(payload)
+                    .WithQualityOfServiceLevel(MQTTnet.Protocol.MqttQualityOfServiceLevel.AtLeastOnce).Build(), CancellationToken.None).GetAwaiter().GetResult();
+                client.DisconnectAsync(new MQTTnet.MqttClientDisconnectOptionsBuilder().Build(), CancellationToken.None).GetAwaiter().GetResult();
             }
         }
 

@@ -189,7 +189,7 @@ namespace Dranonor
                 }
                 else if (k.Equals(COLOR))
                 {
-                    mTextMesh.color = (Color)info[k];
+                    SetColor((Color)info[k]);
                 }
                 else if (k.Equals(TEXT))
                 {

@@ -238,6 +238,11 @@ namespace LitJson
             return writer.ToString();
         }
 
+        public void ToJson(JsonWriter writer)
+        {
+            WriteTo(writer);
+        }
+
         private void WriteTo(JsonWriter writer)
         {
             switch (type)

@@ -104,20 +104,24 @@ namespace uPLibrary.Networking.M2Mqtt
             client.Dispose();
         }
 
-        // Raised on MQTTnet's receiving thread, as M2Mqtt raises it on its own thread.
+        // M2Mqtt raises it on its own thread; here it is handed to the frame loop's thread (UnityEngine.Host.Post), because the
+        // handlers (WebServer) change the program's single-threaded state (the command queue, placements' monitor data).
         private Task OnMessage(MqttApplicationMessageReceivedEventArgs e)
         {
             MqttApplicationMessage message = e.ApplicationMessage;
             MqttMsgPublishEventArgs args = new MqttMsgPublishEventArgs(message.Topic, message.Payload.ToArray(),
                 (byte)message.QualityOfServiceLevel, message.Retain);
-            try
+            UnityEngine.Host.Post(() =>
             {
-                MqttMsgPublishReceived?.Invoke(this, args);
-            }
-            catch (Exception ex)
-            {
-                Console.Error.WriteLine("MqttMsgPublishReceived handler failed: " + ex);
-            }
+                try
+                {
+                    MqttMsgPublishReceived?.Invoke(this, args);
+                }
+                catch (Exception ex)
+                {
+                    Console.Error.WriteLine("MqttMsgPublishReceived handler failed: " + ex);
+                }
+            });
             return Task.CompletedTask;
         }
     }

@@ -440,6 +440,7 @@ namespace Dranonor
                 {
                     FloorPlan plan = obj as FloorPlan;
                     plan.BuildSelf();
+                    if (plan.loadVersion02) { ReGenerateAllRooms.GenerateAllRooms(plan); plan.loadVersion02 = false; } // old files (0.1-0.3): rooms from the walls, as FloorPlan.Build does
                 }
                 else if (obj.CompareTag("Wall"))   //墙壁需要特殊处理
                 {

@@ -106,8 +106,8 @@ namespace Dranonor
             if (state != null)
             {
                 Param = param;
-                state.gameObject.SetActive(true);
                 curState = state;
+                state.gameObject.SetActive(true);
             }
             else
             {

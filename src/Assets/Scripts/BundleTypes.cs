@@ -39,7 +39,7 @@ namespace Dranonor
     public static class BundleContentType
     {
         public const int Prefab = 0;
-        public const int ParameterizedPrefab = 1;
+        public const int ParameterizedPrefab = 0; // doors/windows: a .bundle prefab (DoorOrWindow instantiates bundleObj.prefab)
         public const int tex_2d = 2;
     }
 

@@ -59,7 +59,7 @@ namespace Dranonor
                 {
                     deltaTime += Time.deltaTime;
                 }
-                else if (deltaTime > endTime)
+                else
                 {
                     endTime = 0;
                     deltaTime = 0;

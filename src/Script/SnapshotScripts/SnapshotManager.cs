@@ -82,8 +82,8 @@ namespace Dranonor
 
         public void UnregSnapshotModule(string name)
         {
-            SnapshotBase module = this.mStepMap[name];
-            if (module != null)
+            SnapshotBase module;
+            if (this.mStepMap.TryGetValue(name, out module) && this.mStepMap.Remove(name))
             {
                 List<SnapshotBase> tmpList = this.mStepList[module.insertIndex];
                 for (int i = 0; i < tmpList.Count; i++)
@@ -238,7 +238,7 @@ namespace Dranonor
 					}
 					else
 					{
-						isOkAll = true;
+						continue;
 					}
 				}
                 if (isOkAll)

@@ -4,7 +4,7 @@ namespace Dranonor
 {
     class CmdAddPipePoint : BaseCommand
     {
-        public static string CmdName = "AddPipePointRoute";
+        public static string CmdName = "AddPipePoint";
         
         Vector3 addPos;
         int index = -1;

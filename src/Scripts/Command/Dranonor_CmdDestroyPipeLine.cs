@@ -5,7 +5,7 @@ namespace Dranonor
 {
     class CmdDestroyPipeLine : BaseCommand
     {
-        public static string CmdName = "DestroyPipe";
+        public static string CmdName = "DestroyPipeLine";
 
         string mID;
         string mParentID;

@@ -29,6 +29,14 @@ namespace UnityEngine
             get { return GameObject.s_All.Where(g => !g.m_Destroyed && g.m_Transform.m_Parent is null).ToArray(); }
         }
 
+        // Work handed over by other threads (the MQTT client's receiving thread), run on the frame loop's thread each frame.
+        static readonly System.Collections.Concurrent.ConcurrentQueue<Action> s_Posted = new System.Collections.Concurrent.ConcurrentQueue<Action>();
+
+        public static void Post(Action work)
+        {
+            s_Posted.Enqueue(work);
+        }
+
         public static void Frame(float deltaTime)
         {
             Time.Advance(deltaTime);
@@ -46,6 +54,10 @@ namespace UnityEngine
                 {
                     Time.s_InFixedStep = false;
                 }
+            }
+            for (Action work; s_Posted.TryDequeue(out work);)
+            {
+                work();
             }
             Run("Update");
             Coroutine.Resume(Coroutine.Phase.Update);

@@ -210,7 +210,7 @@ namespace UnityEngine
         public Quaternion localRotation
         {
             get { return m_LocalRotation; }
-            set { m_LocalRotation = value; }
+            set { m_LocalRotation = Quaternion.Normalize(value); } // as Unity: normalised, a zero quaternion becomes identity
         }
 
         public Vector3 localScale
@@ -228,7 +228,7 @@ namespace UnityEngine
         public Quaternion rotation
         {
             get { return m_Parent is null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation; }
-            set { m_LocalRotation = m_Parent is null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
+            set { m_LocalRotation = Quaternion.Normalize(m_Parent is null ? value : Quaternion.Inverse(m_Parent.rotation) * value); }
         }
 
         public Vector3 lossyScale

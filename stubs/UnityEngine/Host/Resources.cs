@@ -8,7 +8,8 @@
 // that type if it has one, else adds it; types are found by full or simple name in all loaded assemblies. Field or property
 // values: numbers, bools, strings, enums by name or number; vectors/quaternions/colors/rects as arrays of numbers; arrays and
 // lists as arrays; a nested object for a serializable class; {"ref":"path"[,"type":T]} links the object (or its component)
-// at that path from the view's root ("" = root); a string in an asset-typed field (Texture2D, Material, GameObject...) is
+// at that path from the view's root ("" = root); an event (onClick, onValueChanged...) given an array of persistent calls
+// [{"target":{"ref":"","type":"BuildMenu"},"method":"OnCopy"[,"argument":value]}] calls them when it fires; a string in an asset-typed field (Texture2D, Material, GameObject...) is
 // that asset by name (the bundle's own first, then Resources.Load). A loaded prefab lives, as in Unity, outside the scene:
 // under the inactive "[Assets]" root kept across loads, so it never wakes or updates; Instantiate copies it to the scene.
 using System;
@@ -290,6 +291,21 @@ namespace UnityEngine
                     return;
                 }
                 PropertyInfo p = t.GetProperties(flags).FirstOrDefault(x => x.Name == name && x.CanWrite && x.GetIndexParameters().Length == 0);
+                if (p != null && typeof(Events.UnityEventBase).IsAssignableFrom(p.PropertyType) && value.ValueKind == JsonValueKind.Array)
+                {
+                    Events.UnityEventBase ev = (Events.UnityEventBase)p.GetValue(target);
+                    foreach (JsonElement call in value.EnumerateArray())
+                    {
+                        JsonElement arg;
+                        bool hasArg = call.TryGetProperty("argument", out arg);
+                        ev.persistent.Add(new Events.UnityEventBase.PersistentCall
+                        {
+                            target = (Object)Convert(call.GetProperty("target"), typeof(Object), ctx), method = Str(call, "method"),
+                            hasArgument = hasArg, argument = hasArg ? Convert(arg, typeof(object), ctx) : null
+                        });
+                    }
+                    return;
+                }
                 if (p != null)
                 {
                     p.SetValue(target, Convert(value, p.PropertyType, ctx));

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Events (Unity engine): UnityAction delegates and UnityEvent with runtime listeners.
+// Stand-in for UnityEngine.Events (Unity engine): UnityAction delegates and UnityEvent with runtime listeners, and the
+// persistent calls a view sets (the inspector's list: a method of an object, with a fixed argument or the event's own), run first.
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
@@ -13,14 +14,28 @@ namespace UnityEngine.Events
     {
         protected readonly List<System.Delegate> listeners = new List<System.Delegate>();
         internal int owner;
+        internal List<PersistentCall> persistent = new List<PersistentCall>();
+
+        internal sealed class PersistentCall
+        {
+            public Object target;
+            public string method;
+            public bool hasArgument;
+            public object argument;
+        }
 
         // a component copied by Instantiate gets fresh runtime listeners, as in Unity (the copy has another instance id)
         internal static T Own<T>(ref T field, Object owner) where T : UnityEventBase, new()
         {
             if (field == null || field.owner != owner.GetInstanceID())
             {
-                field = new T();
-                field.owner = owner.GetInstanceID();
+                T made = new T();
+                made.owner = owner.GetInstanceID();
+                if (field != null)
+                {
+                    made.persistent = field.persistent;
+                }
+                field = made;
             }
             return field;
         }
@@ -52,8 +67,24 @@ namespace UnityEngine.Events
             }
         }
 
-        protected System.Delegate[] Snapshot()
+        protected System.Delegate[] Snapshot(params object[] args)
         {
+            foreach (PersistentCall call in persistent.ToArray())
+            {
+                if (call.target == null)
+                {
+                    continue;
+                }
+                System.Reflection.MethodInfo m = call.target.GetType().GetMethod(call.method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public,
+                    null, call.hasArgument ? new[] { call.argument != null ? call.argument.GetType() : typeof(object) } : System.Array.ConvertAll(args, a => a != null ? a.GetType() : typeof(object)), null)
+                    ?? call.target.GetType().GetMethod(call.method, System.Type.EmptyTypes);
+                if (m == null)
+                {
+                    Debug.LogWarning("UnityEvent: " + call.target.GetType().Name + " has no method " + call.method);
+                    continue;
+                }
+                m.Invoke(call.target, m.GetParameters().Length == 0 ? null : call.hasArgument ? new[] { call.argument } : args);
+            }
             return listeners.ToArray();
         }
     }
@@ -79,7 +110,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
-            foreach (UnityAction<T0> a in Snapshot())
+            foreach (UnityAction<T0> a in Snapshot(arg0))
             {
                 a(arg0);
             }
@@ -93,7 +124,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0, T1 arg1)
         {
-            foreach (UnityAction<T0, T1> a in Snapshot())
+            foreach (UnityAction<T0, T1> a in Snapshot(arg0, arg1))
             {
                 a(arg0, arg1);
             }
@@ -107,7 +138,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0, T1 arg1, T2 arg2)
         {
-            foreach (UnityAction<T0, T1, T2> a in Snapshot())
+            foreach (UnityAction<T0, T1, T2> a in Snapshot(arg0, arg1, arg2))
             {
                 a(arg0, arg1, arg2);
             }
@@ -121,7 +152,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3)
         {
-            foreach (UnityAction<T0, T1, T2, T3> a in Snapshot())
+            foreach (UnityAction<T0, T1, T2, T3> a in Snapshot(arg0, arg1, arg2, arg3))
             {
                 a(arg0, arg1, arg2, arg3);
             }

@@ -77,7 +77,7 @@ namespace Dranonor
 
 		IEnumerator IECreateImage(string name,JsonData jsonData,Transform parent){
 			Sprite sprite = Resources.Load<Sprite>(jsonData["image"].ToString());
-			JsonToUGUI.CreateImage (name,sprite,jsonData,parent);
+			WidgetImageDict.Add (parent.name, JsonToUGUI.CreateImage (name,sprite,jsonData,parent));
 			yield return null;
 		}
 

@@ -123,7 +123,7 @@ namespace Dranonor
             if (islocal)
             {
                 t1["amount"] = position;
-                checkPosition = position;
+                checkPosition = (useFromPos ? fromPos : bo.transform.position) + bo.transform.rotation * position;
 
                 if(useFromPos)
                 {

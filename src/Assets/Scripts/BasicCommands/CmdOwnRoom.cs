@@ -80,6 +80,7 @@ namespace Dranonor
                 roomMemo = Dranonor.ObjectFactory.CreateMemento(jsonData["mem"]["type"].ToString());
                 roomMemo.DeseriallizeFromJson(jsonData["mem"]);
             }
+            roomData = new RoomAlgoritmData();
             JsonData data = jsonData["data"];
             roomData.mShouldBuild = data["build"].ToString() == "1" ? true : false;
             roomData.mSurroundPoints.Clear();
@@ -187,7 +188,7 @@ namespace Dranonor
             writer.WritePropertyName("cmds");
             writer.WriteArrayStart();
             for (int i = 0; i < mCmdList.Count; i++)
-                mCmdList[i].ToJson();
+                JsonMapper.ToObject(mCmdList[i].ToJson()).ToJson(writer);
 
             writer.WriteArrayEnd();
             writer.WriteObjectEnd();

@@ -406,11 +406,9 @@ public class ConfigManager {
 			return null;
 		
 		Dictionary<string, object> libByType = (Dictionary<string, object>)_configLib [regType];
-		if (!libByType.ContainsKey ("conditionsStr"))
-			return null;
 		
-		List<string> conditionsStr = (List<string>)libByType ["conditionsStr"];
-		List<Dictionary<string, object>> paramsByCondition = (List<Dictionary<string, object>>)libByType ["params"];
+		List<string> conditionsStr = libByType.GetValueOrDefault ("conditionsStr") as List<string>;
+		List<Dictionary<string, object>> paramsByCondition = libByType.GetValueOrDefault ("params") as List<Dictionary<string, object>>;
 
 		if (regType == RegType.ATTRIBUTE ||
 			regType == RegType.FUNCTION ||
@@ -452,11 +450,9 @@ public class ConfigManager {
 			return false;
 
 		Dictionary<string, object> libByType = (Dictionary<string, object>)_configLib [regType];
-		if (!libByType.ContainsKey ("conditionsStr"))
-			return false;
 
-		List<string> conditionsStr = (List<string>)libByType ["conditionsStr"];
-		List<Dictionary<string, object>> paramsByCondition = (List<Dictionary<string, object>>)libByType ["params"];
+		List<string> conditionsStr = libByType.GetValueOrDefault ("conditionsStr") as List<string>;
+		List<Dictionary<string, object>> paramsByCondition = libByType.GetValueOrDefault ("params") as List<Dictionary<string, object>>;
 
 		if (regType == RegType.ATTRIBUTE ||
 			regType == RegType.FUNCTION ||
@@ -585,7 +581,7 @@ public class ConfigManager {
 			return false;
 		} else if (type == RegType.CLASSID) {
 			int clsID = (int)Util.GetPropertyByPath (obj, "ClsID");
-			return clsID == (int)condition;
+			return clsID.ToString () == condition.ToString ();
 		} else if (type == RegType.ATTRIBUTE) {
 			KeyValuePair<string, object> attr = (KeyValuePair<string, object>)condition;
 			string path = attr.Key;

@@ -78,6 +78,10 @@ namespace Dranonor
                 writer.Write(StringConverter.ToString(oldPoss[i]));
             }
             writer.WriteArrayEnd();
+            writer.WritePropertyName("oldRots");
+            writer.WriteArrayStart();
+            for (int i = 0; i < oldRots.Count; i++) writer.Write(StringConverter.ToString(oldRots[i]));
+            writer.WriteArrayEnd();
             writer.WriteObjectEnd();
             return writer.ToString();
         }
@@ -87,6 +91,7 @@ namespace Dranonor
             // Clear
             objIDs.Clear();
             oldPoss.Clear();
+            oldRots.Clear();
 
             angle = float.Parse( jsonData["angle"].ToString());
 
@@ -107,6 +112,7 @@ namespace Dranonor
                 JsonData item = oldPosData[i];
                 oldPoss.Add(StringConverter.ParseVector3(item.ToString()));
             }
+            for (int i = 0; i < jsonData["oldRots"].Count; i++) oldRots.Add(StringConverter.ParseQuaternion(jsonData["oldRots"][i].ToString()));
         }
     }
 }

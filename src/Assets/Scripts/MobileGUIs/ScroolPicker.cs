@@ -77,7 +77,7 @@ namespace Dranonor
         {
             if (pickerScroolBar != null)
             {
-                pickerScroolBar.gameObject.GetComponent<Scrollbar>().value -= f;
+                pickerScroolBar.gameObject.GetComponent<Scrollbar>().value = f;
             }
         }
     }

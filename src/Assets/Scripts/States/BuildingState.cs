@@ -151,6 +151,7 @@ public class BuildingState : MonoBehaviour
         if (!Enabled)
         {
             StateManager.Instance.ChangePrevState();
+            return;
         }
 		skyboxMaterial = Resources.Load("Skyboxes/Cartoon/Skybox_sunny") as Material;
 		directionalLight = GameObject.Find("Directional light").GetComponent<Light>();
@@ -182,7 +183,7 @@ public class BuildingState : MonoBehaviour
             FoldingPlans();
         }
         
-        LeaveBuilding();
+        if (enterBuilding) LeaveBuilding();
     }
 
     public void EnterBuilding()

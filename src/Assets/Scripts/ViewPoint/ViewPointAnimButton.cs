@@ -148,7 +148,7 @@ namespace Dranonor
 
         public void OnClickPlay()
         {
-            if( vpAnim.keys.Count < 0 )
+            if( vpAnim.keys.Count <= 0 )
             {
                 return;
             }

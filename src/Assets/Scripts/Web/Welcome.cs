@@ -64,6 +64,7 @@ public class Welcome : MonoBehaviour {
 
     void LoadScene(string sceneString)
     {
+        menu = false;
         int sceneSplit = sceneString.LastIndexOf('@');
         int sceneIDSplit = sceneString.LastIndexOf('#');
         int userIDSplit = sceneString.LastIndexOf('$');
@@ -88,6 +89,7 @@ public class Welcome : MonoBehaviour {
             sceneId = sceneString.Substring(sceneIDSplit + 1);
         }
         SceneData.sceneId = sceneId;
+        UserInfo.sceneID = sceneId;
 
         SceneData.userSession = userSession;
         Application.LoadLevel("MobileScene");

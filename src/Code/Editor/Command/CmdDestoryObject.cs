@@ -265,7 +265,7 @@ namespace Dranonor
 		}
 
 		// Cmd名称
-		public static string CmdName = "CLoneObjectList";
+		public static string CmdName = "CloneObjectList";
 
 		/// <summary>
 		/// 新复制出的物体ID  = 原生物体状态信息
@@ -319,6 +319,7 @@ namespace Dranonor
 						}
 					}
 				}
+				firstExecute = false;
 			}
 			else
 			{

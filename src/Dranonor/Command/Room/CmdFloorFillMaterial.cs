@@ -4,7 +4,7 @@ namespace Dranonor
 {
     public class CmdFloorFillMaterial : BaseCommand
     {
-        public static string CmdName = "FloorfillMaterial";
+        public static string CmdName = "FloorFillMaterial";
         private string mID;
         private string mNewTexBundleID;
         private string mOldTexBundleID;

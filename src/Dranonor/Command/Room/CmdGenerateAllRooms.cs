@@ -110,7 +110,7 @@ namespace Dranonor
                     writer.WriteArrayStart();
                     for (int i = 0; i < mCmds.Count; i++)
                     {
-                        mCmds[i].ToJson();
+                        LitJson.JsonMapper.ToObject(mCmds[i].ToJson()).ToJson(writer);
                     }
                     writer.WriteArrayEnd();
                 }

@@ -159,7 +159,7 @@ namespace Dranonor
         }
         void ChangeNextState()
         {
-            if (this.bundleObj.needBatch)
+            if (this.bundleObj.needBatch && resultPlacement != null)
             {
                 StateManager.Instance.ChangeState(typeof(BatchObjectState).Name, resultPlacement.ID);
             }

@@ -19,6 +19,13 @@ namespace Dranonor
             Instance = this;
             showHandle = false;
             cam = Camera.main;
+            //当相应的物体创建好后，更新可选物体的列表（其他状态下创建的墙、房间也要能选）。
+            ObjectManager.Instance.OnCreateObject += OnCreateObject;
+        }
+
+        void OnDestroy()
+        {
+            if (ObjectManager.Instance) ObjectManager.Instance.OnCreateObject -= OnCreateObject;
         }
 
         void OnEnable()
@@ -29,9 +36,6 @@ namespace Dranonor
             {
                 MainPanel.Instance.CurrentStage = 0;
             }
-
-            //当相应的物体创建好后，更新可选物体的列表。
-            ObjectManager.Instance.OnCreateObject += OnCreateObject;
 
             Selector.Instance.Snapshot();
 
@@ -105,7 +109,6 @@ namespace Dranonor
         void OnDisable()
         {
             if (Selector.Instance) Selector.Instance.enabled = false;
-            if (ObjectManager.Instance) ObjectManager.Instance.OnCreateObject -= OnCreateObject;
             if (PromptPanel.Instance) PromptPanel.Instance.ShowImage(PromptImageType.Hide);
             if (PickManager.Instance) PickManager.Instance.OnMouseClick -= OnRightClick;
         }

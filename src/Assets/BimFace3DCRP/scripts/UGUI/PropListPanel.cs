@@ -165,7 +165,7 @@ namespace Dranonor
 			LitJson.JsonData templateJson = PlacemarkManager.Instance.PlacemarkTemplate["默认模版4"];
             if (templateJson == null)
             {
-                yield return null;
+                yield break;
             }
 
             float bgWidth = templateJson.ContainsKey("bgWidth") ? float.Parse(templateJson["bgWidth"].ToString()) : 100;

@@ -64,7 +64,7 @@ namespace Dranonor
 
                 if (obj != null)
                 {
-                    if (value.ContainsKey("cmds"))
+                    if (value.IsObject && value.ContainsKey("cmds"))
                     {
                         Util.SetPropertyByPath(obj, property, value);
                     }

@@ -51,12 +51,6 @@ namespace Dranonor
         void Awake()
         {
             Instance = this;
-        }
-
-
-        // Use this for initialization
-        void Start()
-        {
             lineRenderer = gameObject.AddComponent<LineRenderer>();
             lineRenderer.material = new Material(Shader.Find("Custom/TexAlpha"));
             lineRenderer.SetWidth(0.1f, 0.1f);
@@ -125,13 +119,13 @@ namespace Dranonor
             BaseMapPanel.Instance.ResizeBaseMap(1);
             reDrw();
         }
-        void OnEnabled()
+        void OnEnable()
         {
             lineRenderer.enabled = true;
             StateManager.Instance.ChangeState(string.Empty);
             Selector.Instance.enabled = false;
         }
-        void OnDisabled()
+        void OnDisable()
         {
             lineRenderer.enabled = false;
             StateManager.Instance.ChangePrevState();

@@ -42,11 +42,11 @@ namespace Dranonor
 			} else if(type == Util.GetTypeBuffer("string")) {
 				strValue = (string)valueOrigin;
 			} else if(type == Util.GetTypeBuffer("bool")) {
-				strValue = (string)valueOrigin;
+				strValue = valueOrigin.ToString();
 			} else if(type == Util.GetTypeBuffer("int")) {
-				strValue = (string)valueOrigin;
+				strValue = valueOrigin.ToString();
 			} else if(type == Util.GetTypeBuffer("float")) {
-				strValue = (string)valueOrigin;
+				strValue = valueOrigin.ToString();
 			} else if(type == Util.GetTypeBuffer("List<float>")) {
 				strValue = valueOrigin.ToString();
 			}

@@ -60,8 +60,13 @@ namespace Dranonor
             return newWalls;
         }
 
+        JsonData json;
+        public override void FromJson(JsonData jsonData) { json = jsonData; }
+
         public override void Execute()
         {
+            if (json != null) { Wall wall = ObjectManager.Instance.FindObject<Wall>(json["id"].ToString()); CmdMergeOverlapWall_Ex c = new CmdMergeOverlapWall_Ex(wall, wall.ParentObject as FloorPlan); json = null;
+                destroyWallCmd = c.destroyWallCmd; splitWallCmdList = c.splitWallCmdList; newWallCmdList = c.newWallCmdList; }
             if (destroyWallCmd != null)
             {
                 destroyWallCmd.Execute();

@@ -91,8 +91,13 @@ namespace Dranonor
             return newWalls;
         }
 
+        JsonData json;
+        public override void FromJson(JsonData jsonData) { json = jsonData; }
+
         public override void Execute()
         {
+            if (json != null) { List<Wall> ws = new List<Wall>(); for (int i = 0; i < json["ids"].Count; i++) ws.Add(ObjectManager.Instance.FindObject<Wall>(json["ids"][i].ToString())); json = null;
+                CmdMergeOverlapWalls_Ex c = new CmdMergeOverlapWalls_Ex(ws, FloorPlan.current); splitWallCmdList = c.splitWallCmdList; newWallCmdList = c.newWallCmdList; destroyWallCmdList = c.destroyWallCmdList; }
             for (int i = 0; i < splitWallCmdList.Count; i++)
             {
                 splitWallCmdList[i].Execute();

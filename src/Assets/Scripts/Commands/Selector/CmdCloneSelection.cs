@@ -173,7 +173,7 @@ namespace Dranonor
             JsonData groupCmdJd = jsonData["groupCloneCmds"];
             for (int i = 0; i < groupCmdJd.Count; i++)
             {
-                JsonData jd = groupCmdJd[i];
+                JsonData jd = JsonMapper.ToObject(groupCmdJd[i].ToString());
                 CmdCloneGroup cmd = new CmdCloneGroup();
                 cmd.FromJson(jd);
                 groupCloneCmds.Add(cmd);
@@ -182,7 +182,7 @@ namespace Dranonor
             JsonData buildingCmdJd = jsonData["buildCloneCmds"];
             for (int i = 0; i < buildingCmdJd.Count; i++)
             {
-                JsonData jd = buildingCmdJd[i];
+                JsonData jd = JsonMapper.ToObject(buildingCmdJd[i].ToString());
                 CmdCloneBuilding cmd = new CmdCloneBuilding();
                 cmd.FromJson(jd);
                 buildCloneCmds.Add(cmd);

@@ -39,7 +39,7 @@ namespace Dranonor
                 }
                 else if (bo.ClsID == 10)
                 {
-                    mCmds.Add(new CmdDestroyDoorOrWin(bo.ID));
+                    // doors and windows: already added by the first loop (a second command undid the door twice)
                 }
                 else if (bo.ClsID == 21)  //燃气管道
                 {
@@ -59,17 +59,17 @@ namespace Dranonor
                   Loft parentLoft = bo.ParentObject as Loft;
                   if (parentLoft.PipePoints.Count == 2)
                   {
-                    if (bo.ClsID == 15)
+                    if (parentLoft.ClsID == 15)
                     {
-                      CommandManager.Instance.Execute(new CmdDestroyRoute(bo.ID));
+                      CommandManager.Instance.Execute(new CmdDestroyRoute(parentLoft.ID));
                     }
-                    else if(bo.ClsID == 21)
+                    else if(parentLoft.ClsID == 21)
                     {
-                      CommandManager.Instance.Execute(new CmdDestroyPipeLine(bo.ID));
+                      CommandManager.Instance.Execute(new CmdDestroyPipeLine(parentLoft.ID));
                     }
-                    else if(bo.ClsID == 24)
+                    else if(parentLoft.ClsID == 24)
                     {
-                      CommandManager.Instance.Execute(new CmdDestroyLeakWaterLine(bo.ID));
+                      CommandManager.Instance.Execute(new CmdDestroyLeakWaterLine(parentLoft.ID));
                     }
                   }
                   else
@@ -161,7 +161,7 @@ namespace Dranonor
 
             for (int i = 0; i < newObjJd.Count; i++)
             {
-                JsonData jd = newObjJd[i];
+                JsonData jd = JsonMapper.ToObject(newObjJd[i].ToString());
                 BaseCommand avatar = null;
                 string name = jd["cmd"].ToString();
 
@@ -185,6 +185,14 @@ namespace Dranonor
                 else if (name == CmdDestroyRoute.CmdName)
                 {
                     avatar = new CmdDestroyRoute();
+                }
+                else if (name == CmdDestroyPipeLine.CmdName)
+                {
+                    avatar = new CmdDestroyPipeLine();
+                }
+                else if (name == CmdDestroyLeakWaterLine.CmdName)
+                {
+                    avatar = new CmdDestroyLeakWaterLine();
                 }
                 else if (name == CmdDelLoftPoint.CmdName)
                 {

@@ -17,9 +17,9 @@ namespace Dranonor
         void Update()
         {
             btnImg.color = new Color(btnImg.color.r, btnImg.color.g, btnImg.color.b, btnImg.color.a + Time.deltaTime * 10);
-            if(btnImg.color.a >= 190)
+            if(btnImg.color.a >= 190f / 255f)
             {
-                btnImg.color = new Color(btnImg.color.r , btnImg.color.g, btnImg.color.b, 190f);
+                btnImg.color = new Color(btnImg.color.r , btnImg.color.g, btnImg.color.b, 190f / 255f);
                 Destroy(this);
             }
         }

@@ -309,7 +309,7 @@ namespace Dranonor
                         StateManager.Instance.ChangeState("DrawClosedWallState", "true");
                         break;
                     case 2:
-                        StateManager.Instance.ChangeState("DrawClosedWallState", "true");
+                        StateManager.Instance.ChangeState("DrawRectWallState", "true");
                         break;
                 }
             }

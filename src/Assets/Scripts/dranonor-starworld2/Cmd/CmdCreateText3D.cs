@@ -22,7 +22,7 @@ namespace Dranonor
             this.mParentID = parent.ID; 
         }        
 
-        public static string CmdName = "CreateText";
+        public static string CmdName = "CreateText3D";
              
         public Text3D GetResult()
         {

@@ -18,7 +18,7 @@ namespace Dranonor
                 path = path + "/";
 
             List<BaseObject> objects = FindObjects();
-            if(objects==null)
+            if(objects.Count==0)
             {
                 //没有ID的情况就直接用Code去保存
                 //无Code的情况直接退出

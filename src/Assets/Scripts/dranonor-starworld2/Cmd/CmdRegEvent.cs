@@ -39,19 +39,19 @@ namespace Dranonor
 
                     if (Util.IsSubclassOfByTypeBuffer(obj, "Placemark"))
                     {
-                        if (!ObjectManager.Instance.RunBuffer.ContainsKey("lastEventObj"))
+                        if (!(ObjectManager.Instance.RunBuffer.GetValueOrDefault("lastEventObj") is List<Placemark>))
                             ObjectManager.Instance.RunBuffer["lastEventObj"] = new List<Placemark> { null };
                         (ObjectManager.Instance.RunBuffer["lastEventObj"] as List<Placemark>)[0] = (Placemark)obj;
                     }
                     else if (obj.GetType() == Util.GetTypeBuffer("Placemark"))
                     {
-                        if (!ObjectManager.Instance.RunBuffer.ContainsKey("lastEventObj"))
+                        if (!(ObjectManager.Instance.RunBuffer.GetValueOrDefault("lastEventObj") is List<Placemark>))
                             ObjectManager.Instance.RunBuffer["lastEventObj"] = new List<Placemark> { null };
                         (ObjectManager.Instance.RunBuffer["lastEventObj"] as List<Placemark>)[0] = (Placemark)obj;
                     }
                     else
                     {
-                        if (!ObjectManager.Instance.RunBuffer.ContainsKey("lastEventObj"))
+                        if (!(ObjectManager.Instance.RunBuffer.GetValueOrDefault("lastEventObj") is List<BaseObject>))
                             ObjectManager.Instance.RunBuffer["lastEventObj"] = new List<BaseObject> { null };
                         (ObjectManager.Instance.RunBuffer["lastEventObj"] as List<BaseObject>)[0] = (BaseObject)obj;
                     }

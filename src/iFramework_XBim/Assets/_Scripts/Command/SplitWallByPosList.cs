@@ -43,6 +43,12 @@ namespace Dranonor
 
         public override void Execute()
         {
+            if (mDesWallCmd == null) //from JSON: as the constructor
+            {
+                Wall wall = ObjectManager.Instance.FindObject<Wall>(mWallID);
+                if (mCmds.Count == 0) SplitWall(wall, mPosList = SortPosByWall(wall, mPosList));
+                mDesWallCmd = new CmdDestroyWall(wall);
+            }
             //创建命令
             for (int i = 0; i < mCmds.Count; i++)
             {

@@ -781,6 +781,7 @@ namespace Dranonor
 			// 监控相关
 			if( jsonData.Inst_Object.ContainsKey( "monitor" ) )
 			{
+				GetOrCreateMonitorData().LoadJson(jsonData["monitor"]);
 			}
 
 			// 场景编号

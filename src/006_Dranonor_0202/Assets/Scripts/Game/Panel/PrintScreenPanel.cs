@@ -225,6 +225,7 @@ namespace Dranonor
                 if (GUI.Button(rect, string.Empty, btn1Style))
                 {
                     isShowPreviewPicture = false;
+                    WebWork.Instance.PrintScreenToService();
                 }
             }
             TooltipPanel.Instance.ToolTip = GUI.tooltip.ToString();

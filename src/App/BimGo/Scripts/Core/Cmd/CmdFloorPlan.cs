@@ -48,6 +48,7 @@ namespace Dranonor
     public override void Execute()
     {
       FloorPlan plan = ObjectManager.Instance.FindObject<FloorPlan>(this.planId);
+      if (this.cmdList.Count == 0 && plan != null) this.cmdList = new CmdClearFloorPlan(plan).cmdList;
       // 执行命令
       {
         for(int i=0; i<this.cmdList.Count; ++i)
@@ -131,6 +132,8 @@ namespace Dranonor
 
     public override void FromJson(LitJson.JsonData jsonData)
     {
+      this.planId1 = jsonData["id1"].ToString(); this.planId2 = jsonData["id2"].ToString();
+      this.offset1 = ObjectManager.Instance.FindObject<FloorPlan>(planId1).Offset; this.offset2 = ObjectManager.Instance.FindObject<FloorPlan>(planId2).Offset;
     }
   }
 
@@ -433,7 +436,9 @@ namespace Dranonor
       writer.WritePropertyName("dID");
       writer.Write(this.cloneID);
       writer.WritePropertyName("mem");
+      writer.WriteObjectStart();
       this.cloneMem.SerializeToJson(writer);
+      writer.WriteObjectEnd();
       if (this.buildParam)
       {
         writer.WritePropertyName("build");
@@ -454,6 +459,7 @@ namespace Dranonor
       base.FromJson(jsonData);
       this.sourceID = jsonData["sID"].ToString();
       this.cloneID = jsonData["dID"].ToString();
+      this.cloneMem = ObjectFactory.CreateMemento(jsonData["mem"]["type"].ToString());
       this.cloneMem.DeseriallizeFromJson(jsonData["mem"]);
       if (jsonData.ContainsKey("build"))
       {

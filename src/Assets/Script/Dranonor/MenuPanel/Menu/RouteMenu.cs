@@ -24,6 +24,7 @@ namespace Dranonor
             base.Show(show, obj);
 
             this.show = show;
+            waterLine = null;
             if (show)
             {
                 BaseObject selfBo = obj.GetComponent<BaseObject>();

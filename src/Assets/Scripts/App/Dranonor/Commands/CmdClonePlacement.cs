@@ -124,6 +124,7 @@ namespace Dranonor
             planId = jsonData["pID"].ToString();
             bundleId = jsonData["bID"].ToString();
             name = jsonData["name"].ToString();
+            cloneMem = ObjectFactory.CreateMemento(jsonData["mem"]["type"].ToString());
             cloneMem.DeseriallizeFromJson(jsonData["mem"]);
             buildParam = false;
             pos = Vector3.zero;

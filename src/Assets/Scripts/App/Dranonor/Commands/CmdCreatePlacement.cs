@@ -67,9 +67,9 @@ namespace Dranonor
             writer.Write(CmdName);
             writer.WritePropertyName("id");
             writer.Write(id);
-            writer.WritePropertyName("planID");
+            writer.WritePropertyName("parentId");
             writer.Write(planId);
-            writer.WritePropertyName("bundleID");
+            writer.WritePropertyName("bundleId");
             writer.Write(bundleId);
             if (name != "Placement")
             {
@@ -78,7 +78,7 @@ namespace Dranonor
             }
             if (string.IsNullOrEmpty(userId) == false)
             {
-                writer.WritePropertyName("userID");
+                writer.WritePropertyName("uid");
                 writer.Write(userId);
             }
             if (pos != Vector3.zero)

@@ -38,6 +38,7 @@ namespace Dranonor
             SnapPanel snapPanel = guiPanelRoot.AddComponent<SnapPanel>();
             ToolBoxPanel toolBoxPanel = guiPanelRoot.AddComponent<ToolBoxPanel>();
             LoadPanel loadPanel = guiPanelRoot.AddComponent<LoadPanel>();
+            guiPanelRoot.AddComponent<SavePanel>();
             EffectPanel effectPanel = guiPanelRoot.AddComponent<EffectPanel>();
             effectPanel.enabled = false;
             PrintScreenPanel screenPanel = guiPanelRoot.AddComponent<PrintScreenPanel>();

@@ -50,7 +50,7 @@ namespace Dranonor
             {
                 FloorPlan plan = ObjectManager.Instance.FindObject<FloorPlan>(sourceId);
                 FloorPlan retPlan = plan.Clone(cloneId) as FloorPlan;
-                retPlan.ParentObject = retPlan.ParentObject;
+                retPlan.ParentObject = parent;
                 retPlan.Offset = baseHeight;
                 retPlan.Build();
                 mem = retPlan.CreateMemento();

@@ -61,7 +61,7 @@ namespace Dranonor
 
     class CmdExportOnlyBuildingsToDCV : ObjectCommand
     {
-        public static string CmdName = "ExportOnlyBuildings";
+        public static string CmdName = "ExportOnlyBuildingsToDCV";
         private string result;
 
         public CmdExportOnlyBuildingsToDCV()
@@ -90,7 +90,7 @@ namespace Dranonor
 
     class CmdExportOnlyBuildingsToDCVToLocalFile : ObjectCommand
     {
-        public static string CmdName = "ExportOnlyBuildingsToFile";
+        public static string CmdName = "ExportOnlyBuildingsToDCVToLocalFile";
 
         public CmdExportOnlyBuildingsToDCVToLocalFile()
         {
