@@ -78,6 +78,17 @@ namespace Dranonor.Player
             MobileApp app = GameObject.Find("MobileApp").GetComponent<MobileApp>();
             app.loadingBgView = View("loadingBgView", true);
             app.helpView = View("helpView", false);
+            // the scene's phone UI (tool bar, floor picker, building info, long-press menu: a view) and the touch camera
+            GameObject ui = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scenes/MobileScene"));
+            ui.transform.SetParent(GameObject.Find("uGUI").transform, false);
+            GameObject camera = Camera.main.gameObject, target = new GameObject("CameraTarget");
+            foreach (string touch in new[] { "PanMove", "PinchZoom", "SwipeRotation" })
+            {
+                ((TouchLogic)Add(camera, touch)).targetobj = target;
+            }
+            camera.AddComponent<LongPressRecognizer>();
+            camera.AddComponent<TapRecognizer>();
+            ((LPMenuControl)Add(camera, "LPMenuControl")).lpMenuCanvas = ui.transform.Find("lpMenuCanvas").GetComponent<Canvas>();
         }
 
         static Canvas View(string name, bool active)
@@ -148,12 +159,6 @@ namespace Dranonor.Player
             canvas.AddComponent<Canvas>();
             canvas.AddComponent<UnityEngine.UI.GraphicRaycaster>();
             new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
-            GameObject tips = new GameObject("Tooltips", typeof(RectTransform));
-            tips.SetActive(false);
-            tips.transform.SetParent(canvas.transform, false);
-            UI<UnityEngine.UI.Text>(UI<UnityEngine.UI.Image>(tips, "Hints").gameObject, "Text");
-            Add(tips, "Tooltips");
-            tips.SetActive(true);
             new GameObject("Billboards");
             new GameObject("Directional light").AddComponent<Light>();
         }

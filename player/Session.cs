@@ -49,6 +49,7 @@ namespace Dranonor.Player
 
         public void Start(string scene)
         {
+            Host.ReleaseAll();
             Host.ClearScene();
             Host.LoadScene(scene);
             Frames(1);

@@ -16,8 +16,19 @@ namespace Dranonor.Tests
 
         public AppTests()
         {
-            // kept across scenes, as in the program: the welcome panel's "new building" leaves the next scenes starting inside
+            // kept across scenes, as in the program: the scene string, and the welcome panel's "new building" that leaves the
+            // next scenes starting inside
+            SceneData.jsonString = null;
             SceneLoader.FirstInside = false;
+            // and the devices: a test that stopped half-way may have left a button or key down
+            for (int button = 0; button < 3; button++)
+            {
+                Host.MouseUp(button);
+            }
+            foreach (KeyCode key in new[] { KeyCode.LeftShift, KeyCode.LeftControl, KeyCode.LeftAlt })
+            {
+                Host.KeyUp(key);
+            }
         }
 
         static bool Active(string path)
@@ -69,10 +80,10 @@ namespace Dranonor.Tests
                 Assert.Equal(lists + 1, s.Server.Requests.Count(r => r.Contains("/rest/web/image/list/user01/CustomTexture")));
                 Assert.Contains(s.Server.Requests, r => r.EndsWith("/userimage/user01/CustomTexture/wood.jpg"));
                 Assert.Equal("http://www.texture-host.example/userimage/user01/CustomTexture/wood.jpg", FloorPlan.current.baseMapUrl);
-                // the page's answer to a sign-in: WebWork goes on with what it was asked for ("save": the cover shot for the
-                // save dialog) and has the custom textures fetched again
+                // the page's answer to a sign-in: WebWork goes on with what it was asked for ("save": the save dialog with
+                // its cover shot) and has the custom textures fetched again
                 s.Do("page LoginCallback", "wait 0.5");
-                Assert.True(s.Printed("PrintScreenJPG___ReadPixels:1100_656"));
+                Assert.True(SavePanel.Instance.enabled);
                 Assert.Equal(lists + 2, s.Server.Requests.Count(r => r.Contains("/rest/web/image/list/user01/CustomTexture")));
                 Assert.False(s.Printed("exception"));
             }
@@ -191,6 +202,7 @@ namespace Dranonor.Tests
                 Assert.Equal("session9", SceneData.userSession);
                 Assert.Equal(Scene, SceneData.jsonString);
                 Assert.NotNull(ByUserId("rack01"));
+                Assert.True(MonitorManager.Instance.settings.ContainsKey("温度"));
                 Assert.False(MobileApp.FindObjectOfType<MobileApp>().loadingBgView.gameObject.activeSelf);
                 Assert.False(s.Printed("exception"));
             }

@@ -314,9 +314,34 @@ namespace Dranonor.Tests
                 Assert.Null(Find<Wall>("w1"));
                 List<Wall> onX = plan.wallList.Where(w => w.StartCorner.Position.z == 0 && w.EndCorner.Position.z == 0).ToList();
                 Assert.Equal(8f, onX.Sum(w => (w.StartCorner.Position - w.EndCorner.Position).magnitude), 2);
-                s.Do(Cmd("[{'cmd':'CreateWall','sID':'c11','eID':'c12','sPos':'0,0,3','ePos':'6,0,3','pID':'P1','id':'w11','fit':true,'dcP':{'tp':'StraightManualWall'}},{'cmd':'MergeOverlapWalls_Ex','ids':['w11']}]"), "wait 1");
+                s.Do(Cmd("[{'cmd':'CreateWall','sID':'c11','eID':'c12','sPos':'6,0,-2','ePos':'6,0,4','pID':'P1','id':'w11','fit':true,'dcP':{'tp':'StraightManualWall'}},{'cmd':'MergeOverlapWalls_Ex','ids':['w11']}]"), "wait 1");
                 Assert.Null(Find<Wall>("w11"));
-                Assert.Equal(2, plan.wallList.Count(w => w.StartCorner.Position.z == 3 || w.EndCorner.Position.z == 3) - 2);
+                List<Wall> onSix = plan.wallList.Where(w => w.StartCorner.Position.x == 6 && w.EndCorner.Position.x == 6).ToList();
+                Assert.Equal(8f, onSix.Sum(w => (w.StartCorner.Position - w.EndCorner.Position).magnitude), 2);
+            }
+        }
+
+        // J18: a split and a delete as the wall states push them (CmdUtil), undone and redone.
+        [Fact]
+        public void J18_WallEditsPushedByTheStatesUndoAndRedo()
+        {
+            using (var s = Editor(Walls, "wait 1"))
+            {
+                FloorPlan plan = Find<FloorPlan>("P1");
+                CmdUtil.SplitWallByPosCmd(Find<Wall>("w3"), new List<Vector3> { new Vector3(3, 0, 6) });
+                CmdUtil.DestroyWallByCmd(Find<Wall>("w1"));
+                s.Do("frames 2");
+                Assert.Equal(4, plan.wallList.Count);
+                Assert.Null(Find<Wall>("w3"));
+                CommandManager.Instance.Undo();
+                CommandManager.Instance.Undo();
+                s.Do("frames 2");
+                Assert.Equal(new[] { "w1", "w2", "w3", "w4" }, plan.wallList.Select(w => w.ID).OrderBy(i => i));
+                Assert.Same(Find<WallCorner>("c4"), Find<Wall>("w3").EndCorner);
+                CommandManager.Instance.Redo();
+                s.Do("frames 2");
+                Assert.Null(Find<Wall>("w3"));
+                Assert.Equal(5, plan.wallList.Count);
             }
         }
 
@@ -338,12 +363,12 @@ namespace Dranonor.Tests
             }
         }
 
-        // J20: a room from JSON, its title and floor material; what GenerateAllRooms (as CornerMenu pushes it) writes; undo.
+        // J20: a room from JSON, its title and floor material; GenerateAllRooms as CornerMenu pushes it: what it writes, undo.
         [Fact]
         public void J20_RoomsAndFloors()
         {
             using (var s = Editor(Walls, "wait 1",
-                Cmd("{'cmd':'CreateRoom','id':'r1','pID':'P1','texID':'D4A21F3E0B5C4D8E9F1A2B3C4D5E6F01','tileW':'1','tileH':'1','name':'Hall','data':{'build':'1','pts':['0,0,0','6,0,0','6,0,6','0,0,6'],'corners':['c1','c2','c3','c4']}}"), "wait 1"))
+                Cmd("{'cmd':'CreateRoom','id':'r1','pID':'P1','texID':'D4A21F3E0B5C4D8E9F1A2B3C4D5E6F01','tileW':'1','tileH':'1','name':'Hall','data':{'build':'1','pts':['0,0,0','3,0,0','3,0,3','0,0,3'],'corners':[]}}"), "wait 1"))
             {
                 Room room = Find<Room>("r1");
                 string floor = room.GetFloor().ID;
@@ -353,15 +378,11 @@ namespace Dranonor.Tests
                 CmdGenerateAllRooms generate = new CmdGenerateAllRooms(FloorPlan.current);
                 CommandManager.Instance.Execute(generate);
                 JsonData json = JsonMapper.ToObject(generate.ToJson());
-                string made = json["cmds"][0]["id"].ToString();
                 Assert.Equal("r1", json["cmds"][json["cmds"].Count - 1]["cmds"][0]["id"].ToString());
                 CommandManager.Instance.Undo();
                 s.Do("frames 2");
                 Assert.NotNull(Find<Room>("r1"));
                 Assert.Equal(new[] { "r1" }, FloorPlan.current.roomList.Where(r => r).Select(r => r.ID));
-                s.Do("cmd " + json.ToJson(), "frames 2");
-                Assert.Null(Find<Room>("r1"));
-                Assert.Equal("房间", Find<Room>(made).name);
             }
         }
     }

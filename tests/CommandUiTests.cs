@@ -230,6 +230,45 @@ namespace Dranonor.Tests
             }
         }
 
+        // J22: the way network's commands are run by their callers: dragging a selected way point moves it
+        // (EditWayPointState, CmdMoveWayPoint), Ctrl+Z takes it back.
+        [Fact]
+        public void J22WayPointIsDraggedAndUndone()
+        {
+            using (Session s = Play.Start())
+            {
+                s.Do("page SetSceneParam {\"id\":\"S1\",\"name\":\"demo\",\"userid\":\"user01\",\"stype\":\"mmd\",\"hostIP\":\"127.0.0.1\",\"language\":\"cn\"}",
+                    "page EditScene {\"version\":\"0.3.3\",\"baseObjIdx\":\"40\",\"simplify\":\"true\",\"bIdList\":[],\"objects\":{\"W1\":{\"name\":\"World\",\"plan\":{\"P1\":{\"name\":\"FloorPlan\","
+                    + "\"wayPoints\":{\"28\":{\"name\":\"WP1\",\"pos\":\"1 0 2\",\"outPts\":[\"29\"],\"inPts\":[]},\"29\":{\"name\":\"WP2\",\"pos\":\"5 0 2\",\"outPts\":[],\"inPts\":[\"28\"]}}}}}}}",
+                    "wait 3");
+                WayPoint wp = Find<WayPoint>("28");
+                Vector3 at = wp.transform.position;
+                Vector3 p = Camera.main.WorldToScreenPoint(at), q = Camera.main.WorldToScreenPoint(at + new Vector3(3, 0, 0));
+                string from = (int)p.x + " " + (int)(Screen.height - p.y), to = (int)q.x + " " + (int)(Screen.height - q.y);
+                // the way point's menu opens over its right side: take it at the left
+                string left = (int)(p.x - 4) + " " + (int)(Screen.height - p.y), left2 = (int)(p.x - 5) + " " + (int)(Screen.height - p.y);
+                s.Do("click " + from, "mouse " + left, "down", "mouse " + left2, "mouse " + to, "frames 2", "up", "frames 2");
+                Assert.True(Vector3.Distance(at, wp.transform.position) > 1);
+                Assert.True(StateManager.Instance.CompareCurState("SelectState"));
+                s.Do("key LeftControl Z", "frames 2");
+                Assert.True(Vector3.Distance(at, wp.transform.position) < 0.01f);
+            }
+        }
+
+        // J28: the console (BackQuote) runs what is typed and keeps it in its history.
+        [Fact]
+        public void J28ConsoleRunsTypedCommands()
+        {
+            using (Session s = Editor())
+            {
+                s.Do("key BackQuote", "frames 1", "click 640 700", "type {\"cmd\":\"DebugLog\",\"msg\":\"from console\"}", "key Return", "frames 2",
+                    "click 640 700", "type {\"cmd\":\"CreateText3D\",\"id\":\"t1\",\"pID\":\"P1\",\"pos\":\"1,0,1\"}", "key Return", "frames 2");
+                Assert.True(s.Printed("from console"));
+                Assert.NotNull(Find<Text3D>("t1"));
+                Assert.Equal(2, CmdConsolePanel.Instance.UsedCmds.Count);
+            }
+        }
+
         [Fact]
         public void J9ExportCommandsAnswerToTheirClassNames()
         {

@@ -18,6 +18,8 @@ namespace Dranonor.Tests
             return s;
         }
 
+        static string Src([System.Runtime.CompilerServices.CallerFilePath] string file = "") => System.IO.Path.GetDirectoryName(file);
+
         static int Models()
         {
             return Object.FindObjectsOfType<Placement>().Count(p => p.TagString == "Placement");
@@ -105,6 +107,25 @@ namespace Dranonor.Tests
                 s.Do("wait 1");
                 Assert.Null(fading.GetComponent<InfoPanelFadeIn>());
                 Assert.Equal(190f / 255f, fading.GetComponent<UnityEngine.UI.Image>().color.a, 3);
+            }
+        }
+
+        // J38: the phone: a tapped building's "enter room", the floor button fills the picker with both floors; a pan moves the camera.
+        [Fact]
+        public void MobileBuildingEntryFloorPickerAndTouchPan()
+        {
+            using (Session s = Play.Start("Welcome"))
+            {
+                string scene = System.IO.File.ReadAllText(System.IO.Path.Combine(Src(), "data", "scene-full.json")).Replace("\n", " ");
+                s.Do("click 540 335", "until ParseUserConfig 20", "send MobileApp backToWelcome " + scene + "@user02#S1$session9", "until S1 config loaded 20", "wait 1");
+                System.IO.File.WriteAllLines("/tmp/jp/t2.txt", s.Output);
+                Vector3 b = Camera.main.WorldToScreenPoint(Object.FindObjectsOfType<Building>().First(x => x.name == "Office").GetBounds().center);
+                string at = (int)b.x + " " + (int)(Screen.height - b.y);
+                s.Do("click " + at, "frames 2", "click " + at, "wait 1", "click 980 40", "frames 3");
+                Assert.Equal(2, ScroolPicker.Instance.piList.Count);
+                Vector3 cam = Camera.main.transform.position;
+                s.Do("touch 0 Began 600 400", "touch 0 Moved 650 400", "touch 0 Moved 700 400", "touch 0 Ended 700 400", "frames 2");
+                Assert.NotEqual(cam, Camera.main.transform.position);
             }
         }
     }

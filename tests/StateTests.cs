@@ -32,11 +32,40 @@ namespace Dranonor.Tests
             s.Do("click " + At(x, z) + (button == 0 ? "" : " " + button));
         }
 
-        static string DbgUi()
+
+        static string At3(float x, float y, float z)
         {
-            var l = new System.Collections.Generic.List<UnityEngine.EventSystems.RaycastResult>();
-            UnityEngine.EventSystems.EventSystem.current.RaycastAll(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = Input.mousePosition }, l);
-            return string.Join("/", l.Select(r => r.gameObject.name + "<" + r.gameObject.transform.parent?.name));
+            Vector3 p = Camera.main.WorldToScreenPoint(new Vector3(x, y, z));
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.#} {1:0.#}", p.x, Screen.height - p.y);
+        }
+
+        // The centre of the catalog's control drawn with this text or tooltip (a family or an item).
+        static string Ctl(string textOrTip)
+        {
+            DrawnControl c = Host.DrawnControls.Last(d => d.Owner == "CatalogPanel" && (d.Text == textOrTip || d.Tooltip == textOrTip));
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.#} {1:0.#}", c.Rect.center.x, c.Rect.center.y);
+        }
+
+        static string Tip(string tip)
+        {
+            DrawnControl c = Host.DrawnControls.Last(d => d.Tooltip == tip);
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.#} {1:0.#}", c.Rect.center.x, c.Rect.center.y);
+        }
+
+        // Clicks the catalog's tab (0 furniture, 1 building, 2 devices), its family and an item of it.
+        static void Catalog(Session s, int tab, string family, string item)
+        {
+            s.Do("click 1253 " + (105 + tab * 56));
+            if (!Host.DrawnControls.Any(d => d.Tooltip == item))
+            {
+                s.Do("click " + Ctl(family));
+            }
+            s.Do("click " + Ctl(item));
+        }
+
+        static string Saved()
+        {
+            return SceneLoader.Instance.SaveJson();
         }
 
         static FloorPlan Plan { get { return FloorPlan.current; } }
@@ -87,18 +116,10 @@ namespace Dranonor.Tests
                 Click(s, -2, -3); // the west part of the first wall
                 Assert.Equal(5, Plan.wallList.Count);
                 s.Do("key Escape");
-                Click(s, 4, 1.5f); // select the upper east wall and drag it 1 m east (2D only)
-                System.IO.File.WriteAllText("/tmp/jstates-dbg.txt", Selector.Instance.SelectedList.Count + " " + string.Join(",", Selector.Instance.SelectedList.Select(g => g.name + g.transform.position)));
-                s.Do("mouse " + At(4, 1.5f), "down");
-                for (int i = 1; i <= 5; i++) { s.Do("mouse " + At(4 + i * 0.2f, 1.5f)); System.IO.File.AppendAllText("/tmp/jstates-dbg.txt", "\n" + i + CurState + " " + GUIManager.Instance.isMouseOverAny() + " " + DbgUi() + " " + (GUIManager.Instance.CurOverPanel == null ? "-" : GUIManager.Instance.CurOverPanel.ToString()) + " " + typeof(MoveWallState).GetField("mLockMoveType", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(StateManager.Instance.CurState)+ " " + string.Join(",", Plan.cornerList.Select(c => c.Position.ToString()))); }
-                System.IO.File.AppendAllText("/tmp/jstates-dbg.txt", "\nAT " + At(5, 1.5f) + "\n");
-                int n0 = s.Output.Count; s.Do("screen");
-                System.IO.File.AppendAllLines("/tmp/jstates-dbg.txt", s.Output.Skip(n0).Where(l => l.StartsWith("ui")));
-                s.Do("up");
-                System.IO.File.AppendAllText("/tmp/jstates-dbg.txt", "\n" + string.Join(",", Plan.cornerList.Select(c => c.Position.ToString())) + " " + CurState);
-                System.IO.File.WriteAllLines("/tmp/jstates-out.txt", s.Output);
-                Assert.NotNull(CornerAt(5, 3));
-                Assert.NotNull(CornerAt(5, 0));
+                Click(s, 4, 1.5f); // select the upper east wall and drag it 1 m west (2D only)
+                s.Do("drag " + At(4, 1.5f) + " " + At(3, 1.5f));
+                Assert.Null(CornerAt(4, 3)); // moved from where the drag took it (its first step picks the wall up)
+                Assert.InRange(Plan.cornerList.Single(c => Mathf.Abs(c.Position.z - 3) < 0.05f).Position.x, 3f, 3.5f);
                 Assert.Equal("SelectState", CurState);
             }
         }
@@ -128,12 +149,169 @@ namespace Dranonor.Tests
         }
 
         [Fact]
+        public void J32_WallsPaintedPerSideFloorFilledRouteAndLeakLineDrawn()
+        {
+            using (var s = Edit2D())
+            {
+                Room(s);
+                s.Do("key Space"); // walls are painted in 3D
+                Catalog(s, 1, "墙面", "砖墙");
+                Assert.Equal("FillWallState", CurState);
+                s.Do("click " + At3(0.3f, 0.5f, -2.05f)); // the south wall's outer side: a plain wall takes the brick on both sides
+                StraightManualWall south = Plan.wallList.OfType<StraightManualWall>().Single();
+                s.Do("key Escape");
+                Catalog(s, 1, "墙面", "白墙");
+                s.Do("click " + At3(0.3f, 0.5f, -2.05f)); // white on the outer side only
+                var para = (StraightWallDecorateParam)south.GetDecorateParam();
+                Assert.NotEqual(para.LeftTexBundleID, para.RightTexBundleID);
+                Assert.Contains("C3F10E2D9A4B4C7D8E0F1A2B3C4D5E01", new[] { para.LeftTexBundleID, para.RightTexBundleID });
+                s.Do("key Escape");
+                Catalog(s, 1, "地面", "木地板");
+                Assert.Equal("FillFloorState", CurState);
+                s.Do("click " + At(0, 0));
+                Assert.Contains("D4A21F3E0B5C4D8E9F1A2B3C4D5E6F01", Saved());
+                s.Do("key Escape", "key Space");
+                StateManager.Instance.ChangeState("DrawRouteState"); // no route in this catalog
+                Click(s, -2, -1);
+                Click(s, 0, -1);
+                Click(s, 0, 1);
+                Click(s, 1, 1, 1); // right click ends the route at the last click
+                StateManager.Instance.ChangeState("DrawLeakWaterLineState");
+                Click(s, -2, 1);
+                Click(s, -1, 1, 1); // one point only: no line
+                Click(s, -2, 1);
+                Click(s, -1, 1);
+                Click(s, -1, 0, 1);
+                s.Do("key Escape");
+                Assert.Equal(3, World.current.GetComponentsInChildren<Route>().Single().PipePoints.Count);
+                Assert.Equal(2, World.current.GetComponentsInChildren<LeakWaterLine>().Single().PipePoints.Count);
+            }
+        }
+
+        [Fact]
+        public void J33_ModelPlacedAndDraggedDoorOnAWallBuildingCreated()
+        {
+            using (var s = Edit2D())
+            {
+                Room(s);
+                s.Do("click 1253 105", "mouse " + Ctl("人物"), "down"); // a catalog model dragged into the room
+                s.Do("mouse " + At(-1, 0), "mouse " + At(-1.5f, 0.5f), "up");
+                Placement man = ObjectManager.Instance.FindAllObjectByType<Placement>().Single();
+                Assert.Equal("SelectState", CurState);
+                Assert.InRange(man.transform.position.x, -1.7f, -1.3f);
+                s.Do("drag " + At(-1.5f, 0.5f) + " " + At(1, 0.5f)); // dragged with the mouse
+                Assert.InRange(man.transform.position.x, 0.5f, 1.2f);
+                Catalog(s, 1, "门", "单开门");
+                Assert.Equal("CreateDoorOrWinState", CurState);
+                s.Do("mouse " + At(0, -1.9f), "mouse " + At(0, -2), "click " + At(0, -2));
+                Assert.Single(ObjectManager.Instance.FindAllObjectByType<DoorOrWindow>());
+                System.IO.File.WriteAllLines("/tmp/jstates-out.txt", s.Output);
+            }
+        }
+
+        [Fact]
+        public void J33_RightClickWithNothingPlacedReturnsToSelectState()
+        {
+            using (var s = Edit2D())
+            {
+                BundleLibrary.Instance.FindBundleObj("064FC137AC6F41F1931788EF05FCC1C9").needBatch = true; // a model placed in batches
+                s.Do("click 1253 105", "click " + Ctl("人物"));
+                Assert.Equal("DragPlacementState", CurState);
+                Click(s, 0, 0, 1);
+                Assert.Equal("SelectState", CurState);
+                Assert.Empty(World.current.GetComponentsInChildren<Placement>());
+                Assert.False(s.Printed("exception"));
+            }
+        }
+
+        [Fact]
+        public void J34_BuildingCreatedThenEnteredForBrowsingOnlyWhenEnabled()
+        {
+            using (var s = Play.Start())
+            {
+                s.Do(Param, Empty, "wait 3");
+                Catalog(s, 1, "楼宇", "楼宇");
+                Assert.Equal("CreateBuildingState", CurState);
+                s.Do("mouse " + At(1, 1), "click " + At(0, 0));
+                Building b = World.current.buildingList.Single();
+                Assert.Equal("SelectState", CurState);
+                StateManager.Instance.ChangeState("BuildingState", b.ID); // floors not browsable yet: back to the previous state, one state active
+                Assert.Equal("SelectState", CurState);
+                Assert.False(StateManager.Instance.GetState("BuildingState").gameObject.activeSelf);
+                Assert.True(SelectState.Instance.gameObject.activeSelf);
+                Vector3 camBefore = Camera.main.transform.position;
+                s.Do("cmd {\"cmd\":\"EnableBuildingLevel\",\"enable\":\"true\"}", "cmd {\"cmd\":\"ChangeObjectLevel\",\"id\":\"" + b.ID + "\"}", "wait 1");
+                Assert.Equal("BuildingState", CurState); // the building's floors are browsed, the camera fitted to it
+                Assert.Same(b, Building.current);
+                Assert.NotEqual(camBefore, Camera.main.transform.position);
+                Assert.True((OrbitCamera.Instance.target.position - b.GetBounds().center).magnitude < 0.5f);
+                s.Do("key Escape");
+                Assert.Equal("SelectState", CurState);
+                Assert.Null(Building.current);
+            }
+        }
+
+        [Fact]
+        public void Camera_OrbitsPansZoomsWithTheMouseAndFitsTheSelection()
+        {
+            using (var s = Play.Start())
+            {
+                s.Do(Param, Empty, "wait 3");
+                OrbitCamera orbit = OrbitCamera.Instance;
+                Quaternion rot = orbit.transform.rotation;
+                s.Do("mouse 500 400", "down 1", "mouse 540 400", "mouse 580 420", "up 1"); // right drag turns around the target
+                Assert.NotEqual(rot, orbit.transform.rotation);
+                Vector3 target = orbit.target.position;
+                s.Do("mouse 500 400", "down 2", "mouse 540 400", "mouse 580 420", "up 2"); // middle drag pans
+                Assert.NotEqual(target, orbit.target.position);
+                float distance = orbit.distance;
+                s.Do("scroll 1");
+                Assert.True(orbit.distance < distance);
+                s.Do("key Space"); // 2D: orthographic, looking down
+                Assert.True(Camera.main.orthographic);
+                Room(s);
+                Click(s, 3, 0);
+                s.Do("key F"); // fit the view to the selected wall
+                Assert.True((orbit.target.position - new Vector3(3, orbit.target.position.y, 0)).magnitude < 0.5f);
+            }
+        }
+
+        [Fact]
+        public void J34_ViewerPreviewsThenPrintScreenAndBackToItsSelectState()
+        {
+            using (var s = Play.Start())
+            {
+                s.Do(Param, Empty.Replace("EditScene", "PreviewScene"), "wait 3");
+                Assert.Equal("ViewScene", Application.loadedLevelName);
+                Assert.Equal("PreviewState", CurState);
+                s.Do("click " + Tip("进入截图界面"));
+                Assert.Equal("PrintScreenState", CurState);
+                s.Do("click " + Tip("取消照相")); // back to SelectState, which the viewer holds in its scene
+                Assert.Equal("SelectState", CurState);
+            }
+        }
+
+        [Fact]
+        public void J31_DefaultWallFromTheCatalogDrawsWithTheToolBoxStage()
+        {
+            using (var s = Edit2D())
+            {
+                Catalog(s, 1, "墙面", "白墙"); // the default wall
+                Assert.Equal("FillWallState", CurState);
+                ToolBoxPanel.Instance.CurrentStage = 2; // the tool box's rectangle stage (FillWallState starts at 0)
+                s.Do("click " + At(-2, -2));
+                Assert.Equal("DrawRectWallState", CurState);
+                Click(s, 2, 1);
+                Assert.Equal(4, Plan.wallList.Count);
+            }
+        }
+
+        [Fact]
         public void J30_ClickCtrlRectangleAndDeleteSelectWalls()
         {
             using (var s = Edit2D())
             {
                 Room(s);
-                System.IO.File.WriteAllLines("/tmp/jstates-out.txt", s.Output);
                 Assert.Equal("SelectState", CurState);
                 Assert.Equal(4, Plan.wallList.Count);
                 Wall south = Plan.wallList.First(w => Mathf.Abs(w.transform.position.z + 2) < 0.1f);

@@ -93,6 +93,13 @@ namespace Dranonor.Tests
             return condition();
         }
 
+        // Clicks a FunctionPanel toggle (温度, 湿度, 告警) where it is drawn.
+        static void Toggle(Session s, string name)
+        {
+            Rect r = Host.UIElements().First(e => e.gameObject.name == "Background" && e.gameObject.transform.parent.name == name).screenRect;
+            s.Do(FormattableString.Invariant($"click {r.center.x:0} {Screen.height - r.center.y:0}"));
+        }
+
         static Placement Find(string uid)
         {
             return UserObjectManager.Instance.FindObject(uid) as Placement;
@@ -175,7 +182,8 @@ namespace Dranonor.Tests
                 // camera button, then the shutter, then the preview's confirm: the shot goes to /rest/web/file/save/S1
                 s.Do("click 640 709", "wait 1", "click 629 679", "wait 1", "click 798 345", "wait 1");
                 Assert.True(s.Server.Files.ContainsKey("files/S1/screenShot.jpg"));
-                Assert.True(s.Printed("截图保存成功"));
+                s.Do("screen");
+                Assert.True(s.Printed("\"截图保存成功,可以开始分享了!\" (LoadPanel)"));
             }
         }
 
@@ -234,8 +242,10 @@ namespace Dranonor.Tests
                     "publish S1 {\"cmd\":\"DebugLog\",\"msg\":\"cmd over mqtt\"}", "until cmd over mqtt 5");
                 Placement desk = Find("desk1"), rack = Find("rack1");
                 Assert.True(Wait(s, () => rack.GetMonitorData().RealTimeData.ContainsKey("温度") && desk.GetMonitorData().RealTimeData.ContainsKey("告警")));
-                // FunctionPanel's toggles: 温度 (the first), then 告警 (the third)
-                s.Do("click 25 710", "click 200 710", "wait 1.5");
+                // FunctionPanel's toggles
+                Toggle(s, "温度");
+                Toggle(s, "告警");
+                s.Do("wait 1.5");
                 Assert.Equal("31.5", Board(rack, "MonitorData"));
                 Assert.Equal(string.Empty, Board(desk, "MonitorData"));
                 Assert.Equal("过热", Board(desk, "AlarmData"));
@@ -255,11 +265,13 @@ namespace Dranonor.Tests
                     "publish S1 {\"type\":\"动作\",\"data\":\"{\\\"cmd\\\":\\\"DebugLog\\\",\\\"msg\\\":\\\"string action\\\"}\"}", "until string action 5");
                 // the desk gets the value though it does not watch 湿度; turning 湿度 on shows the rack's board only, empty
                 Assert.Equal("50", Find("desk1").GetMonitorData().RealTimeData["湿度"]);
-                s.Do("click 100 710", "wait 1.5");
+                Toggle(s, "湿度");
+                s.Do("wait 1.5");
                 Assert.Equal(string.Empty, Board(Find("rack1"), "MonitorData"));
                 Assert.Null(Board(Find("desk1"), "MonitorData"));
                 // switching the toggle off hides the boards
-                s.Do("click 100 710", "wait 0.5");
+                Toggle(s, "湿度");
+                s.Do("wait 0.5");
                 Assert.Null(Board(Find("rack1"), "MonitorData"));
             }
         }

@@ -591,6 +591,7 @@ public class CmdDestroyWall : BaseCommand
         mStartCornerID = jsonData["sID"].ToString();
         mEndCornerID = jsonData["eID"].ToString();
         mParentID = jsonData["pID"].ToString();
+        mWallMemo = ObjectFactory.CreateMemento(jsonData["wMem"]["type"].ToString()); // the wall's own class (a plain WallMemento is the abstract "Wall")
         mWallMemo.DeseriallizeFromJson(jsonData["wMem"]);
         mStartCornerMemo.DeseriallizeFromJson(jsonData["sMem"]);
         mEndCornerMemo.DeseriallizeFromJson(jsonData["eMem"]);

@@ -53,6 +53,22 @@ namespace UnityEngine
             Screen.height = height;
         }
 
+        // Lets go of every key and button still held, so a new run starts with none.
+        public static void ReleaseAll()
+        {
+            foreach (KeyCode key in Input.HostHeldKeys())
+            {
+                if (key >= KeyCode.Mouse0 && key <= KeyCode.Mouse6)
+                {
+                    MouseUp(key - KeyCode.Mouse0);
+                }
+                else
+                {
+                    KeyUp(key);
+                }
+            }
+        }
+
         public static void MouseMove(Vector2 screenPos)
         {
             Vector2 before = Input.HostMouse;
@@ -107,9 +123,14 @@ namespace UnityEngine
         }
 
         // A finger: Began when new, then Moved/Ended/Canceled as given; a finger not fed in a frame is Stationary.
+        // The mouse position follows the first finger, as Unity's Input.simulateMouseWithTouches does.
         public static void Touch(int fingerId, TouchPhase phase, Vector2 screenPos)
         {
             Input.PendingTouches.Add(new Touch { fingerId = fingerId, phase = phase, position = screenPos, tapCount = 1 });
+            if (fingerId == 0)
+            {
+                Input.HostMouse = screenPos;
+            }
         }
 
         private static Event MouseEvent(EventType type, int button)

@@ -67,6 +67,11 @@ namespace UnityEngine
             }
         }
 
+        internal static KeyCode[] HostHeldKeys()
+        {
+            return new List<KeyCode>(s_HostHeld).ToArray();
+        }
+
         internal static bool HostHeld(KeyCode key)
         {
             return s_HostHeld.Contains(key);
@@ -107,6 +112,7 @@ namespace UnityEngine
             PendingScroll = 0f;
             inputString = PendingText.ToString();
             PendingText.Clear();
+            TouchScreenKeyboard.Feed(inputString, s_Down.Contains(KeyCode.Return));
 
             s_Touches.RemoveAll(t => t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled);
             for (int i = 0; i < s_Touches.Count; i++)

@@ -52,9 +52,27 @@ namespace UnityEngine
             this.text = text ?? "";
         }
 
+        // the shown keyboard takes the player's typed text; Return closes it, done
+        static TouchScreenKeyboard s_Shown;
+
         public string text { get; set; }
-        public bool active { get; set; }
+        public bool active { get { return s_Shown == this; } set { if (value) { s_Shown = this; } else if (s_Shown == this) { s_Shown = null; } } }
         public bool done { get; internal set; }
+
+        internal static void Feed(string typed, bool submit)
+        {
+            TouchScreenKeyboard k = s_Shown;
+            if (k == null)
+            {
+                return;
+            }
+            k.text += typed.Replace("\n", "").Replace("\r", "");
+            if (submit || typed.IndexOf('\n') >= 0 || typed.IndexOf('\r') >= 0)
+            {
+                k.done = true;
+                s_Shown = null;
+            }
+        }
         public bool wasCanceled { get; internal set; }
     }
 

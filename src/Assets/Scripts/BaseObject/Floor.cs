@@ -841,14 +841,14 @@ namespace Dranonor
                 this.bundleID = jsonData["bID"].ToString();
 
                 if (jsonData.ContainsKey("h"))
-                    this.height = (long)jsonData["h"];
+                    this.height = (float)(double)jsonData["h"]; // written as a double above
 
                 if (jsonData.ContainsKey("size"))
                     this.blockSize = StringConverter.ParseVector2(jsonData["size"].ToString());
                 if (jsonData.ContainsKey("offset"))
                     this.blockOffset = StringConverter.ParseVector2(jsonData["offset"].ToString());
                 if (jsonData.ContainsKey("angle"))
-                    this.blockAngle = (long)jsonData["angle"];
+                    this.blockAngle = (float)(double)jsonData["angle"];
                 if (jsonData.ContainsKey("show"))
                     this.showState = true;
             }

@@ -68,7 +68,7 @@ namespace Dranonor
             base.FromJson(jsonData);
             mID = jsonData["id"].ToString();
             mParentID = jsonData["pID"].ToString();
-            mTexBundleID = jsonData["texID"].ToString();
+            mTexBundleID = jsonData["texID"]?.ToString();
             mBlockWidth = float.Parse(jsonData["tileW"].ToString());
             mBlockHeight = float.Parse(jsonData["tileH"].ToString());
             mName = "Room";

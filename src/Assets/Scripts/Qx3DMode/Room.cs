@@ -925,6 +925,14 @@ namespace Dranonor
 				jsonWriter.Write(mParentID);
 				jsonWriter.WritePropertyName("pos");
 				jsonWriter.Write(StringConverter.ToString(localPos));
+				// the room's outline, which Restore needs (as SaveJson_Simplify writes it)
+				jsonWriter.WritePropertyName("points"); jsonWriter.WriteArrayStart();
+				for (int i = 0; i < roomData.mSurroundPoints.Count; i++) jsonWriter.Write(StringConverter.ToString(roomData.mSurroundPoints[i]));
+				jsonWriter.WriteArrayEnd();
+				jsonWriter.WritePropertyName("outIdx"); jsonWriter.WriteArrayStart();
+				for (int i = 0; roomData.outside_poly_index != null && i < roomData.outside_poly_index.Count; i++) jsonWriter.Write(roomData.outside_poly_index[i]);
+				jsonWriter.WriteArrayEnd();
+				jsonWriter.WritePropertyName("build"); jsonWriter.Write(roomData.mShouldBuild.ToString());
 
 				// Floor
 				jsonWriter.WritePropertyName("floor");
@@ -974,6 +982,10 @@ namespace Dranonor
 				mID = jsonData["id"].ToString();
 				mParentID = jsonData["pID"].ToString();
 				localPos = StringConverter.ParseVector3(jsonData["pos"].ToString());
+				roomData = new RoomAlgoritmData();
+				for (int i = 0; i < jsonData["points"].Count; i++) roomData.mSurroundPoints.Add(new DVector3(StringConverter.ParseVector3(jsonData["points"][i].ToString())));
+				for (int i = 0; i < jsonData["outIdx"].Count; i++) roomData.outside_poly_index.Add(int.Parse(jsonData["outIdx"][i].ToString()));
+				roomData.mShouldBuild = bool.Parse(jsonData["build"].ToString());
 
 				var jsonFloor = jsonData["floor"];
 				floorID = jsonFloor["id"].ToString();

@@ -67,7 +67,7 @@ namespace Dranonor
                 jsonWriter.WritePropertyName("pID"); jsonWriter.Write(_parentId);
 
                 jsonWriter.WritePropertyName("name"); jsonWriter.Write(_name);
-                jsonWriter.WritePropertyName("desc"); jsonWriter.Write(_desc);
+                if (!string.IsNullOrEmpty(_desc)) { jsonWriter.WritePropertyName("desc"); jsonWriter.Write(_desc); } // as SaveJson_Simplify: read back only if present, a null broke DeseriallizeFromJson
 
                 //pos，rot，scl
                 jsonWriter.WritePropertyName("pos"); jsonWriter.Write(StringConverter.ToString(_pos));

@@ -27,6 +27,8 @@ namespace Dranonor
 
             this.customBaseMapUrl = "http://www.model-host.example/rest/web/image/list/current/BaseMap";
 
+            this.monitorSettingUrl = "http://www.model-host.example/AssetBundles/Setting.json";
+
             this.userConfigUrl = "http://www.model-host.example/models/" + UserInfo.sceneID + ".config";
 
             BundleLibrary.Instance.HostUrl = this.hostUrl;
