@@ -110,22 +110,30 @@ namespace Dranonor.Tests
             }
         }
 
-        // J38: the phone: a tapped building's "enter room", the floor button fills the picker with both floors; a pan moves the camera.
+        // J38: the phone: a tapped building's "enter room", the floor button fills the picker with both floors, the second one picked; a pan moves the camera; in 2D a long press, "text" and typed words make a 3D text and post the scene.
         [Fact]
         public void MobileBuildingEntryFloorPickerAndTouchPan()
         {
+            SceneData.jsonString = null; // a phone app starts in a fresh process: no scene string from an earlier session
             using (Session s = Play.Start("Welcome"))
             {
                 string scene = System.IO.File.ReadAllText(System.IO.Path.Combine(Src(), "data", "scene-full.json")).Replace("\n", " ");
                 s.Do("click 540 335", "until ParseUserConfig 20", "send MobileApp backToWelcome " + scene + "@user02#S1$session9", "until S1 config loaded 20", "wait 1");
-                System.IO.File.WriteAllLines("/tmp/jp/t2.txt", s.Output);
                 Vector3 b = Camera.main.WorldToScreenPoint(Object.FindObjectsOfType<Building>().First(x => x.name == "Office").GetBounds().center);
                 string at = (int)b.x + " " + (int)(Screen.height - b.y);
-                s.Do("click " + at, "frames 2", "click " + at, "wait 1", "click 980 40", "frames 3");
+                s.Do("click " + at, "frames 2", "click " + at, "wait 1", "click 980 40", "wait 1");
                 Assert.Equal(2, ScroolPicker.Instance.piList.Count);
+                s.Do("click 110 610", "wait 1");
+                Assert.Equal("2F", FloorPlan.current.name);
+                Assert.Equal("F2", ToolBarAction.Instance.selectLevelTitle.text);
                 Vector3 cam = Camera.main.transform.position;
                 s.Do("touch 0 Began 600 400", "touch 0 Moved 650 400", "touch 0 Moved 700 400", "touch 0 Ended 700 400", "frames 2");
                 Assert.NotEqual(cam, Camera.main.transform.position);
+                s.Do("click 620 40", "frames 2", "touch 0 Began 500 500", "wait 1.5", "touch 0 Ended 500 500", "frames 2",
+                    "click 500 482", "type Hello", "key Return", "wait 2");
+                Assert.True(Camera.main.orthographic);
+                Assert.Contains(Object.FindObjectsOfType<Text3D>(), t => t.Text == "Hello");
+                Assert.Contains(s.Server.Requests, r => r == "POST /rest/web/model/update/only/string");
             }
         }
     }

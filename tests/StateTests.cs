@@ -12,10 +12,17 @@ namespace Dranonor.Tests
         const string Empty = "page EditScene {\"version\":\"0.3.3\",\"baseObjIdx\":\"10\",\"simplify\":\"true\",\"bIdList\":[],\"objects\":{\"W1\":{\"name\":\"World\",\"plan\":{\"P1\":{\"name\":\"FloorPlan\"}}}}}";
         const string WallTool = "click 34 302", RectTool = "click 34 341", CornerTool = "click 34 380", DeleteTool = "click 34 419";
 
+        // A fresh player: the brush a catalog click chose stays in static fields across scenes, as in Unity, so a new run starts with none.
+        static Session Start()
+        {
+            Brush.WALL_PREFAB_BUNDLEID = Brush.WALL_MAT_BUNDLEID = null;
+            return Play.Start();
+        }
+
         // The editor on an empty plan, in the 2D (orthographic) view.
         static Session Edit2D()
         {
-            Session s = Play.Start();
+            Session s = Start();
             s.Do(Param, Empty, "wait 3", "key Space", "frames 2");
             return s;
         }
@@ -205,7 +212,13 @@ namespace Dranonor.Tests
                 Assert.Equal("CreateDoorOrWinState", CurState);
                 s.Do("mouse " + At(0, -1.9f), "mouse " + At(0, -2), "click " + At(0, -2));
                 Assert.Single(ObjectManager.Instance.FindAllObjectByType<DoorOrWindow>());
-                System.IO.File.WriteAllLines("/tmp/jstates-out.txt", s.Output);
+                s.Do("key Escape", "key Space"); // in 3D the selection's handle lifts it
+                Vector3 at = man.transform.position;
+                s.Do("click " + At3(at.x, 0.9f, at.z) + " 1", "click " + At3(at.x, 0.9f, at.z)); // right click clears the door's selection
+                Assert.Equal(new[] { man.gameObject }, Selector.Instance.SelectedList);
+                DrawnControl up = Host.DrawnControls.First(d => d.Owner == "SimpleHandle" && d.Kind == "RepeatButton");
+                s.Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag {0} {1} {0} {2}", up.Rect.center.x, up.Rect.center.y, up.Rect.center.y - 40));
+                Assert.True(man.transform.position.y > at.y + 0.1f);
             }
         }
 
@@ -227,7 +240,7 @@ namespace Dranonor.Tests
         [Fact]
         public void J34_BuildingCreatedThenEnteredForBrowsingOnlyWhenEnabled()
         {
-            using (var s = Play.Start())
+            using (var s = Start())
             {
                 s.Do(Param, Empty, "wait 3");
                 Catalog(s, 1, "楼宇", "楼宇");
@@ -254,7 +267,7 @@ namespace Dranonor.Tests
         [Fact]
         public void Camera_OrbitsPansZoomsWithTheMouseAndFitsTheSelection()
         {
-            using (var s = Play.Start())
+            using (var s = Start())
             {
                 s.Do(Param, Empty, "wait 3");
                 OrbitCamera orbit = OrbitCamera.Instance;
@@ -279,7 +292,7 @@ namespace Dranonor.Tests
         [Fact]
         public void J34_ViewerPreviewsThenPrintScreenAndBackToItsSelectState()
         {
-            using (var s = Play.Start())
+            using (var s = Start())
             {
                 s.Do(Param, Empty.Replace("EditScene", "PreviewScene"), "wait 3");
                 Assert.Equal("ViewScene", Application.loadedLevelName);

@@ -56,8 +56,16 @@ namespace Dranonor.Tests
     }
 
     // J39-J41: the server work, live monitoring and the languages, from the player's start.
-    public class WebTests : IClassFixture<Broker>
+    public class WebTests : IClassFixture<Broker>, IDisposable
     {
+        // the program's statics that outlive a session: the scene handed between scenes, the language, the time scale
+        public void Dispose()
+        {
+            SceneData.jsonString = null;
+            Language.init_cn();
+            Time.timeScale = 1f;
+        }
+
         const string Param = "page SetSceneParam {\"id\":\"S1\",\"name\":\"demo\",\"userid\":\"user01\",\"stype\":\"mmd\",\"hostIP\":\"127.0.0.1\",\"language\":\"cn\"}";
         const string Empty = "{\"version\":\"0.3.3\",\"baseObjIdx\":\"10\",\"simplify\":\"true\",\"bIdList\":[],\"objects\":{\"W1\":{\"name\":\"World\",\"plan\":{\"P1\":{\"name\":\"FloorPlan\"}}}}}";
         // a desk watched for 温度 and a rack watched for 温度 and 湿度 (the monitor settings are the server's AssetBundles/Setting.json)
@@ -125,35 +133,29 @@ namespace Dranonor.Tests
         {
             using (Session s = Editor(Param.Replace("\"id\":\"S1\",", string.Empty)))
             {
-                try
-                {
-                    // the page signs in: WebWork opens the save dialog with a cover shot; its save button posts a new scene
-                    s.Do(TwoModels, "wait 1", "page LoginCallback", "wait 1", "click 560 540", "wait 1");
-                    Assert.Contains(s.Server.Requests, r => r.StartsWith("POST /rest/web/model/save/string"));
-                    string resource = s.Server.Models["scene1"]["resource"].ToString();
-                    Assert.Contains("\"uid\":\"desk1\"", resource);
-                    Assert.Contains("\"uid\":\"rack1\"", resource);
-                    Assert.True(s.Server.Files.ContainsKey("covers/scene1/cover.jpg"));
-                    Assert.Equal("scene1", UserInfo.sceneID);
-                    // the next save updates the same scene
-                    s.Do("click 640 460", "cmd {\"cmd\":\"DestroyObject\",\"id\":\"pm1\"}", "wait 1", "page LoginCallback", "wait 1", "click 560 540", "wait 1");
-                    Assert.Contains(s.Server.Requests, r => r.StartsWith("POST /rest/web/model/update/string"));
-                    Assert.Single(s.Server.Models);
-                    // after 300 s of game time the scene goes to cache.jsp; the page's empty EditScene finds it and offers it
-                    s.Do("click 640 460");
-                    Time.timeScale = 100f;
-                    s.Do("wait 3.1");
-                    Time.timeScale = 1f;
-                    Assert.True(s.Printed("自动保存缓存完成"));
-                    Assert.Contains("\"uid\":\"rack1\"", s.Server.Cache);
-                    s.Do("page EditScene", "wait 1");
-                    Assert.Equal(s.Server.Cache, WebCall.Instance.CacheJson);
-                    Assert.True(GameObject.Find("uGUI/WelcomePanel/btn_cache").activeSelf);
-                }
-                finally
-                {
-                    Time.timeScale = 1f;
-                }
+                // the page signs in: WebWork opens the save dialog with a cover shot; its save button posts a new scene
+                s.Do(TwoModels, "wait 1", "page LoginCallback", "wait 1", "click 560 540", "wait 1");
+                Assert.Contains(s.Server.Requests, r => r.StartsWith("POST /rest/web/model/save/string"));
+                string resource = s.Server.Models["scene1"]["resource"].ToString();
+                Assert.Contains("\"uid\":\"desk1\"", resource);
+                Assert.Contains("\"uid\":\"rack1\"", resource);
+                Assert.True(s.Server.Files.ContainsKey("covers/scene1/cover.jpg"));
+                Assert.Equal("scene1", UserInfo.sceneID);
+                // the next save updates the same scene
+                s.Do("click 640 460", "cmd {\"cmd\":\"DestroyObject\",\"id\":\"pm1\"}", "wait 1", "page LoginCallback", "wait 1", "click 560 540", "wait 1");
+                Assert.Contains(s.Server.Requests, r => r.StartsWith("POST /rest/web/model/update/string"));
+                Assert.Single(s.Server.Models);
+                Assert.DoesNotContain("\"uid\":\"desk1\"", s.Server.Models["scene1"]["resource"].ToString());
+                // after 300 s of game time the scene goes to cache.jsp; the page's empty EditScene finds it and offers it
+                s.Do("click 640 460");
+                Time.timeScale = 100f;
+                s.Do("wait 3.1");
+                Time.timeScale = 1f;
+                Assert.True(s.Printed("自动保存缓存完成"));
+                Assert.Contains("\"uid\":\"rack1\"", s.Server.Cache);
+                s.Do("page EditScene", "wait 1");
+                Assert.Equal(s.Server.Cache, WebCall.Instance.CacheJson);
+                Assert.True(GameObject.Find("uGUI/WelcomePanel/btn_cache").activeSelf);
             }
         }
 
@@ -312,21 +314,14 @@ namespace Dranonor.Tests
         {
             using (Session s = Editor(Param.Replace("\"cn\"", "\"en\"")))
             {
-                try
-                {
-                    s.Do(TwoModels, "screen");
-                    Assert.Equal("en", Language.language);
-                    Assert.True(s.Printed("tip=\"Save the current scene to the server\""));
-                    Assert.True(s.Printed("img=MainMenuTop_Save_01_en"));
-                    Assert.Contains(s.Server.Requests, r => r.Contains("/AssetBundles/BundleLib_EN.json"));
-                    // a text with no English line stays as written
-                    Assert.Equal("退出程序", Language.get("退出程序"));
-                    Assert.True(s.Printed("tip=\"退出程序\""));
-                }
-                finally
-                {
-                    Language.init_cn();
-                }
+                s.Do(TwoModels, "screen");
+                Assert.Equal("en", Language.language);
+                Assert.True(s.Printed("tip=\"Save the current scene to the server\""));
+                Assert.True(s.Printed("img=MainMenuTop_Save_01_en"));
+                Assert.Contains(s.Server.Requests, r => r.Contains("/AssetBundles/BundleLib_EN.json"));
+                // a text with no English line stays as written
+                Assert.Equal("退出程序", Language.get("退出程序"));
+                Assert.True(s.Printed("tip=\"退出程序\""));
             }
         }
 
