@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -28,6 +30,7 @@ namespace Dranonor.Player
         {
             CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+            FreshProgram();
             Server = new Dranonor.Server.BackEnd(serverData);
             string host = "127.0.0.1:" + Server.Port;
             Host.AbsoluteURL = "http://" + host + "/index.html";
@@ -45,6 +48,43 @@ namespace Dranonor.Player
             Host.PageCall += page;
             Host.QuitRequested = false;
             Scenes.RegisterAll();
+        }
+
+        // A run is a fresh start of the program (a page load): its static fields as they were before the first run.
+        static Dictionary<FieldInfo, object> fresh;
+
+        static void FreshProgram()
+        {
+            if (fresh == null)
+            {
+                IEnumerable<Type> types = typeof(Dranonor.BaseObject).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters);
+                foreach (Type t in types)
+                {
+                    RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+                }
+                fresh = types.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    .Where(f => !f.IsLiteral && !f.IsInitOnly).ToDictionary(f => f, f => Copy(f.GetValue(null)));
+                return;
+            }
+            foreach (KeyValuePair<FieldInfo, object> field in fresh)
+            {
+                field.Key.SetValue(null, Copy(field.Value));
+            }
+        }
+
+        // collections are copied, so the first run's contents stay as they were
+        static object Copy(object value)
+        {
+            if (value is Array array)
+            {
+                return array.Clone();
+            }
+            Type type = value == null ? null : value.GetType();
+            if (type != null && type.IsGenericType && value is System.Collections.IEnumerable && !(value is string))
+            {
+                return Activator.CreateInstance(type, value);
+            }
+            return value;
         }
 
         public void Start(string scene)

@@ -70,6 +70,25 @@ namespace Dranonor.Tests
             s.Do("click " + Ctl(item));
         }
 
+        static string Ui(string text)
+        {
+            Host.UIElement e = Host.UIElements().Last(u => u.text == text);
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.#} {1:0.#}", e.screenRect.center.x, Screen.height - e.screenRect.center.y);
+        }
+
+        static string Ctl2(string text)
+        {
+            DrawnControl c = Host.DrawnControls.Last(d => d.Text == text);
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.#} {1:0.#}", c.Rect.center.x, c.Rect.center.y);
+        }
+
+        // Drags SimpleHandle's handle (by its image) by the given pixels.
+        static void Handle(Session s, string image, float dx, float dy)
+        {
+            Rect r = Host.DrawnControls.First(d => d.Owner == "SimpleHandle" && d.Image == image).Rect;
+            s.Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag {0} {1} {2} {3}", r.center.x, r.center.y, r.center.x + dx, r.center.y + dy));
+        }
+
         static string Saved()
         {
             return SceneLoader.Instance.SaveJson();
@@ -196,7 +215,7 @@ namespace Dranonor.Tests
         }
 
         [Fact]
-        public void J33_ModelPlacedAndDraggedDoorOnAWallBuildingCreated()
+        public void J33_ModelPlacedAndDraggedDoorPutOnAWall()
         {
             using (var s = Edit2D())
             {
@@ -212,13 +231,12 @@ namespace Dranonor.Tests
                 Assert.Equal("CreateDoorOrWinState", CurState);
                 s.Do("mouse " + At(0, -1.9f), "mouse " + At(0, -2), "click " + At(0, -2));
                 Assert.Single(ObjectManager.Instance.FindAllObjectByType<DoorOrWindow>());
-                s.Do("key Escape", "key Space"); // in 3D the selection's handle lifts it
                 Vector3 at = man.transform.position;
-                s.Do("click " + At3(at.x, 0.9f, at.z) + " 1", "click " + At3(at.x, 0.9f, at.z)); // right click clears the door's selection
+                s.Do("key Escape", "click " + At(at.x, at.z) + " 1", "click " + At(at.x, at.z)); // right click clears the door's selection
                 Assert.Equal(new[] { man.gameObject }, Selector.Instance.SelectedList);
-                DrawnControl up = Host.DrawnControls.First(d => d.Owner == "SimpleHandle" && d.Kind == "RepeatButton");
-                s.Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag {0} {1} {0} {2}", up.Rect.center.x, up.Rect.center.y, up.Rect.center.y - 40));
-                Assert.True(man.transform.position.y > at.y + 0.1f);
+                Quaternion rot = man.transform.rotation;
+                Handle(s, "rot", 40, 0); // the selection's handle (2D) turns it
+                Assert.True(Quaternion.Angle(rot, man.transform.rotation) > 5);
             }
         }
 
@@ -316,6 +334,28 @@ namespace Dranonor.Tests
                 Assert.Equal("DrawRectWallState", CurState);
                 Click(s, 2, 1);
                 Assert.Equal(4, Plan.wallList.Count);
+            }
+        }
+
+        [Fact]
+        public void J34_BaseMapPanelHoldsTheStatesAndEntersSetMapInfoState()
+        {
+            using (var s = Start())
+            {
+                s.Do(Param, Empty, "wait 3", "page SetBaseMap http://127.0.0.1:" + s.Server.Port + "/userimage/user01/CustomTexture/wood.jpg", "wait 1");
+                Assert.True(BaseMapPanel.Instance.gameObject.activeSelf);
+                Assert.Equal("SelectState", CurState);
+                s.Do("click " + Ui("比例与对齐")); // scale and alignment of the map
+                Assert.Equal("SetMapInfoState", CurState);
+                s.Do("click " + Ctl2("返回参考图"));
+                Assert.Equal("SelectState", CurState);
+                s.Do("click " + Ui("测距")); // measuring holds the editor's states (BaseMapDistance.OnEnable)
+                Assert.Null(StateManager.Instance.CurState);
+                Assert.False(Selector.Instance.enabled);
+                s.Do("click " + Ctl2("返回")); // the measuring tool's back button shows the panel again
+                s.Do("click " + Ui("关闭")); // closing the panel gives the states back (OnDisable)
+                Assert.Equal("SelectState", CurState);
+                Assert.True(Selector.Instance.enabled);
             }
         }
 

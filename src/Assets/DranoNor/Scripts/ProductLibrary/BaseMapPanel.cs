@@ -183,6 +183,7 @@ namespace Dranonor
             }
             BaseMapObject.SetActive(true);
             enabled = false;
+            distance.enabled = true;
             distance.Show();
         }
     }
