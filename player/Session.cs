@@ -91,6 +91,7 @@ namespace Dranonor.Player
         {
             Host.ReleaseAll();
             Host.ClearScene();
+            Host.ForgetAssets();
             Host.LoadScene(scene);
             Frames(1);
         }

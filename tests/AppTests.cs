@@ -5,7 +5,7 @@ using Xunit;
 namespace Dranonor.Tests
 {
     // J1-J6: the page and the apps, from the player's start.
-    public class AppTests
+    public class AppTests : IClassFixture<Broker>
     {
         const string Param = "page SetSceneParam {\"id\":\"S1\",\"name\":\"demo\",\"userid\":\"user01\",\"stype\":\"mmd\",\"hostIP\":\"127.0.0.1\",\"language\":\"cn\"}";
         // a building and, outdoors, a desk and a cabinet from the model library

@@ -53,6 +53,12 @@ namespace UnityEngine
             Screen.height = height;
         }
 
+        // A new run of the program: loaded assets are forgotten.
+        public static void ForgetAssets()
+        {
+            Resources.Forget();
+        }
+
         // Lets go of every key and button still held, so a new run starts with none.
         public static void ReleaseAll()
         {

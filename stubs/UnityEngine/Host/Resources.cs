@@ -127,6 +127,13 @@ namespace UnityEngine
             return new AsyncOperation();
         }
 
+        // A new run of the program loads its assets afresh.
+        internal static void Forget()
+        {
+            s_Cache.Clear();
+            AssetView.Forget();
+        }
+
         private static Object Cached(string key, Func<Object> load)
         {
             Object o;
@@ -179,6 +186,15 @@ namespace UnityEngine
             public GameObject Root;
             public Func<string, Type, Object> Assets;
             public readonly List<KeyValuePair<Component, JsonElement>> Fields = new List<KeyValuePair<Component, JsonElement>>();
+        }
+
+        internal static void Forget()
+        {
+            if (s_Holder != null)
+            {
+                Object.DestroyImmediate(s_Holder);
+            }
+            s_Holder = null;
         }
 
         private static Transform Holder
