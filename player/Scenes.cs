@@ -66,6 +66,7 @@ namespace Dranonor.Player
                 Add(child, state);
             }
             Add(states, "StateManager");
+            Handle();
             Add(new GameObject("Ground"), "Ground");
             Add(new GameObject("WebCall"), "WebCall");
             Add(new GameObject(app), app);
@@ -112,6 +113,55 @@ namespace Dranonor.Player
             compass._3D = new GameObject("3D").transform;
             compass._2D.parent = compass._3D.parent = go.transform;
             go.SetActive(true);
+        }
+
+        // The selection's 3-axis handle (CtrlHandle; the mini menus' Edit shows it): its own camera far below the scene, looking at
+        // the handle's parts on the "CtrlHandle" layer (cubes: axes, move and scale ends, the centre, rotation markers; the orbit
+        // planes it shows over a rotation marker carry no collider) and its three cursors.
+        static void Handle()
+        {
+            GameObject go = new GameObject("CtrlHandle");
+            CtrlHandle handle = go.AddComponent<CtrlHandle>();
+            handle.cam = new GameObject("CtrlHandleCamera").AddComponent<Camera>();
+            handle.cam.transform.position = new Vector3(0, -1000, 0);
+            handle.handles = new GameObject("Handles");
+            handle.handles.transform.parent = go.transform;
+            handle.moveCursorIcon = new Texture2D(32, 32);
+            handle.zoomCursorIcon = new Texture2D(32, 32);
+            handle.rotCursorIcon = new Texture2D(32, 32);
+            Vector3[] axes = { Vector3.right, Vector3.up, Vector3.forward };
+            for (int i = 0; i < 3; i++)
+            {
+                Vector3 a = axes[i], ring = (axes[(i + 1) % 3] + axes[(i + 2) % 3]) * 0.6f;
+                string n = "XYZ".Substring(i, 1);
+                HandlePart(handle.handles, "Axis", n, a * 0.5f, a + (Vector3.one - a) * 0.04f);
+                HandlePart(handle.handles, "Move", "Move" + n, a * 1.1f, Vector3.one * 0.15f);
+                HandlePart(handle.handles, "Zoom", "Zoom" + n, a * 0.75f, Vector3.one * 0.12f);
+                HandlePart(handle.handles, "Rot", "Rot" + n, ring, Vector3.one * 0.12f);
+                new GameObject("Plane" + n).transform.parent = Group(handle.handles, "Plane");
+            }
+            HandlePart(handle.handles, "Zoom", "ZoomXYZ", Vector3.zero, Vector3.one * 0.2f);
+        }
+
+        static void HandlePart(GameObject handles, string group, string name, Vector3 position, Vector3 size)
+        {
+            GameObject part = GameObject.CreatePrimitive(PrimitiveType.Cube);
+            part.name = name;
+            part.layer = LayerMask.NameToLayer("CtrlHandle");
+            part.transform.parent = Group(handles, group);
+            part.transform.localPosition = position;
+            part.GetComponent<BoxCollider>().size = size; // the part keeps scale 1: its highlight scales it to 1.4 and back to 1
+        }
+
+        static Transform Group(GameObject handles, string name)
+        {
+            Transform group = handles.transform.Find(name);
+            if (group == null)
+            {
+                group = new GameObject(name).transform;
+                group.parent = handles.transform;
+            }
+            return group;
         }
 
         // The loading screen: a bar, its percentage and a tip.

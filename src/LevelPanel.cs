@@ -265,7 +265,7 @@ namespace Dranonor
                     PlanPanel.Instance.enabled = !PlanPanel.Instance.enabled;
                 }
 
-                if (GUI.Button(new Rect(x, 10, panelWidth - x, backgroundStyle.normal.background.height - 20), string.Empty, selectFlowTouchBtnStyle))
+                if (!bEditMode && GUI.Button(new Rect(x, 10, panelWidth - x, backgroundStyle.normal.background.height - 20), string.Empty, selectFlowTouchBtnStyle))
                 {
                     PlanPanel.Instance.enabled = !PlanPanel.Instance.enabled;
                 }

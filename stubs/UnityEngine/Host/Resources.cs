@@ -4,6 +4,7 @@
 //    "components":[{"type":"MeshRenderer","fields":{"sharedMaterials":["Wood"]}},
 //                  {"type":"Dranonor.DoorCtrl","fields":{"leaf":{"ref":"Leaf"},"label":{"ref":"Leaf/Label","type":"TextMesh"},"size":[1,2,0.1]}}],
 //    "children":[{"name":"Leaf","components":[]}]}
+// Art: a blank placeholder, 2x2 unless a PNG file at its path gives its size (GUI/LevelPanel/*.png: blank, sized for its layout).
 // "primitive" (optional) makes the object with GameObject.CreatePrimitive. A component entry sets the object's component of
 // that type if it has one, else adds it; types are found by full or simple name in all loaded assemblies. Field or property
 // values: numbers, bools, strings, enums by name or number; vectors/quaternions/colors/rects as arrays of numbers; arrays and
@@ -89,7 +90,7 @@ namespace UnityEngine
                     string file = FindText(path);
                     return file == null ? null : new TextAsset(Path.GetFileName(path), File.ReadAllBytes(file));
                 }
-                return AssetView.Placeholder(type, Path.GetFileName(path));
+                return AssetView.Placeholder(type, Path.GetFileName(path), FindFile(path, ".png"));
             });
         }
 
@@ -437,19 +438,23 @@ namespace UnityEngine
             return found;
         }
 
-        // Blank art of the asked type (never null for art): a 2x2 texture, a sprite over one, a Standard material...
-        internal static Object Placeholder(Type type, string name)
+        // Blank art of the asked type (never null for art): a 2x2 texture (or the size in the art file's PNG header), a sprite over one, a Standard material...
+        internal static Object Placeholder(Type type, string name, string file = null)
         {
             Object o;
+            byte[] png = file != null ? File.ReadAllBytes(file) : new byte[0];
+            bool sized = png.Length >= 24 && png[1] == 'P' && png[2] == 'N' && png[3] == 'G';
+            int w = sized ? (png[16] << 24) | (png[17] << 16) | (png[18] << 8) | png[19] : 2;
+            int h = sized ? (png[20] << 24) | (png[21] << 16) | (png[22] << 8) | png[23] : 2;
             if (type == typeof(Texture2D) || type == typeof(Texture))
             {
-                o = new Texture2D(2, 2);
+                o = new Texture2D(w, h);
             }
             else if (type == typeof(Sprite))
             {
-                Texture2D tex = new Texture2D(2, 2);
+                Texture2D tex = new Texture2D(w, h);
                 tex.name = name;
-                o = Sprite.Create(tex, new Rect(0f, 0f, 2f, 2f), new Vector2(0.5f, 0.5f));
+                o = Sprite.Create(tex, new Rect(0f, 0f, w, h), new Vector2(0.5f, 0.5f));
             }
             else if (type == typeof(Material))
             {

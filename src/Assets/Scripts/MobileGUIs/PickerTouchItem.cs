@@ -97,7 +97,7 @@ namespace Dranonor
                 else
                 {
                     itemContentViewRect.anchoredPosition = new Vector2(curX, newY);
-                    ScroolPicker.Instance.setScroolBarProgressValue(gesture.DeltaMove.y / pickerContentOffset);
+                    ScroolPicker.Instance.setScroolBarProgressValue((newY + itemContentViewHeight / 2) / pickerContentOffset);
                 }  
             }
         }

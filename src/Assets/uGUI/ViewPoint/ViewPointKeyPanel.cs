@@ -43,7 +43,7 @@ namespace Dranonor
         public void ShowPanel(ViewPointAnim anim)
         {
             keyPanel.SetActive(true);
-            keyPanel.GetComponent<RectTransform>().position = new Vector2(Screen.width - CatalogPanel.Instance.PanelWidth - 170, Screen.height - MainPanel.Instance.PanelHeight - 460);
+            keyPanel.GetComponent<RectTransform>().position = new Vector2(Screen.width - CatalogPanel.Instance.PanelWidth - 170, Screen.height - (MainPanel.Instance ? MainPanel.Instance.PanelHeight : 0) - 460);
             ViewPointAnimManager.Instance.curKeyIdx = -1;
             ViewPointAnimManager.Instance.focusKeyIdx = -1;
 
@@ -161,7 +161,7 @@ namespace Dranonor
             GameObject go = Instantiate(buttonPrefab);
             go.transform.SetParent(itemsTrans);
             if (idx != -1)
-                go.transform.SetSiblingIndex(idx + 1);
+                go.transform.SetSiblingIndex(idx);
 
             ViewPointKeyButton btn = go.GetComponent<ViewPointKeyButton>();
             if (btn == null)

@@ -2,6 +2,7 @@ namespace Dranonor
 {
     using UnityEngine;
     using UnityEngine.EventSystems;
+    using System.Collections.Generic;
 
     public class SelectState : MonoBehaviour
     {
@@ -47,6 +48,47 @@ namespace Dranonor
                 ToolBoxPanel.Instance.CurrentStage = -1;
             }
             PickManager.Instance.OnMouseClick += OnRightClick;
+            CtrlHandle.Instance.BeginDrag += OnHandleBegin;
+            CtrlHandle.Instance.UpdateDrag += OnHandleDrag;
+            CtrlHandle.Instance.EndDrag += OnHandleEnd;
+        }
+
+        // CtrlHandle's drags: the selection follows the handle, and the release leaves one command to undo.
+        private List<Vector3> handlePoss, handleScales;
+        private List<Quaternion> handleRots;
+
+        void OnHandleBegin(List<GameObject> objs, CtrlHandle.TransMode mode, CtrlHandle.TransParam param, Transform referTrans)
+        {
+            handlePoss = objs.ConvertAll(o => o.transform.position);
+            handleRots = objs.ConvertAll(o => o.transform.rotation);
+            handleScales = objs.ConvertAll(o => o.transform.localScale);
+        }
+
+        void OnHandleDrag(List<GameObject> objs, CtrlHandle.TransMode mode, CtrlHandle.TransParam param, Transform referTrans)
+        {
+            BaseCommand cmd = HandleCommand(objs, mode, param, referTrans);
+            if (cmd != null) cmd.Execute();
+        }
+
+        void OnHandleEnd(List<GameObject> objs, CtrlHandle.TransMode mode, CtrlHandle.TransParam param, Transform referTrans)
+        {
+            BaseCommand cmd = HandleCommand(objs, mode, param, referTrans);
+            if (cmd != null) CommandManager.Instance.Execute(cmd);
+        }
+
+        BaseCommand HandleCommand(List<GameObject> objs, CtrlHandle.TransMode mode, CtrlHandle.TransParam param, Transform referTrans)
+        {
+            switch (mode)
+            {
+                case CtrlHandle.TransMode.Move:
+                    for (int i = 0; i < objs.Count; i++) objs[i].transform.position = handlePoss[i];
+                    return new CmdMovePositon(objs, referTrans.TransformDirection(param.offset));
+                case CtrlHandle.TransMode.Rot:
+                    return new CmdRotation1(objs, handleRots, handlePoss, param.point, param.axis, param.angle);
+                case CtrlHandle.TransMode.Zoom:
+                    return new CmdScale1(objs, handleScales, param.zoom);
+            }
+            return null;
         }
 
         //创建新物体的时候调用，把新物体添加到可选物体列表里面。
@@ -111,6 +153,12 @@ namespace Dranonor
             if (Selector.Instance) Selector.Instance.enabled = false;
             if (PromptPanel.Instance) PromptPanel.Instance.ShowImage(PromptImageType.Hide);
             if (PickManager.Instance) PickManager.Instance.OnMouseClick -= OnRightClick;
+            if (CtrlHandle.Instance)
+            {
+                CtrlHandle.Instance.BeginDrag -= OnHandleBegin;
+                CtrlHandle.Instance.UpdateDrag -= OnHandleDrag;
+                CtrlHandle.Instance.EndDrag -= OnHandleEnd;
+            }
         }
 
         void Update()

@@ -400,6 +400,10 @@ namespace Dranonor
                     {
                         InfoPushPanel.Instance.ShowInfo("请先保存场景", 3);
                     }
+                    else
+                    {
+                        vpPanel.GetComponent<ViewPointPanel>().ShowPanel();
+                    }
 
 
                     break;
