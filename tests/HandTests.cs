@@ -81,6 +81,9 @@ namespace Dranonor.Tests
                 Assert.Equal("FillPipeLineState", CurState);
                 Click(s, -3, -1); // nothing there: the pipeline is drawn from here
                 Assert.Equal("DrawPipeLineState", CurState);
+                Click(s, -2, -1, 1); // right click with only the first point: no pipeline
+                Assert.Empty(All<PipeLine>());
+                Click(s, -3, -1);
                 Click(s, 0, -1);
                 Click(s, 0, 2);
                 Click(s, 1, 2, 1); // right click ends it at the last click
@@ -173,6 +176,21 @@ namespace Dranonor.Tests
                 float y = one.transform.position.y;
                 s.Do("drag " + Pt(up.center.x, up.center.y) + " " + Pt(up.center.x, up.center.y - 40));
                 Assert.True(one.transform.position.y > y + 0.1f, one.transform.position.ToString());
+
+                s.Do("key Space", "frames 2", "click 34 341"); // 2D, a rectangle room, a door on its south wall
+                Click(s, 3, -2);
+                Click(s, 7, 2);
+                s.Do("key Escape");
+                Catalog(s, 1, "门", "单开门");
+                s.Do("mouse " + At(5, -1.9f), "mouse " + At(5, -2), "click " + At(5, -2));
+                DoorOrWindow door = ObjectManager.Instance.FindAllObjectByType<DoorOrWindow>().Single();
+                Vector3 doorAt = door.transform.position;
+                s.Do("drag " + At(5, -2) + " " + At(5, 0)); // off every wall: it goes back
+                Assert.True((door.transform.position - doorAt).magnitude < 0.05f, door.transform.position.ToString());
+                s.Do("drag " + At(5, -2) + " " + At(6, -2));
+                Assert.InRange(door.transform.position.x, 5.6f, 6.4f);
+                Assert.InRange(door.transform.position.z, -2.1f, -1.9f);
+                Assert.Equal("SelectState", CurState);
             }
         }
     }

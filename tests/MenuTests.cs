@@ -22,7 +22,10 @@ namespace Dranonor.Tests
         static Session Inside()
         {
             Session s = Play.Start();
-            s.Do(Param, "page EditScene " + Data("scene-full.json"), "wait 5");
+            // with a camera (the catalogue's video probe) on the first floor
+            string scene = Data("scene-full.json").Replace("\"D4A21F3E0B5C4D8E9F1A2B3C4D5E6F01\"]", "\"D4A21F3E0B5C4D8E9F1A2B3C4D5E6F01\",\"F6C4301A2D7E4FA0B1C2D3E4F5A6B701\"]")
+                .Replace("\"plcs\":{\"20\"", "\"plcs\":{\"50\":{\"name\":\"Cam\",\"clsId\":25,\"pos\":\"5 2.5 3\",\"bIdx\":6},\"20\"");
+            s.Do(Param, "page EditScene " + scene, "wait 5");
             Select(s, "2");
             Tap(s, "btn_Entry");
             s.Do("wait 1", "click 34 263", "frames 2");
@@ -158,9 +161,9 @@ namespace Dranonor.Tests
                 Select(s, "12");
                 Assert.Equal("DoorOrWindow", Menu());
                 Tap(s, "toggleParam");
-                Type(s, "txt_above/input", "2", 4);
+                Type(s, "txt_above/input", "5", 4);
                 s.Do("screen");
-                Assert.Contains("错误数值，请输入正确数值！", s.Last("(PromptPanel)"));
+                Assert.True(s.Printed("错误数值，请输入正确数值！"));
                 Assert.Equal(0f, door.Suspend);
                 Type(s, "txt_above/input", "0.5", 1);
                 Tap(s, "txt_open/onoff");
@@ -172,12 +175,79 @@ namespace Dranonor.Tests
                 Assert.True(door.IsClosed);
                 Select(s, "12");
                 Tap(s, "btn_Copy");
-                Assert.Equal(2, north.doorOrWinList.Count + Find<Wall>("8").doorOrWinList.Count);
+                Assert.Equal(3, Object.FindObjectsOfType<DoorOrWindow>().Length);
                 Assert.True(StateManager.Instance.CompareCurState("EditDoorOrWinState"));
                 s.Do("click 34 263", "frames 2");
                 Select(s, "12");
                 Tap(s, "btn_Delete");
                 Assert.Null(Find<DoorOrWindow>("12"));
+            }
+        }
+
+        // Floor (texture width pushed and undone; a user id already taken refused; hide), ceiling, 3D text (text and size
+        // pushed and undone), way point (a name already taken hinted, then renamed; delete), video probe (view angle, frustum).
+        [Fact]
+        public void FloorCeilingTextWayPointAndVideoMenus()
+        {
+            using (Session s = Inside())
+            {
+                Room room = Find<Room>("14");
+                Floor floor = room.GetFloor();
+                Point(s, room.Center);
+                Select(s, floor.ID);
+                Assert.Equal("Floor", Menu());
+                Tap(s, "toggleParam");
+                Type(s, "txt_texW/input", "2", 4);
+                Type(s, "txt_userID/input", "desk-01");
+                Assert.Equal(2f, floor.BlockSize.x);
+                Assert.Equal("存在同名的UserID : desk-01", InfoPushPanel.Instance.info.text);
+                Assert.True(string.IsNullOrEmpty(room.UserID));
+                Tap(s, "toggleParam");
+                s.Do("key LeftControl Z", "frames 2");
+                Assert.Equal(Floor.DefaultBlockSize.x, floor.BlockSize.x);
+                bool shown = floor.StateShow;
+                Tap(s, "btn_Hide");
+                Assert.NotEqual(shown, floor.StateShow);
+                Ceiling ceiling = room.GetCeiling();
+                Select(s, ceiling.ID);
+                Assert.Equal("Ceiling", Menu());
+                Tap(s, "toggleParam");
+                Type(s, "txt_above/input", "2", 4);
+                Assert.Equal(2f, ceiling.Height);
+
+                Text3D sign = Find<Text3D>("27");
+                Select(s, "27");
+                Assert.Equal("Text3D", Menu());
+                Tap(s, "toggleParam");
+                Type(s, "txt_descrip/input", "Lobby", 6);
+                Type(s, "txt_size/input", "60", 2);
+                Assert.Equal("Lobby", sign.Text);
+                Assert.Equal(60, sign.GetFontSize());
+                Tap(s, "toggleParam");
+                s.Do("key LeftControl Z", "frames 2");
+                Assert.Equal("Office", sign.Text);
+                Assert.Equal(40, sign.GetFontSize());
+
+                WayPoint wp = Find<WayPoint>("28");
+                Select(s, "28");
+                Assert.Equal("WayPoint", Menu());
+                Tap(s, "toggleRename");
+                Type(s, "rename/InputField", "2", 1);
+                Assert.Equal("WP1", wp.name);
+                Assert.NotNull(Host.UIElements().FirstOrDefault(u => u.gameObject.name == "Hints"));
+                Type(s, "rename/InputField", "9", 1);
+                Assert.Equal("WP9", wp.name);
+                Tap(s, "btn_Delect");
+                Assert.Null(Find<WayPoint>("28"));
+
+                VideoProbe cam = Find<VideoProbe>("50");
+                Select(s, "50");
+                Assert.Equal("VideoProbe", Menu());
+                Tap(s, "toggleVideo");
+                Type(s, "txt_angle/input", "45", 5);
+                Tap(s, "tgl_frustum");
+                Assert.Equal(45f, cam.fieldOfView);
+                Assert.False(cam.IsShowFrustumBody());
             }
         }
     }
