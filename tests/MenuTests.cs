@@ -233,7 +233,7 @@ namespace Dranonor.Tests
                 Assert.Equal("WayPoint", Menu());
                 Tap(s, "toggleRename");
                 Type(s, "rename/InputField", "2", 1);
-                Assert.Equal("WP1", wp.name);
+                Assert.Equal("WP", wp.name);   // renamed at each key: "WP", then "WP2" is taken
                 Assert.NotNull(Host.UIElements().FirstOrDefault(u => u.gameObject.name == "Hints"));
                 Type(s, "rename/InputField", "9", 1);
                 Assert.Equal("WP9", wp.name);
@@ -248,6 +248,56 @@ namespace Dranonor.Tests
                 Tap(s, "tgl_frustum");
                 Assert.Equal(45f, cam.fieldOfView);
                 Assert.False(cam.IsShowFrustumBody());
+            }
+        }
+
+        // Route (a point deleted; the line deleted and undone), pipeline (section radius pushed on closing and undone), leak-water
+        // line (a segment's alarm length: a non-number left alone, a number pushed and undone; then a route's menu stays its own).
+        [Fact]
+        public void RoutePipelineAndLeakLineMenus()
+        {
+            using (Session s = Inside())
+            {
+                Route route = Find<Route>("24");
+                Select(s, route.PipePoints[1].ID);
+                Assert.Equal("Loft", Menu());
+                Tap(s, "btn_Delete");
+                Assert.Equal(2, route.PipePoints.Count);
+                Select(s, "24");
+                Tap(s, "btn_Delete");
+                Assert.Null(Find<Route>("24"));
+                s.Do("key LeftControl Z", "frames 2");
+                Assert.NotNull(Find<Route>("24"));
+
+                PipeLine pipe = Find<PipeLine>("25");
+                Select(s, "25");
+                Assert.Equal("PipeLine", Menu());
+                Tap(s, "toggleParam");
+                Type(s, "txt_R/input", "0.3", 3);
+                Assert.Equal(0.3f, pipe.SectionRadius, 3);
+                Tap(s, "toggleParam");
+                s.Do("key LeftControl Z", "frames 2");
+                Assert.Equal(0.1f, pipe.SectionRadius, 3);
+
+                LeakWaterLine leak = Find<LeakWaterLine>("26");
+                Select(s, "26");
+                Assert.Equal("Loft", Menu());
+                leak.SelectSegment(1);   // (nothing in the program calls it: a click on a segment of the selected line would)
+                s.Do("frames 3");
+                Assert.Equal("LeakWaterLine", Menu());
+                Tap(s, "toggleParam");
+                Type(s, "txt_warmlen/input", "x", 4);
+                Tap(s, "toggleParam");
+                Assert.Equal(4f, leak.GetAlarmLengthBySegIndex(1));
+                Tap(s, "toggleParam");
+                Type(s, "txt_warmlen/input", "5", 4);
+                Tap(s, "toggleParam");
+                Assert.Equal(5f, leak.GetAlarmLengthBySegIndex(1));
+                s.Do("key LeftControl Z", "frames 2");
+                Assert.Equal(4f, leak.GetAlarmLengthBySegIndex(1));
+                Select(s, "24");
+                s.Do("frames 3");
+                Assert.Equal("Loft", Menu());
             }
         }
     }
