@@ -113,9 +113,12 @@ namespace Dranonor.Tests
                 Assert.Equal("SelectState", CurState);
                 Assert.Contains("wood.jpg", route.TextureBundleID);
                 Assert.Null(pipe.TextureBundleID);
+                string saved = s.Last("\"pipeLines\"");
+                Assert.Contains("\"secTp\":\"Square\"", saved);
+                Assert.Contains("CustomTexture/wood.jpg", saved);
             }
         }
-    
+
         [Fact]
         public void J33_BatchCopiesTextWayPointsHandleAndDoorMoved()
         {
@@ -131,7 +134,8 @@ namespace Dranonor.Tests
                 Click(s, -2, 0);
                 s.Do("click " + Ui("Batch"), "mouse " + At(1, 0), "frames 2", "click " + At(1, 0));
                 Placement[] copies = ObjectManager.Instance.FindAllObjectByType<Placement>().ToArray();
-                Assert.True(copies.Length > 1, "copies " + copies.Length);
+                Assert.InRange(copies.Length, 6, 7); // 3 m at the model's 0.5 m width (its root's box collider)
+                Assert.False(s.Printed("exception"));
                 Assert.True(man == null);
                 Assert.Equal(copies.Length, Selector.Instance.SelectedList.Count);
 

@@ -47,8 +47,6 @@ namespace Dranonor.Tests
         // clicks the shown MiniMenu control whose path ends with `path`
         static void Tap(Session s, string path)
         {
-            var all = Host.UIElements();
-            if (!all.Any(u => Named(u.gameObject.transform).EndsWith("/" + path) && Named(u.gameObject.transform).Contains("MiniMenuPanel/"))) throw new System.Exception(string.Join("\n", all.Select(u => Named(u.gameObject.transform) + " " + u.screenRect)));
             Host.UIElement e = Host.UIElements().Last(u => Named(u.gameObject.transform).EndsWith("/" + path) && Named(u.gameObject.transform).Contains("MiniMenuPanel/"));
             Rect r = e.screenRect;
             s.Do("click " + (int)r.center.x + " " + (int)(Screen.height - r.center.y), "frames 1");
