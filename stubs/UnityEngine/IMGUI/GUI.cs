@@ -470,35 +470,11 @@ namespace UnityEngine
         {
             int id = GUIUtility.GetControlID(FocusType.Passive);
             Event e = Event.current;
-            bool follow = false;
-            switch (e.type)
+            if (e.type == EventType.Repaint)
             {
-                case EventType.MouseDown:
-                    if (enabled && Hit(position))
-                    {
-                        GUIUtility.hotControl = id;
-                        follow = true;
-                        e.Use();
-                    }
-                    break;
-                case EventType.MouseDrag:
-                    if (GUIUtility.hotControl == id)
-                    {
-                        follow = true;
-                        e.Use();
-                    }
-                    break;
-                case EventType.MouseUp:
-                    if (GUIUtility.hotControl == id)
-                    {
-                        GUIUtility.hotControl = 0;
-                        e.Use();
-                    }
-                    break;
-                case EventType.Repaint:
-                    Record("Slider", position, GUIContent.none, slider, value.ToString("0.###", CultureInfo.InvariantCulture));
-                    break;
+                Record("Slider", position, GUIContent.none, slider, value.ToString("0.###", CultureInfo.InvariantCulture));
             }
+            bool follow = Dragged(id, position, e);
             if (follow)
             {
                 float thumbWidth = thumb != null && thumb.fixedWidth > 0 ? thumb.fixedWidth : 10;
@@ -512,6 +488,37 @@ namespace UnityEngine
                 value = newValue;
             }
             return value;
+        }
+
+        // A dragged control (slider, scrollbar): a press inside takes the mouse and the control follows it until the release.
+        private static bool Dragged(int id, Rect position, Event e)
+        {
+            switch (e.type)
+            {
+                case EventType.MouseDown:
+                    if (enabled && Hit(position))
+                    {
+                        GUIUtility.hotControl = id;
+                        e.Use();
+                        return true;
+                    }
+                    break;
+                case EventType.MouseDrag:
+                    if (GUIUtility.hotControl == id)
+                    {
+                        e.Use();
+                        return true;
+                    }
+                    break;
+                case EventType.MouseUp:
+                    if (GUIUtility.hotControl == id)
+                    {
+                        GUIUtility.hotControl = 0;
+                        e.Use();
+                    }
+                    break;
+            }
+            return false;
         }
 
         public static float HorizontalScrollbar(Rect position, float value, float size, float leftValue, float rightValue)
@@ -537,35 +544,15 @@ namespace UnityEngine
             float thumbStart = maxValue > start ? (value - start) / (maxValue - start) * (length - thumb) : 0;
             Vector2 local = ScreenToLocal(e.screenMousePosition);
             float mouse = horizontal ? local.x - position.x : local.y - position.y;
-            bool follow = false;
-            switch (e.type)
+            if (e.type == EventType.Repaint)
             {
-                case EventType.MouseDown:
-                    if (enabled && Hit(position))
-                    {
-                        GUIUtility.hotControl = id;
-                        s_DragOffset = mouse >= thumbStart && mouse < thumbStart + thumb ? mouse - thumbStart : thumb / 2;
-                        follow = true;
-                        e.Use();
-                    }
-                    break;
-                case EventType.MouseDrag:
-                    if (GUIUtility.hotControl == id)
-                    {
-                        follow = true;
-                        e.Use();
-                    }
-                    break;
-                case EventType.MouseUp:
-                    if (GUIUtility.hotControl == id)
-                    {
-                        GUIUtility.hotControl = 0;
-                        e.Use();
-                    }
-                    break;
-                case EventType.Repaint:
-                    Record("Scrollbar", position, GUIContent.none, style, value.ToString("0.###", CultureInfo.InvariantCulture));
-                    break;
+                Record("Scrollbar", position, GUIContent.none, style, value.ToString("0.###", CultureInfo.InvariantCulture));
+            }
+            bool pressed = e.type == EventType.MouseDown;
+            bool follow = Dragged(id, position, e);
+            if (follow && pressed)
+            {
+                s_DragOffset = mouse >= thumbStart && mouse < thumbStart + thumb ? mouse - thumbStart : thumb / 2;
             }
             if (follow && length > thumb)
             {
