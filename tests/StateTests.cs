@@ -381,9 +381,21 @@ namespace Dranonor.Tests
                 s.Do("drag " + At(4, -1) + " " + At(2.5f, 1)); // from outside, a rectangle around the east wall's middle
                 Assert.Contains(east.gameObject, Selector.Instance.SelectedList);
                 Assert.DoesNotContain(south.gameObject, Selector.Instance.SelectedList);
-                s.Do("key Delete");
-                Assert.Equal(3, Plan.wallList.Count);
+                s.Do("keydown LeftControl");
+                Click(s, 0, -2);
+                s.Do("keyup LeftControl");
+                Room room = Plan.roomList.Single(r => r.ShouldBuild);
+                s.Do("key Delete"); // two walls of the room together: the room goes with them, and undo brings all back
+                Assert.Equal(2, Plan.wallList.Count);
                 Assert.True(east == null);
+                Assert.DoesNotContain(Plan.roomList, r => r.ShouldBuild);
+                s.Do("key LeftControl Z");
+                Assert.Equal(4, Plan.wallList.Count);
+                Assert.Equal(room.ID, Plan.roomList.Single(r => r.ShouldBuild).ID);
+                s.Do("key LeftControl Y");
+                Assert.Equal(2, Plan.wallList.Count);
+                Assert.DoesNotContain(Plan.roomList, r => r.ShouldBuild);
+                Assert.False(s.Printed("exception") || s.Printed("error:"));
             }
         }
     }

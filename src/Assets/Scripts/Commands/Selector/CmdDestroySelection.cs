@@ -12,6 +12,8 @@ namespace Dranonor
 
         private List<BaseCommand> mCmds = new List<BaseCommand>();
 
+        private bool mGenerateRooms;
+
         public CmdDestroySelection()
         {
             for (int i = 0; i < Selector.Instance.SelectedList.Count; ++i)
@@ -30,12 +32,12 @@ namespace Dranonor
                 if (bo.CompareTag("Wall"))
                 {
                     mCmds.Add(new CmdDestroyWall(bo.ID));
-                    mCmds.Add(new CmdGenerateAllRooms(bo.ParentObject));
+                    mGenerateRooms = true;
                 }
                 else if (bo.CompareTag("WallCorner"))
                 {
                     mCmds.Add(new CmdDestroyWallCorner(bo.ID));
-                    mCmds.Add(new CmdGenerateAllRooms(bo.ParentObject));
+                    mGenerateRooms = true;
                 }
                 else if (bo.ClsID == 10)
                 {
@@ -98,6 +100,14 @@ namespace Dranonor
             for (int i = 0; i < mCmds.Count; ++i)
             {
                 mCmds[i].Execute();
+            }
+
+            // the rooms are found again once the walls are gone, as WallMenu's Delete does
+            if (mGenerateRooms)
+            {
+                mGenerateRooms = false;
+                mCmds.Add(new CmdGenerateAllRooms(FloorPlan.current));
+                mCmds[mCmds.Count - 1].Execute();
             }
         }
 
