@@ -32,12 +32,12 @@ namespace Dranonor.Tests
         {
             using (Session s = Editor())
             {
-                s.Do(TwoDesks, "wait 1", Cmd("{'cmd':'CreateLayerPanel','layerConfig':{'name':'Layers','des':'d','bgWidth':300,'bgHeight':200,'pos':[10,10],'groups':["
+                s.Do(TwoDesks, "wait 1", Cmd("{'cmd':'CreateLayerPanel','layerConfig':{'name':'Layers','des':'d','bgWidth':300,'bgHeight':200,'pos':[620,200],'groups':["
                     + "{'name':'Desks','textConfig':{},'items':[{'name':'desk1','textConfig':{},'unCheckCmds':[{'cmd':'Show','uid':'desk1','shown':false}]},"
                     + "{'name':'desk2','textConfig':{},'initCmds':[{'cmd':'DebugLog','msg':'init desk2'}],'checkCmds':[{'cmd':'Show','uid':'desk2','shown':true}],'unCheckCmds':[{'cmd':'Show','uid':'desk2','shown':false}]}]},"
                     + "{'name':'Other','icon':'color@1,0,0','textConfig':{},'items':[]}]}}"), "frames 3",
                     Cmd("{'cmd':'ChangeLayerPanelItems','items':['desk1','desk2','nosuch'],'state':true}"), "frames 3",
-                    Cmd("{'cmd':'ChangeLayerPanelItems','items':['desk1'],'state':false}"), Cmd("{'cmd':'ShowHideLayerPanel'}"), "frames 3");
+                    "click 640 255", Cmd("{'cmd':'ShowHideLayerPanel'}"), "frames 3"); // desk1's toggle, drawn at [630,245 140x20]
                 Assert.True(s.Printed("init desk2"));
                 Assert.False(Find<Placement>("d1").IsShown);
                 Assert.True(Find<Placement>("d2").IsShown);
@@ -47,10 +47,11 @@ namespace Dranonor.Tests
                 s.Do(Cmd("{'cmd':'SetValue','uid':'desk1','path':'PropertyDict/型号','value':'A1'}"), Cmd("{'cmd':'ShowKeyValuePanel','uid':'desk1','path':'PropertyDict'}"), "frames 2");
                 Assert.Equal("desk1", DataInfoPanel.Instance.Head.text);
                 Assert.Equal("型号: A1", DataInfoPanel.Instance.Content.text);
+                Assert.True(new Rect(0, 0, 1280, 720).Contains(Host.UIElements().Single(e => e.gameObject == DataInfoPanel.Instance.Head.gameObject).screenRect.center));
                 s.Do(Cmd("{'cmd':'ShowKeyValuePanel','uid':'nosuch','path':'PropertyDict'}"), "frames 2");
                 Assert.Equal("desk1", DataInfoPanel.Instance.Head.text);
 
-                s.Do(Cmd("{'cmd':'ShowPropListPanel','uid':'desk2','presetPos':[100,100],'config':{'initCmds':[{'cmd':'DebugLog','msg':'prop init'}],'items':["
+                s.Do(Cmd("{'cmd':'ShowPropListPanel','uid':'desk2','presetPos':[300,200],'config':{'initCmds':[{'cmd':'DebugLog','msg':'prop init'}],'items':["
                     + "{'name':'Open','clickCmds':[{'cmd':'DebugLog','msg':'clicked Open'}]},{'name':'Close','clickCmds':[{'cmd':'DebugLog','msg':'clicked Close'}]}]}}"), "frames 3",
                     Cmd("{'cmd':'GetValue','uid':'desk1','path':'PropertyDict','toBuffer':{'ObjectManager':'RunBuffer/props'}}"),
                     Cmd("{'cmd':'SetPropListPanelKeyValue','valueBuffer':{'ObjectManager':'RunBuffer/props'},'names':['型号','nosuch']}"),
@@ -61,6 +62,8 @@ namespace Dranonor.Tests
                 Assert.Equal(new[] { "Open", "Close" }, PropListPanel.Instance.GetButtons().Where(b => b.gameObject.activeSelf).Select(b => b.ExternalText));
                 Assert.Equal(new[] { "型号", "A1", "" }, PropListPanel.Instance.GetComponentsInChildren<WidgetPropList>(true)[0].GetItems().Take(3).Select(t => t.ExternalText));
                 Assert.Equal(PropListPanel.Instance.clickedColor, PropListPanel.Instance.GetButtons()[1].colors.normalColor);
+                s.Do("click 215 315", "frames 2"); // Open, drawn at [180,300 70x30]
+                Assert.True(s.Printed("clicked Open"));
                 s.Do(Cmd("{'cmd':'HidePropListPanel'}"), Cmd("{'cmd':'DestroyLayerPanel'}"), "frames 2");
                 Assert.False(PropListPanel.Instance.gameObject.activeSelf);
                 Assert.Null(GameObject.Find("uGUI").transform.Find("Layers"));

@@ -184,13 +184,16 @@ namespace Dranonor.Tests
             using (Session s = Editor())
             {
                 s.Do(Cmd("[{'cmd':'CreateWidget','name':'w1','config':{'type':'text','caption':'Title','drawPos':[10,10],'drawSize':[200,30]}},"
-                    + "{'cmd':'CreateWidget','name':'w2','config':{'type':'image','image':'icon','drawPos':[10,50],'drawSize':[40,40]}}]"), "frames 2",
+                    + "{'cmd':'CreateWidget','name':'w2','config':{'type':'image','image':'icon','drawPos':[10,50],'drawSize':[40,40]}},"
+                    + "{'cmd':'CreateWidget','name':'w3','config':{'type':'button','caption':'Go','drawPos':[400,80],'drawSize':[200,30],'cmds':[{'cmd':'DebugLog','msg':'widget go'}]}}]"), "frames 2",
+                    "click 500 95", // w3, drawn at [400,80 200x30]
                     Cmd("{'cmd':'SetWidgetProperty','name':'w1','property':'Text','value':'Changed'}"),
                     Cmd("{'cmd':'SetWidgetProperty','name':'w2','property':'Color','value':'1,0,0,1'}"),
                     Cmd("{'cmd':'CreateWidget','name':'w1','config':{'type':'text'}}"),
                     Cmd("{'cmd':'ShowKeyValuePanel','id':'P1','path':'Nothing'}"), "frames 2");
                 Assert.Equal("Changed", GameObject.Find("w1").GetComponentInChildren<WidgetText>().text);
                 Assert.Equal(new Color(1, 0, 0, 1), GameObject.Find("w2").GetComponentInChildren<WidgetImage>().color);
+                Assert.True(s.Printed("widget go"));
                 Assert.True(s.Printed("[w1]已经存在不") || GameObject.FindObjectsOfType<UnityEngine.UI.Text>().Any(t => t.text == "[w1]已经存在不"));
                 Assert.True(DataInfoPanel.Instance.Root.activeSelf);
                 s.Do(Cmd("{'cmd':'DestroyWidget','name':'w1'}"), Cmd("{'cmd':'HideKeyValuePanel'}"), "frames 2");

@@ -70,12 +70,6 @@ namespace Dranonor.Tests
             s.Do("click " + Ctl(item));
         }
 
-        static string Ui(string text)
-        {
-            Host.UIElement e = Host.UIElements().Last(u => u.text == text);
-            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.#} {1:0.#}", e.screenRect.center.x, Screen.height - e.screenRect.center.y);
-        }
-
         static string Ctl2(string text)
         {
             DrawnControl c = Host.DrawnControls.Last(d => d.Text == text);
@@ -345,15 +339,15 @@ namespace Dranonor.Tests
                 s.Do(Param, Empty, "wait 3", "page SetBaseMap http://127.0.0.1:" + s.Server.Port + "/userimage/user01/CustomTexture/wood.jpg", "wait 1");
                 Assert.True(BaseMapPanel.Instance.gameObject.activeSelf);
                 Assert.Equal("SelectState", CurState);
-                s.Do("click " + Ui("比例与对齐")); // scale and alignment of the map
+                s.Do("click 140 230"); // 比例与对齐 (scale and alignment of the map), drawn at [80,215 120x30]
                 Assert.Equal("SetMapInfoState", CurState);
                 s.Do("click " + Ctl2("返回参考图"));
                 Assert.Equal("SelectState", CurState);
-                s.Do("click " + Ui("测距")); // measuring holds the editor's states (BaseMapDistance.OnEnable)
+                s.Do("click 140 265"); // 测距: measuring holds the editor's states (BaseMapDistance.OnEnable)
                 Assert.Null(StateManager.Instance.CurState);
                 Assert.False(Selector.Instance.enabled);
                 s.Do("click " + Ctl2("返回")); // the measuring tool's back button shows the panel again
-                s.Do("click " + Ui("关闭")); // closing the panel gives the states back (OnDisable)
+                s.Do("click 140 335"); // 关闭: closing the panel gives the states back (OnDisable)
                 Assert.Equal("SelectState", CurState);
                 Assert.True(Selector.Instance.enabled);
             }
@@ -369,8 +363,11 @@ namespace Dranonor.Tests
                 Assert.Equal(4, Plan.wallList.Count);
                 Wall south = Plan.wallList.First(w => Mathf.Abs(w.transform.position.z + 2) < 0.1f);
                 Wall east = Plan.wallList.First(w => Mathf.Abs(w.transform.position.x - 3) < 0.1f);
+                s.Do("cmd {\"cmd\":\"RegEvent\",\"id\":\"" + south.ID + "\",\"event\":\"ClickObject\",\"cmds\":[{\"cmd\":\"DebugLog\",\"msg\":\"south clicked\"}]}");
                 Click(s, 0, -2);
                 Assert.Equal(new[] { south.gameObject }, Selector.Instance.SelectedList);
+                s.Do("wait 0.5"); // PickManager fires a single click once the double-click time is past
+                Assert.True(s.Printed("south clicked"));
                 s.Do("keydown LeftControl");
                 Click(s, 3, 0);
                 s.Do("keyup LeftControl");

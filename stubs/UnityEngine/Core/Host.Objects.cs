@@ -59,6 +59,7 @@ namespace UnityEngine
             {
                 work();
             }
+            EventSystems.EventSystem.TakePointer();
             Run("Update");
             Coroutine.Resume(Coroutine.Phase.Update);
             Invocation.RunDue();

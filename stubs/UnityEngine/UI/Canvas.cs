@@ -61,7 +61,13 @@ namespace UnityEngine
             }
         }
 
-        // at Start, once the creator has set renderMode; again each frame and before every UI raycast
+        // at once (a new root overlay canvas covers the screen, so a creator that puts it under another canvas in the same
+        // frame keeps that rect), at Start once the creator has set renderMode; again each frame and before every UI raycast
+        void Awake()
+        {
+            FitScreen();
+        }
+
         void Start()
         {
             FitScreen();
@@ -85,6 +91,7 @@ namespace UnityEngine
             }
             float s = scaleFactor > 0f ? scaleFactor : 1f;
             RectTransform rt = UIUtil.Rect(this);
+            rt.anchorMin = rt.anchorMax = Vector2.zero;
             rt.pivot = new Vector2(0.5f, 0.5f);
             rt.sizeDelta = new Vector2(Screen.width / s, Screen.height / s);
             rt.localScale = new Vector3(s, s, s);

@@ -22,6 +22,7 @@ namespace UnityEngine.EventSystems
         bool m_Selecting;
         PointerEventData m_Pointer;
         bool m_HasPosition;
+        bool m_PointerOver;
         readonly List<RaycastResult> m_Results = new List<RaycastResult>();
 
         protected override void Awake()
@@ -72,16 +73,28 @@ namespace UnityEngine.EventSystems
             return IsPointerOverGameObject(-1);
         }
 
+        // the mouse: from the pointer state taken for the frame (TakePointer), not from what the scripts opened since
         public bool IsPointerOverGameObject(int pointerId)
         {
-            Vector2 pos = Input.mousePosition;
-            if (pointerId >= 0 && pointerId < Input.touchCount)
+            if (pointerId < 0 || pointerId >= Input.touchCount)
             {
-                pos = Input.GetTouch(pointerId).position;
+                return m_PointerOver;
             }
             List<RaycastResult> hits = new List<RaycastResult>();
-            Raycast(pos, hits);
+            Raycast(Input.GetTouch(pointerId).position, hits);
             return hits.Count > 0;
+        }
+
+        // the input module's pointer data for this frame, taken before the scripts' Update, as Unity's input module does
+        internal static void TakePointer()
+        {
+            if (s_Current == null)
+            {
+                return;
+            }
+            List<RaycastResult> hits = new List<RaycastResult>();
+            Raycast(Input.mousePosition, hits);
+            s_Current.m_PointerOver = hits.Count > 0;
         }
 
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
