@@ -13,7 +13,7 @@ namespace Dranonor.Tests
         const string Param = "page SetSceneParam {\"id\":\"S1\",\"name\":\"demo\",\"userid\":\"user01\",\"stype\":\"mmd\",\"hostIP\":\"127.0.0.1\",\"language\":\"cn\"}";
         const string Scene = "page EditScene {\"version\":\"0.3.3\",\"baseObjIdx\":\"10\",\"simplify\":\"true\",\"bIdList\":[],\"objects\":{\"W1\":{\"name\":\"World\",\"plan\":{\"P1\":{\"name\":\"FloorPlan\"}}}}}";
         const string Desk = "59AB3EF4D3AA4A739C0B7DA28BD71772", Rack = "3C5E1A7F0B2D4C6E8A9F1B3D5E7C9A01";
-        const string WhiteWall = "81FDB96B43D441C5B3C650BFA2B76CD4", BrickWall = "C3F10E2D9A4B4C7D8E0F1A2B3C4D5E01", Door = "A1D00C0B7E2F4A5B8C6D9E0F1A2B3C01";
+        const string WhiteWall = "81FDB96B43D441C5B3C650BFA2B76CD4", BrickWall = "C3F10E2D9A4B4C7D8E0F1A2B3C4D5E01", Door = "A1D00C0B7E2F4A5B8C6D9E0F1A2B3C01", DoubleDoor = "A1D00C0B7E2F4A5B8C6D9E0F1A2B3C02";
 
         static Session Editor(params string[] lines)
         {
@@ -168,12 +168,12 @@ namespace Dranonor.Tests
             }
         }
 
-        // J15: placements created, cloned from a memento, grouped and ungrouped; an unknown bundle is only logged.
+        // J15: placements created, cloned from a memento (its colour kept), grouped and ungrouped; an unknown bundle is only logged.
         [Fact]
         public void J15_PlacementsCloneGroupUngroup()
         {
             using (var s = Editor(TwoDesks, "wait 2",
-                Cmd("{'cmd':'ClonePlacement','sID':'p1','dID':'p3','pID':'P1','bID':'" + Desk + "','name':'copy','mem':{'type':3,'id':'p1','pID':'P1','bID':'" + Desk + "','name':'copy','pos':'5 0 5','rot':'0 0 0 1','scl':'1 1 1'}}"),
+                Cmd("{'cmd':'ClonePlacement','sID':'p1','dID':'p3','pID':'P1','bID':'" + Desk + "','name':'copy','mem':{'type':3,'id':'p1','pID':'P1','bID':'" + Desk + "','name':'copy','pos':'5 0 5','rot':'0 0 0 1','scl':'1 1 1','col':'1 0 0 1'}}"),
                 Cmd("{'cmd':'Group','id':'g1','pID':'P1','pos':'2,0,1','rot':'0,0,0,1','chr':['p1','p2']}"), "wait 1"))
             {
                 Assert.Equal("desk1", Find<Placement>("p1").UserID);
@@ -181,6 +181,13 @@ namespace Dranonor.Tests
                 Placement copy = Find<Placement>("p3");
                 Assert.Equal(Desk, copy.BundleId);
                 Near(new Vector3(5, 0, 5), copy.transform.position);
+                CmdClonePlacement batch = new CmdClonePlacement(copy, new Vector3(7, 0, 5), Quaternion.identity, Vector3.one, FloorPlan.current);   // as BatchObjectState copies
+                CommandManager.Instance.Execute(batch);
+                JsonData again = JsonMapper.ToObject(batch.ToJson());
+                again["dID"] = "p5";
+                s.Do("cmd " + again.ToJson(), Cmd("{'cmd':'SaveSceneToLog'}"), "frames 2");
+                Assert.Equal(new Color(1, 0, 0, 1), Find<Placement>("p5").GetColor());
+                Assert.Contains("\"name\":\"copy\",\"bIdx\":0,\"col\":\"1 0 0 1\"", s.Last("\"version\""));
                 PlacementGroup group = Find<PlacementGroup>("g1");
                 Assert.Same(group, Find<Placement>("p1").ParentObject);
                 Near(new Vector3(-1, 0, 0), Find<Placement>("p1").transform.localPosition);
@@ -294,6 +301,8 @@ namespace Dranonor.Tests
                 s.Do(Cmd("[{'cmd':'Show','uid':'desk1','shown':true},{'cmd':'SetTransparency','uid':'rack1','trans':0,'recursive':true}]"), "frames 2");
                 Assert.True(Find<Placement>("p1").IsShown);
                 Assert.Null(ModifierManager.Instance.FindModifier<MaterialModifier>("matModifier_CmdSetTransparency_p2"));
+                s.Do(Cmd("[{'cmd':'Show','uid':'desk1','shown':false},{'cmd':'FadeIn','uid':'desk1','time':0.5}]"), "frames 2");
+                Assert.True(Find<Placement>("p1").IsShown);
             }
         }
 
@@ -345,7 +354,7 @@ namespace Dranonor.Tests
             }
         }
 
-        // J19: doors on a wall: create, clone, move, open, change, destroy; a door that isn't there is only logged.
+        // J19: doors on a wall: create, clone, move, open, change (another model), destroy; a door that isn't there is only logged.
         [Fact]
         public void J19_DoorsAndWindows()
         {
@@ -360,6 +369,10 @@ namespace Dranonor.Tests
                 Near(new Vector3(4, 0, 0), d2.Position);
                 s.Do(Cmd("{'cmd':'OpenOrCloseDoorOrWin','id':'d2','open':false}"), "frames 2");
                 Assert.True(d2.GetDecorateParam().IsClosed);
+                s.Do(Cmd("{'cmd':'ChangeDoorOrWinParam','id':'d2','oParam':{},'nParam':{'bId':'" + DoubleDoor + "'}}"), "frames 2", Cmd("{'cmd':'MoveDoorOrWin','id':'d2','oWID':'w1','nWID':'w1','offset':'-1,0,0'}"), "frames 2");
+                Assert.Equal(DoubleDoor, d2.BundleId);
+                Assert.NotNull(d2.transform.Find("RealObject/Controller/LeftPiovt"));
+                Near(new Vector3(3, 0, 0), d2.Position);
             }
         }
 
@@ -368,10 +381,12 @@ namespace Dranonor.Tests
         public void J20_RoomsAndFloors()
         {
             using (var s = Editor(Walls, "wait 1",
-                Cmd("{'cmd':'CreateRoom','id':'r1','pID':'P1','texID':'D4A21F3E0B5C4D8E9F1A2B3C4D5E6F01','tileW':'1','tileH':'1','name':'Hall','data':{'build':'1','pts':['0,0,0','3,0,0','3,0,3','0,0,3'],'corners':[]}}"), "wait 1"))
+                Cmd("{'cmd':'CreateRoom','id':'r1','pID':'P1','texID':'D4A21F3E0B5C4D8E9F1A2B3C4D5E6F01','tileW':'1','tileH':'2','name':'Hall','data':{'build':'1','pts':['0,0,0','3,0,0','3,0,3','0,0,3'],'corners':[]}}"), "wait 1"))
             {
                 Room room = Find<Room>("r1");
                 string floor = room.GetFloor().ID;
+                Assert.Equal("D4A21F3E0B5C4D8E9F1A2B3C4D5E6F01", room.GetFloor().TextureBundleID);
+                Assert.Equal(new Vector2(1, 2), room.GetFloor().BlockSize);
                 s.Do(Cmd("[{'cmd':'RoomParam','id':'r1','old':'Hall','new':'Office'},{'cmd':'FloorFillMaterial','id':'" + floor + "','new':'D4A21F3E0B5C4D8E9F1A2B3C4D5E6F02','old':'D4A21F3E0B5C4D8E9F1A2B3C4D5E6F01'},{'cmd':'RoomParam','id':'nope','old':'a','new':'b'}]"), "wait 1");
                 Assert.Equal("Office", room.name);
                 Assert.Equal("D4A21F3E0B5C4D8E9F1A2B3C4D5E6F02", room.GetFloor().TextureBundleID);

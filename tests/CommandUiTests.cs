@@ -26,9 +26,20 @@ namespace Dranonor.Tests
             return ObjectManager.Instance.FindObject<T>(id);
         }
 
+        static string Q(string json)
+        {
+            return json.Replace('\'', '"');
+        }
+
         static string Cmd(string json)
         {
-            return "cmd " + json.Replace('\'', '"');
+            return "cmd " + Q(json);
+        }
+
+        // commands the UI builds in C# (some classes are internal to the program)
+        static BaseCommand New(string cls, params object[] args)
+        {
+            return (BaseCommand)System.Activator.CreateInstance(typeof(BaseCommand).Assembly.GetType("Dranonor." + cls), args);
         }
 
         [Fact]
@@ -52,6 +63,21 @@ namespace Dranonor.Tests
                 Assert.Equal(1f, Find<Loft>("l1").transform.position.y);
                 Assert.Null(Find<Loft>("p1"));
                 Assert.True(s.Printed("not find Route nosuch"));
+                // section and alarm length as FillPipeLineState and LeakWaterLineMenu push them: Ctrl+Z undoes, their JSON runs from the page
+                s.Do(Cmd("{'cmd':'CreatePipeLine','id':'p2','pID':'P1','path':['0,0,3','5,0,3'],'color':'0,1,0,1','secTp':'Circle'}"), "frames 2");
+                LeakWaterLine leak = Find<LeakWaterLine>("l1");
+                float length = leak.GetAlarmLengthBySegIndex(0);
+                BaseCommand[] edits = { New("CmdChangePipeLineSection", Find<PipeLine>("p2"), LoftSection.SectionType.Square), New("CmdChangeLeakWaterLineAlarmLength", leak, 0, length + 3) };
+                foreach (BaseCommand edit in edits)
+                {
+                    CommandManager.Instance.Execute(edit);
+                }
+                s.Do("key LeftControl Z", "key LeftControl Z", "frames 2");
+                Assert.Equal(LoftSection.SectionType.Circle, Find<PipeLine>("p2").SectionType);
+                Assert.Equal(length, leak.GetAlarmLengthBySegIndex(0));
+                s.Do("cmd " + edits[0].ToJson(), "cmd " + edits[1].ToJson(), "frames 2");
+                Assert.Equal(LoftSection.SectionType.Square, Find<PipeLine>("p2").SectionType);
+                Assert.Equal(length + 3, leak.GetAlarmLengthBySegIndex(0));
             }
         }
 
@@ -109,12 +135,22 @@ namespace Dranonor.Tests
                     Cmd("{'cmd':'FlyOrbitToBest','id':'t1'}"), "wait 3");
                 Vector3 near = Camera.main.transform.position;
                 Assert.True(Vector3.Distance(start, near) > 5);
+                // two texts made in the console: snapshot B keeps its history
+                s.Do("key BackQuote", "frames 1");
+                foreach (string id in new[] { "c1", "c2" })
+                {
+                    s.Do("click 640 700", "type " + Q("{'cmd':'CreateText3D','id':'" + id + "','pID':'P1','pos':'2,0,2'}"), "key Return", "frames 2");
+                }
                 s.Do(Cmd("{'cmd':'Snapshot','name':'B'}"), Cmd("{'cmd':'SnapshotRecoverByName','name':'A'}"), "wait 3");
                 Assert.True(Vector3.Distance(start, Camera.main.transform.position) < 0.01f);
                 s.Do(Cmd("{'cmd':'SnapshotRecoverByName','name':'nosuch'}"), "wait 1");
                 Assert.True(Vector3.Distance(start, Camera.main.transform.position) < 0.01f);
+                s.Do("click 640 700", "type " + Q("[{'cmd':'DestoryText3D','id':'c1','mem':{'id':'c1','pID':'P1','pos':'2,0,2','susp':'0'}},{'cmd':'DestoryText3D','id':'c2','mem':{'id':'c2','pID':'P1','pos':'2,0,2','susp':'0'}}]"), "key Return", "frames 2");
+                Assert.Null(Find<Text3D>("c1"));
                 s.Do(Cmd("{'cmd':'SnapshotRecoverByData','data':" + SnapshotManager.Instance.snapshotLib["B"]["data"].ToJson().Replace('"', '\'') + "}"), "wait 3");
                 Assert.True(Vector3.Distance(near, Camera.main.transform.position) < 0.01f);
+                Assert.NotNull(Find<Text3D>("c1"));
+                Assert.NotNull(Find<Text3D>("c2"));
             }
         }
 
@@ -175,6 +211,14 @@ namespace Dranonor.Tests
                 Assert.Equal(new Color(0, 1, 0, 1), Find<Line>("d1_d2").GetColor());
                 Assert.False(Find<VideoProbe>("c1").IsShowFrustumBody());
                 Assert.Contains("\"showFrustum\":\"False\",\"effect\":1,\"bodyCol\":\"1 0 0 1\",\"planeCol\":\"0 1 0 1\"", s.Last("\"version\""));
+                // a heat map placed by pos/width/height, coloured from the desks' values
+                s.Do(Cmd("[{'cmd':'SetValue','uid':'desk1','path':'PropertyDict/t','value':'12'},{'cmd':'SetValue','uid':'desk2','path':'PropertyDict/t','value':'33'},"
+                    + "{'cmd':'CreateHeatmapObj','id':'h1','pos':[3,0,1],'width':8,'height':6,'sensors':['desk1','desk2'],'sensorValuePath':'PropertyDict/t'},"
+                    + "{'cmd':'CreateHeatmapObjFromProp','uid':'h2','pos':[3,0,9],'width':5,'height':5}]"), "frames 2");
+                HeatmapObj heat = Find<HeatmapObj>("h1");
+                Assert.Equal(8f, heat.GetComponent<MeshFilter>().sharedMesh.bounds.size.x, 3);
+                Assert.Equal(1f, ((Texture2D)heat.GetComponent<MeshRenderer>().material.mainTexture).GetPixels().Min(c => c.a));
+                Assert.Equal(5f, UserObjectManager.Instance.FindObject("h2").GetComponent<MeshFilter>().sharedMesh.bounds.size.x, 3);
             }
         }
 

@@ -97,7 +97,7 @@ namespace Dranonor.Tests
             }
         }
 
-        // J10: the converter tool turns a RoomMaker file into the legacy scene format, then loads it.
+        // J10: the converter tool turns a RoomMaker file (and a UDCB file) into the legacy scene format, then loads it.
         [Fact]
         public void J10_RoomMakerFileConvertsAndLoads()
         {
@@ -106,7 +106,11 @@ namespace Dranonor.Tests
             {
                 Directory.CreateDirectory(Application.dataPath + "/RoommakerData");
                 File.WriteAllText(Application.dataPath + "/RoommakerData/scene_01.json", Data("roommaker.json"));
-                s.Do(Param, "page EditScene " + Empty, "wait 3", "click 110 536", "frames 2", "click 110 586", "wait 3");
+                Directory.CreateDirectory(Application.dataPath + "/RoommakerData/Udcb");
+                File.WriteAllText(Application.dataPath + "/RoommakerData/Udcb/udcb_01.json", Data("roommaker.json"));
+                s.Do(Param, "page EditScene " + Empty, "wait 3", "click 110 486", "frames 2");
+                Assert.Contains("\"fileSource\":\"rmk\"", File.ReadAllText(Application.dataPath + "/RmkExport/udcb_01.json"));
+                s.Do("click 110 536", "frames 2", "click 110 586", "wait 3");
                 string converted = File.ReadAllText(Directory.GetFiles(Application.dataPath + "/RmkExport")[0]);
                 Assert.Contains("\"fileSource\":\"rmk\"", converted);
                 NoExceptions(s);

@@ -64,6 +64,7 @@ public class SliceData
                     table[count].r = c1.r + (c2.r - c1.r) * dis_weight;
                     table[count].g = c1.g + (c2.g - c1.g) * dis_weight;
                     table[count].b = c1.b + (c2.b - c1.b) * dis_weight;
+                    table[count].a = c1.a + (c2.a - c1.a) * dis_weight;
                 }
             }
         }

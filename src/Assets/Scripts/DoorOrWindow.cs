@@ -236,6 +236,7 @@ namespace Dranonor
                 {
                     bundleId = value;
                     regBundleCallback = false;
+                    inited = false;
                     bundleObj = null;
                     Destroy(realObject);
                     Destroy(dumpObject);

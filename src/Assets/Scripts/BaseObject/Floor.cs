@@ -259,7 +259,7 @@ namespace Dranonor
         public virtual void BuildParam(float blockWidth, float blockHeight, string texBundleID)
         {
             this.TextureBundleID = texBundleID;
-            BlockSize = GetDefaultBlockSize();
+            BlockSize = new Vector2(blockWidth, blockHeight);
             this.height = GetDefaultHeight();
             this.blockAngle = 0;
             this.blockOffset = Vector2.zero;

@@ -10,6 +10,9 @@ namespace Dranonor
         string id;
 
         public static string CmdName = "ChangePipeLineSection";
+        public CmdChangePipeLineSection()
+        {
+        }
         public CmdChangePipeLineSection(PipeLine pl, LoftSection.SectionType type)
         {
             this.id = pl.ID;

@@ -33,9 +33,9 @@ namespace Dranonor
                 }
 
                 modifier = ModifierManager.Instance.CreateModifier<MaterialModifier>(modifierId);
+                modifier.AddObject(obj);
                 modifier.FadeIn(time);
                 
-                modifier.AddObject(obj);
                 modifier.UpdateModify();
             }
         }

@@ -107,7 +107,10 @@ public class CmdConsolePanel : MonoBehaviour
         if (usedCmdText.text != cmd)
         {
             usedCmdText.text = cmd;
-            CommandManager.Instance.RunJson(cmd);
+            foreach (string line in cmd.Split(new char[] { '\n' }, System.StringSplitOptions.RemoveEmptyEntries))
+            {
+                CommandManager.Instance.RunJson(line);
+            }
         }
         recoverState = "ok";
     }

@@ -227,7 +227,7 @@ namespace Dranonor
 			this.room_algorithm_data = roomData;
 			if (room_algorithm_data.mShouldBuild)
 			{
-				floor.BuildParam();
+				floor.BuildParam(paramBlockWidth, paramBlockHeight, paramTexBundleID);
 				ceiling.BuildParam();
 				roof.BuildParam();
 			}

@@ -44,6 +44,7 @@ public class TestConvertData: MonoBehaviour
 		if (GUI.Button(new Rect(10, Screen.height - 250, 200, 32), "ConvertUdcbData"))
 		{
 			var files = Directory.GetFiles(Application.dataPath + "/RoommakerData/Udcb", "*.json");
+			Directory.CreateDirectory(Application.dataPath + "/RmkExport/");
 			foreach (string file in files)
 			{
 				var udcbJsonString = File.ReadAllText(file, Encoding.UTF8);
@@ -53,7 +54,7 @@ public class TestConvertData: MonoBehaviour
 				
 				var convertedJsonString = Convertor.Convert(udcbJsonString);
 								
-				var saveName = file.Split('\\')[1].Split('.')[0]; 
+				var saveName = Path.GetFileName(file).Split('.')[0]; 
 				StreamWriter writer = new StreamWriter(Application.dataPath+"/RmkExport/"+saveName+".json");
 				writer.WriteLine(convertedJsonString);
 				writer.Close();

@@ -846,6 +846,7 @@ namespace Dranonor
 				jsonWriter.WritePropertyName("pos"); jsonWriter.Write(StringConverter.ToString(_pos));
 				jsonWriter.WritePropertyName("rot"); jsonWriter.Write(StringConverter.ToString(_rot));
 				jsonWriter.WritePropertyName("scl"); jsonWriter.Write(StringConverter.ToString(_scl));
+				jsonWriter.WritePropertyName("col"); jsonWriter.Write(StringConverter.ToString(_clr));
 			}
 			
 			public void DeseriallizeFromJson(LitJson.JsonData jsonData)
@@ -856,6 +857,7 @@ namespace Dranonor
 				_pos = StringConverter.ParseVector3(jsonData["pos"].ToString());
 				_rot = StringConverter.ParseQuaternion(jsonData["rot"].ToString());
 				_scl = StringConverter.ParseVector3(jsonData["scl"].ToString());
+				_clr = jsonData.ContainsKey("col") ? StringConverter.ParseColor(jsonData["col"].ToString()) : DefaultColor;
 			}
 			
 			public void Restore(Placement pm)

@@ -92,12 +92,12 @@ namespace Dranonor
 
       BaseObject boundObj = null;
       Vector3    newPos   = this.pos;
-      if (this.boundObj.GetType() == Util.GetTypeBuffer("string"))           // 通过id查找对象
+      if (this.boundObj is string)           // 通过id查找对象
       {
         var boundObjId = (string)this.boundObj;
         boundObj = UserObjectManager.Instance.FindObject(boundObjId);
       }
-      else
+      else if (this.boundObj != null)
       {
         var objs = (List<BaseObject>)this.GetFromBuffer((KeyValuePair<string, string>)this.boundObj);
         if (objs != null)
@@ -338,12 +338,12 @@ namespace Dranonor
     public override void Execute()
     {
       BaseObject boundObj = null;
-      if (this.boundObj.GetType() == Util.GetTypeBuffer("string"))           // 通过id查找对象
+      if (this.boundObj is string)           // 通过id查找对象
       {
         var boundObjId = (string)this.boundObj;
         boundObj = UserObjectManager.Instance.FindObject(boundObjId);
       }
-      else
+      else if (this.boundObj != null)
       {
         var objs = (List<BaseObject>)this.GetFromBuffer((KeyValuePair<string, string>)this.boundObj);
         if (objs != null)

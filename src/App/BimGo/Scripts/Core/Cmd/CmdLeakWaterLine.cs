@@ -6,11 +6,15 @@ namespace Dranonor
 	*/
   internal class CmdChangeLeakWaterLineAlarmLength : BaseCommand
   {
-    public static string CmdName = "ChangeLeakWaterLineAlarmLength ";
+    public static string CmdName = "ChangeLeakWaterLineAlarmLength";
     private int          index;
     private string       id;
     private float        newAlarmLength;
     private float        oldAlarmLength;
+
+    public CmdChangeLeakWaterLineAlarmLength()
+    {
+    }
 
     public CmdChangeLeakWaterLineAlarmLength(LeakWaterLine lw, int idx, float len) 
     {
