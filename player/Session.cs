@@ -41,13 +41,29 @@ namespace Dranonor.Player
             Host.DataPath = Path.Combine(dataFolder, "Data");
             Host.PersistentDataPath = Path.Combine(dataFolder, "PersistentData");
             Directory.CreateDirectory(Host.PersistentDataPath);
-            Directory.CreateDirectory(Path.Combine(Host.StreamingAssetsPath, "Scenes")); // the shipped folder SettingPanel saves into
+            Host.StreamingAssetsPath = Path.Combine(Host.DataPath, "StreamingAssets");
+            CopyNew(Path.Combine(AppContext.BaseDirectory, "Data", "StreamingAssets"), Host.StreamingAssetsPath); // as shipped (RMK's model library)
+            Directory.CreateDirectory(Path.Combine(Host.StreamingAssetsPath, "Scenes")); // SettingPanel saves into it
             log = (level, text) => Print(level == "Log" ? text : level.ToLowerInvariant() + ": " + text);
             page = text => Print("page: " + text);
             Host.Log += log;
             Host.PageCall += page;
             Host.QuitRequested = false;
             Scenes.RegisterAll();
+        }
+
+        // the shipped files that the folder doesn't hold yet
+        static void CopyNew(string from, string to)
+        {
+            foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+            {
+                string target = Path.Combine(to, Path.GetRelativePath(from, file));
+                if (!File.Exists(target))
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(target));
+                    File.Copy(file, target);
+                }
+            }
         }
 
         // A run is a fresh start of the program (a page load): its static fields as they were before the first run.

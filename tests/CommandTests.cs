@@ -33,6 +33,7 @@ namespace Dranonor.Tests
         static BaseCommand New(string cls, params object[] args) => (BaseCommand)System.Activator.CreateInstance(typeof(BaseCommand).Assembly.GetType("Dranonor." + cls), args);
         static T Result<T>(BaseCommand cmd) => (T)cmd.GetType().GetMethod("GetResult").Invoke(cmd, null);
         static void Near(Vector3 want, Vector3 got) => Assert.True((want - got).magnitude < 0.01f, want + " != " + got);
+        static string Click(Vector3 world) { Vector3 p = Camera.main.WorldToScreenPoint(world); return string.Format(System.Globalization.CultureInfo.InvariantCulture, "click {0:0.#} {1:0.#}", p.x, Screen.height - p.y); }
 
         // J12: an array runs in order; a Sleep holds its own task only, so a later page command runs meanwhile.
         [Fact]
@@ -126,8 +127,8 @@ namespace Dranonor.Tests
         public void J14_BuildingsFloorsAndLevels()
         {
             using (var s = Editor(Cmd("[{'cmd':'CreateBuilding','id':'b1','name':'A','pos':'10,0,0'},{'cmd':'CreateFloorPlan','id':'f1','name':'1F','height':'0','bID':'b1'},{'cmd':'CreateFloorPlan','id':'f2','name':'2F','height':'3','bID':'b1'}," +
-                "{'cmd':'CreatePlacement','id':'p1','parentId':'f1','bundleId':'" + Desk + "'}]"), "wait 2",
-                Cmd("[{'cmd':'SwitchFloorPlan','id1':'f1','id2':'f2'},{'cmd':'ClearFloorPlan','id':'f1'},{'cmd':'ClearFloorPlan','id':'nope'},{'cmd':'LevelFromOutsideToInside','id':'b1'}]"), "wait 1"))
+                "{'cmd':'CreatePlacement','id':'p1','parentId':'f1','bundleId':'" + Desk + "'},{'cmd':'SwitchFloorPlan','id1':'f1','id2':'f2'}]"), "wait 2", // floors made and switched in one array
+                Cmd("[{'cmd':'ClearFloorPlan','id':'f1'},{'cmd':'ClearFloorPlan','id':'nope'},{'cmd':'LevelFromOutsideToInside','id':'b1'}]"), "wait 1"))
             {
                 Building b1 = Find<Building>("b1");
                 Assert.Equal("A", b1.name);
@@ -294,6 +295,10 @@ namespace Dranonor.Tests
                 s.Do(Cmd("[{'cmd':'Show','uid':'desk1','shown':true},{'cmd':'SetTransparency','uid':'rack1','trans':0,'recursive':true}]"), "frames 2");
                 Assert.True(Find<Placement>("p1").IsShown);
                 Assert.Null(ModifierManager.Instance.FindModifier<MaterialModifier>("matModifier_CmdSetTransparency_p2"));
+                s.Do(Click(new Vector3(1, 0.5f, 1)), "frames 2"); // the desk, pick disabled: the click goes through it
+                Assert.DoesNotContain(Find<Placement>("p1").gameObject, Selector.Instance.SelectedList);
+                s.Do(Click(new Vector3(3, 1, 1)), "frames 2");
+                Assert.Equal(new[] { Find<Placement>("p2").gameObject }, Selector.Instance.SelectedList);
             }
         }
 

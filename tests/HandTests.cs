@@ -64,11 +64,14 @@ namespace Dranonor.Tests
             return Host.DrawnControls.Last(d => d.Owner == "SimpleHandle" && d.Image == image).Rect;
         }
 
-        // a catalogue model (人物) dragged into the plan at (x, z)
+        // a catalogue model (办公桌, the 1.4 m desk) dragged into the plan at (x, z)
         static Placement Place(Session s, float x, float z)
         {
-            Rect r = Host.DrawnControls.Last(d => d.Owner == "CatalogPanel" && d.Tooltip == "人物").Rect;
-            s.Do("click 1253 105", "mouse " + Pt(r.center.x, r.center.y), "down", "mouse " + At(x + 0.3f, z), "mouse " + At(x, z), "up");
+            s.Do("click 1253 105");
+            Rect f = Host.DrawnControls.Last(d => d.Owner == "CatalogPanel" && d.Text == "办公").Rect;
+            s.Do("click " + Pt(f.center.x, f.center.y));
+            Rect r = Host.DrawnControls.Last(d => d.Owner == "CatalogPanel" && d.Tooltip == "办公桌").Rect;
+            s.Do("mouse " + Pt(r.center.x, r.center.y), "down", "mouse " + At(x + 0.3f, z), "mouse " + At(x, z), "up");
             return ObjectManager.Instance.FindAllObjectByType<Placement>().Last();
         }
 
@@ -124,19 +127,20 @@ namespace Dranonor.Tests
         {
             using (var s = Edit2D())
             {
-                Placement man = Place(s, -2, 0);
+                Placement desk = Place(s, -2, 0);
                 Click(s, -2, 0);
                 s.Do("click " + Ui("Batch"));
                 Assert.Equal("BatchObjectState", CurState);
                 s.Do("mouse " + At(0, 0), "frames 2", "click " + At(0, 0) + " 1"); // right click: no copies, the model back
                 Assert.Equal("SelectState", CurState);
-                Assert.True(man.gameObject.activeSelf);
+                Assert.True(desk.gameObject.activeSelf);
                 Click(s, -2, 0);
                 s.Do("click " + Ui("Batch"), "mouse " + At(1, 0), "frames 2", "click " + At(1, 0));
-                Placement[] copies = ObjectManager.Instance.FindAllObjectByType<Placement>().ToArray();
-                Assert.InRange(copies.Length, 6, 7); // 3 m at the model's 0.5 m width (its root's box collider)
+                Placement[] copies = ObjectManager.Instance.FindAllObjectByType<Placement>().OrderBy(p => p.transform.position.x).ToArray();
+                Assert.Equal(3, copies.Length); // 3 m at the desk's 1.4 m width (its root's box collider)
+                Assert.Equal(1.4f, copies[1].transform.position.x - copies[0].transform.position.x, 2);
                 Assert.False(s.Printed("exception"));
-                Assert.True(man == null);
+                Assert.True(desk == null);
                 Assert.Equal(copies.Length, Selector.Instance.SelectedList.Count);
 
                 Catalog(s, 3, "虚拟物体", "文字");
@@ -181,13 +185,17 @@ namespace Dranonor.Tests
                 s.Do("drag " + Pt(up.center.x, up.center.y) + " " + Pt(up.center.x, up.center.y - 40));
                 Assert.True(one.transform.position.y > y + 0.1f, one.transform.position.ToString());
 
-                s.Do("key Space", "frames 2", "click 34 341"); // 2D, a rectangle room, a door on its south wall
+                s.Do("mouse 640 650", "key Space", "frames 2", "click 34 341"); // 2D (the mouse off the handle), a rectangle room, a door on its south wall
                 Click(s, 3, -2);
                 Click(s, 7, 2);
                 s.Do("key Escape");
                 Catalog(s, 1, "门", "单开门");
                 s.Do("mouse " + At(5, -1.9f), "mouse " + At(5, -2), "click " + At(5, -2));
                 DoorOrWindow door = ObjectManager.Instance.FindAllObjectByType<DoorOrWindow>().Single();
+                Assert.Equal(new Vector3(0.9f, 2.1f, 0.1f), door.Size); // the model's own size: its select box
+                s.Do("key Escape", "click " + At(5, 0)); // nothing selected, then the door clicked
+                Click(s, 5, -2);
+                Assert.Equal(new[] { door.gameObject }, Selector.Instance.SelectedList);
                 Vector3 doorAt = door.transform.position;
                 s.Do("drag " + At(5, -2) + " " + At(5, 0)); // off every wall: it goes back
                 Assert.True((door.transform.position - doorAt).magnitude < 0.05f, door.transform.position.ToString());

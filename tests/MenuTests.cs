@@ -23,8 +23,8 @@ namespace Dranonor.Tests
         {
             Session s = Play.Start();
             // with a camera (the catalogue's video probe) on the first floor
-            string scene = Data("scene-full.json").Replace("\"D4A21F3E0B5C4D8E9F1A2B3C4D5E6F01\"]", "\"D4A21F3E0B5C4D8E9F1A2B3C4D5E6F01\",\"F6C4301A2D7E4FA0B1C2D3E4F5A6B701\"]")
-                .Replace("\"plcs\":{\"20\"", "\"plcs\":{\"50\":{\"name\":\"Cam\",\"clsId\":25,\"pos\":\"5 2.5 3\",\"bIdx\":6},\"20\"");
+            string scene = Data("scene-full.json").Replace("\"41974EEFC2D14D02BB5E330286171C78\"]", "\"41974EEFC2D14D02BB5E330286171C78\",\"F6C4301A2D7E4FA0B1C2D3E4F5A6B701\"]")
+                .Replace("\"plcs\":{\"20\"", "\"plcs\":{\"50\":{\"name\":\"Cam\",\"clsId\":25,\"pos\":\"5 2.5 3\",\"bIdx\":7},\"20\"");
             s.Do(Param, "page EditScene " + scene, "wait 5");
             Select(s, "2");
             Tap(s, "btn_Entry");

@@ -13,7 +13,7 @@ namespace Dranonor.Tests
     {
         const string Param = "page SetSceneParam {\"id\":\"S1\",\"name\":\"demo\",\"userid\":\"user01\",\"stype\":\"mmd\",\"hostIP\":\"127.0.0.1\",\"language\":\"cn\"}";
         const string Empty = "{\"version\":\"0.3.3\",\"baseObjIdx\":\"10\",\"simplify\":\"true\",\"bIdList\":[],\"objects\":{\"W1\":{\"name\":\"World\",\"plan\":{\"P1\":{\"name\":\"FloorPlan\"}}}}}";
-        // every kind of scene object in tests/data/scene-full.json (placement, group, corner, wall, door, window, room, route, pipeline, leak line, text, way point)
+        // every kind of scene object in tests/data/scene-full.json (placement, group, corner, wall, door, window, room, route, pipeline, leak line, text, way point; and a fence, 34)
         static readonly string[] Kinds = { "20", "21", "4", "10", "12", "13", "14", "24", "25", "26", "27", "28" };
 
         static string Data(string name, [CallerFilePath] string src = "") =>
@@ -75,6 +75,7 @@ namespace Dranonor.Tests
                 Assert.Equal(4f, Find<LeakWaterLine>("26").GetAlarmLengthBySegIndex(1));   // alarm lengths add up along the line (1.5 + 2.5)
                 Assert.Equal("Sign", Find<Text3D>("27").name);
                 Assert.Contains("29", Find<WayPoint>("28").outPts);
+                Assert.Equal(4, Find<PrefabWall>("34").transform.Find("prefabwalls").childCount);   // a 4 m fence of the 1 m model
             }
         }
 

@@ -8,7 +8,7 @@ namespace Dranonor.Tests
 {
     // J37 viewpoints and viewpoint animations, J26's snapshot animation: RmkApp's catalogue item "视点" opens the viewpoint
     // panel (its buttons and the animation/key panels' buttons are the view's persistent calls); saves go to the server stand-in.
-    // Points as printed by `screen` (player/scripts/wviews.txt).
+    // Points as printed by `screen`.
     public class ViewPointTests
     {
         const string Rmk = "open RmkScene {\"version\":\"0.3.3\",\"baseObjIdx\":10,\"objects\":{\"0\":{\"name\":\"World\",\"clsId\":0,\"plan\":{\"1\":{\"name\":\"FloorPlan\",\"clsId\":2}}}},\"bIdList\":[],\"simplify\":\"true\"}";

@@ -322,6 +322,10 @@ namespace Dranonor.Tests
                 // a text with no English line stays as written
                 Assert.Equal("退出程序", Language.get("退出程序"));
                 Assert.True(s.Printed("tip=\"退出程序\""));
+                s.Do("page LoginCallback", "wait 1", "click 795 399", "wait 1", "click 560 540", "frames 2", "screen"); // saved with the name cleared
+                Assert.True(s.Printed("\"The scene name cannot be empty\" (info)"));
+                // the other texts drawn through Language.get: the screenshot's upload, the base map's, a new way point's name
+                Assert.All(new[] { "截图保存成功,可以开始分享了!", "底图加载失败", "请先上传底图", "路径点" }, k => Assert.NotEqual(k, Language.get(k)));
             }
         }
 

@@ -23,7 +23,8 @@ namespace Dranonor
             }
         }
 
-        // World bounds of the renderers under the object; its position with no size when it has none.
+        // World bounds of the renderers under the object (all of a loaded prefab's, which sits outside the scene, inactive);
+        // its position with no size when it has none.
         public static Bounds CalculateBounds(this GameObject go)
         {
             return go == null ? new Bounds() : CalculateBounds(go.transform);
@@ -37,7 +38,7 @@ namespace Dranonor
             }
             Bounds total = new Bounds(t.position, Vector3.zero);
             bool has = false;
-            foreach (Renderer r in t.GetComponentsInChildren<Renderer>())
+            foreach (Renderer r in t.GetComponentsInChildren<Renderer>(!t.gameObject.activeInHierarchy))
             {
                 Encapsulate(ref total, ref has, r.bounds);
             }

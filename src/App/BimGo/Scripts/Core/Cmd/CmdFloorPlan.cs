@@ -108,6 +108,7 @@ namespace Dranonor
     {
       FloorPlan plan1 = ObjectManager.Instance.FindObject<FloorPlan>(this.planId1);
       FloorPlan plan2 = ObjectManager.Instance.FindObject<FloorPlan>(this.planId2);
+      if (float.IsNaN(offset1)) { offset1 = plan1.Offset; offset2 = plan2.Offset; }
       plan1.Offset = offset2;
       plan2.Offset = offset1;
       var building = plan1.ParentObject as Building;
@@ -133,7 +134,7 @@ namespace Dranonor
     public override void FromJson(LitJson.JsonData jsonData)
     {
       this.planId1 = jsonData["id1"].ToString(); this.planId2 = jsonData["id2"].ToString();
-      this.offset1 = ObjectManager.Instance.FindObject<FloorPlan>(planId1).Offset; this.offset2 = ObjectManager.Instance.FindObject<FloorPlan>(planId2).Offset;
+      this.offset1 = float.NaN; // the floors' offsets are taken when it runs: a floor made in the same array is not there yet
     }
   }
 
