@@ -148,9 +148,20 @@ namespace Dranonor.Tests
                 s.Do("up", "frames 5", "key Escape");
                 Assert.Equal(before + 1, Object.FindObjectsOfType<Placement>().Length);
                 Assert.True(StateManager.Instance.CompareCurState("SelectState"));
+                // the devices tab's data point (数据点): placed where it is let go
+                s.Do("click 1253 217", "mouse 1107 192", "down", "mouse 800 300", "mouse 700 350");
+                Assert.True(StateManager.Instance.CompareCurState("DragDataPointState"));
+                s.Do("up", "frames 5");
+                Ray ray = Camera.main.ScreenPointToRay(new Vector3(700, 370, 0));
+                float distance;
+                new Plane(Vector3.up, 0).Raycast(ray, out distance);
+                Placement point = Object.FindObjectsOfType<Placement>().Single(p => p.BundleId == "79A1E91A989D488CAED1163A9D8F92F8");
+                Assert.True(Vector3.Distance(ray.GetPoint(distance), point.transform.position) < 0.01f, point.transform.position.ToString());
+                Assert.True(StateManager.Instance.CompareCurState("SelectState"));
 
                 s.Do("keydown LeftControl S A V", "key E", "keyup LeftControl S A V");
                 Assert.Contains("\"064FC137AC6F41F1931788EF05FCC1C9\"", s.Last("\"bIdList\""));
+                Assert.Contains("\"79A1E91A989D488CAED1163A9D8F92F8\"]", s.Last("\"bIdList\""));
                 s.Do("keydown LeftShift U", "key I", "keyup LeftShift U");
                 Assert.False(LevelPanel.Instance.enabled);
                 Assert.False(Ground.Instance.gameObject.activeSelf);

@@ -231,15 +231,18 @@ namespace Dranonor.Tests
         }
 
         // J22: the way network's commands are run by their callers: dragging a selected way point moves it
-        // (EditWayPointState, CmdMoveWayPoint), Ctrl+Z takes it back.
+        // (EditWayPointState, CmdMoveWayPoint), Ctrl+Z takes it back; a way point deleted with the Delete key leaves no
+        // edge to it, so entering the building still works, and Ctrl+Z brings it back.
         [Fact]
         public void J22WayPointIsDraggedAndUndone()
         {
             using (Session s = Play.Start())
             {
                 s.Do("page SetSceneParam {\"id\":\"S1\",\"name\":\"demo\",\"userid\":\"user01\",\"stype\":\"mmd\",\"hostIP\":\"127.0.0.1\",\"language\":\"cn\"}",
-                    "page EditScene {\"version\":\"0.3.3\",\"baseObjIdx\":\"40\",\"simplify\":\"true\",\"bIdList\":[],\"objects\":{\"W1\":{\"name\":\"World\",\"plan\":{\"P1\":{\"name\":\"FloorPlan\","
-                    + "\"wayPoints\":{\"28\":{\"name\":\"WP1\",\"pos\":\"1 0 2\",\"outPts\":[\"29\"],\"inPts\":[]},\"29\":{\"name\":\"WP2\",\"pos\":\"5 0 2\",\"outPts\":[],\"inPts\":[\"28\"]}}}}}}}",
+                    "page EditScene {\"version\":\"0.3.3\",\"baseObjIdx\":\"40\",\"simplify\":\"true\",\"bIdList\":[],\"objects\":{\"W1\":{\"name\":\"World\","
+                    + "\"bds\":{\"B1\":{\"name\":\"B\",\"vol\":\"6 3 6\",\"pos\":\"-10 0 0\",\"plans\":{\"F1\":{\"name\":\"1F\"}}}},\"plan\":{\"P1\":{\"name\":\"FloorPlan\","
+                    + "\"wayPoints\":{\"28\":{\"name\":\"WP1\",\"pos\":\"1 0 2\",\"outPts\":[\"29\"],\"inPts\":[]},\"29\":{\"name\":\"WP2\",\"pos\":\"5 0 2\",\"outPts\":[\"30\"],\"inPts\":[\"28\",\"30\"]},"
+                    + "\"30\":{\"name\":\"WP3\",\"pos\":\"5 0 6\",\"outPts\":[\"29\"],\"inPts\":[\"29\"]}}}}}}}",
                     "wait 3");
                 WayPoint wp = Find<WayPoint>("28");
                 Vector3 at = wp.transform.position;
@@ -252,6 +255,21 @@ namespace Dranonor.Tests
                 Assert.True(StateManager.Instance.CompareCurState("SelectState"));
                 s.Do("key LeftControl Z", "frames 2");
                 Assert.True(Vector3.Distance(at, wp.transform.position) < 0.01f);
+
+                Vector3 w3 = Camera.main.WorldToScreenPoint(Find<WayPoint>("30").transform.position);
+                s.Do("click " + (int)(w3.x - 4) + " " + (int)(Screen.height - w3.y), "key Delete", "frames 2");
+                Assert.Null(Find<WayPoint>("30"));
+                Assert.Equal(new[] { "28" }, Find<WayPoint>("29").inPts);
+                Assert.Empty(Find<WayPoint>("29").outPts);
+                s.Do("cmd {\"cmd\":\"SelectList\",\"oldObjList\":[],\"newObjList\":[\"B1\"]}", "frames 3");
+                Rect entry = Host.UIElements().Last(u => u.gameObject.name == "btn_Entry").screenRect;
+                s.Do("click " + (int)entry.center.x + " " + (int)(Screen.height - entry.center.y), "wait 1");
+                Assert.Equal("F1", FloorPlan.current.ID);
+                s.Do("key LeftControl Z", "wait 1", "key LeftControl Z", "frames 2");
+                Assert.False(s.Printed("Can't Undo"));
+                Assert.Equal(new[] { "28", "30" }, Find<WayPoint>("29").inPts);
+                Assert.Equal(new[] { "30" }, Find<WayPoint>("29").outPts);
+                Assert.False(s.Printed("exception"));
             }
         }
 

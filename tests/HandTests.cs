@@ -156,6 +156,14 @@ namespace Dranonor.Tests
                 var wps = WayPointManager.Instance.wayPoints;
                 Assert.Equal(3, wps.Count);
                 Assert.Equal(6, wps.Sum(w => w.outPts.Count)); // three edges, each both ways
+                Catalog(s, 3, "虚拟物体", "路点"); // the mouse on the slanted edge, the Delete key: gone from the save, Ctrl+Z brings it back
+                s.Do("mouse " + At(-1.5f, -3.75f), "frames 1", "key Delete", "frames 1", "keydown LeftControl S A V", "key E", "keyup LeftControl S A V");
+                Assert.Equal(4, wps.Sum(w => w.outPts.Count));
+                LitJson.JsonData saved = LitJson.JsonMapper.ToObject(s.Last("\"wayPoints\""))["objects"]["W1"]["plan"]["P1"]["wayPoints"];
+                Assert.Equal(4, wps.Sum(w => saved[w.ID]["outPts"].Count));
+                s.Do("key LeftControl Z", "frames 1");
+                Assert.Equal(6, wps.Sum(w => w.outPts.Count));
+                Click(s, 0, 0, 1);
                 WayPoint second = wps.First(w => (w.transform.position - new Vector3(0, 0, -3)).magnitude < 0.3f);
                 Click(s, 0, -3);
                 Assert.Equal(new[] { second.gameObject }, Selector.Instance.SelectedList);

@@ -239,10 +239,19 @@ namespace Dranonor.Tests
         {
             using (Session s = Viewer())
             {
+                // a model clicked shows the server's info on it (monitor data "信息"); a click on nothing hides it
+                Placement desk = Find("desk1"), rack = Find("rack1");
+                Vector3 p = Camera.main.WorldToScreenPoint(desk.transform.position + new Vector3(0, 0.3f, 0));
+                s.Do(FormattableString.Invariant($"click {p.x:0} {Screen.height - p.y:0}"));
+                Assert.True(Wait(s, () => DataInfoPanel.Instance.Root.activeSelf));
+                Assert.Equal("desk1", DataInfoPanel.Instance.Head.text);
+                Assert.Equal("名称: 设备\n状态: 正常", DataInfoPanel.Instance.Content.text);
+                s.Do("click 900 300", "frames 2");
+                Assert.False(DataInfoPanel.Instance.Root.activeSelf);
+
                 s.Do("publish S1 {\"type\":\"动作\",\"data\":{\"cmd\":\"DebugLog\",\"msg\":\"action over mqtt\"}}", "until action over mqtt 5");
                 s.Do("publish S1 {\"type\":\"告警\",\"objectid\":\"desk1\",\"data\":\"过热\"}", "publish S1 {\"type\":\"温度\",\"objectid\":\"rack1\",\"data\":\"31.5\"}",
                     "publish S1 {\"cmd\":\"DebugLog\",\"msg\":\"cmd over mqtt\"}", "until cmd over mqtt 5");
-                Placement desk = Find("desk1"), rack = Find("rack1");
                 Assert.True(Wait(s, () => rack.GetMonitorData().RealTimeData.ContainsKey("温度") && desk.GetMonitorData().RealTimeData.ContainsKey("告警")));
                 // FunctionPanel's toggles
                 Toggle(s, "温度");
@@ -255,6 +264,13 @@ namespace Dranonor.Tests
                 // the monitoring loop shows later values each second
                 s.Do("publish S1 {\"type\":\"温度\",\"objectid\":\"rack1\",\"data\":\"33\"}");
                 Assert.True(Wait(s, () => Board(rack, "MonitorData") == "33", 3f));
+                // with 湿度 on as well, 温度 turned off: the rack's board goes on showing its 湿度
+                Toggle(s, "湿度");
+                s.Do("publish S1 {\"type\":\"湿度\",\"objectid\":\"rack1\",\"data\":\"45\"}", "wait 1");
+                Toggle(s, "温度");
+                s.Do("publish S1 {\"type\":\"湿度\",\"objectid\":\"rack1\",\"data\":\"48\"}");
+                Assert.True(Wait(s, () => Board(rack, "MonitorData") == "48", 3f));
+                Assert.Null(Board(desk, "MonitorData"));
             }
         }
 
@@ -290,20 +306,6 @@ namespace Dranonor.Tests
                     "{\"cmd\":\"CreatePlacemark\",\"id\":\"pm2\",\"templateName\":\"cls\"}]", "wait 1.5");
                 Assert.False(s.Printed("InvalidCastException"));
                 Assert.Contains(GameObject.Find("Billboards").GetComponentsInChildren<WidgetText>(true), w => w.name == "名" && w.text == "rack1");
-            }
-        }
-
-        [Fact]
-        public void InfoQueryFillsTheDataInfoPanelFromTheServer()
-        {
-            using (Session s = Viewer())
-            {
-                // nothing in the tree calls WebAjax.DataInfo (WebManager.GetDataInfo is empty): the query itself, as the viewer has it
-                WebAjax.Instance.DataInfo(Find("desk1"));
-                Assert.True(Wait(s, () => DataInfoPanel.Instance.Root.activeSelf));
-                Assert.Equal("desk1", DataInfoPanel.Instance.Head.text);
-                Assert.Equal("名称: 设备\n状态: 正常", DataInfoPanel.Instance.Content.text);
-                Assert.Contains(s.Server.Requests, r => r.StartsWith("POST /rest/get/data"));
             }
         }
 

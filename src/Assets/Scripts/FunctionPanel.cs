@@ -132,6 +132,10 @@ namespace Dranonor
                         MonitorData md = mdl.GetData(i);
                         md.ShowBoard(false);
                     }
+                    if (Array.Exists(toggles, t => t != null && t.isOn && monitorManager.settings.ContainsKey(t.name)))
+                    {
+                        WebManager.Instance.GetMonitoring();
+                    }
                 }
             }
             GetTiemsState();

@@ -152,6 +152,9 @@ namespace Dranonor
 		{
 			WayPointMemento waypointMem = mem as WayPointMemento;
 			waypointMem.Restore(this);
+			transform.localPosition = pos;
+			inPts.ForEach(id => { WayPoint wp = ObjectManager.Instance.FindObject<WayPoint>(id); if (wp) wp.AddOutPoint(this); });
+			outPts.ForEach(id => { WayPoint wp = ObjectManager.Instance.FindObject<WayPoint>(id); if (wp) wp.AddInPoint(this); });
 		}
 
 		protected override void NotifyParentChanged()
@@ -185,6 +188,7 @@ namespace Dranonor
 			FloorPlan floor = parentObject as FloorPlan;
 			floor.wayPointList.Remove(this);
             WayPointManager.Instance.wayPoints.Remove(this);
+            WayPointManager.Instance.wayPoints.ForEach(wp => wp.RemoveNeighborsPoint(this));
         }
 
 		public override void OnSelect()

@@ -118,7 +118,10 @@ namespace Dranonor
         } else {
           Vector3 pickRefPoint = activeWP ? activeWP.transform.position : Vector3.zero;
           Vector3 curPickPt = MousePickPoint(pickRefPoint, linePickReferPlane);
-          pickedEdge = PickWayEdge(curPickPt, false);
+          pickedEdge = PickWayEdge(curPickPt, Input.GetKeyDown(KeyCode.Delete));
+          if (Input.GetKeyDown(KeyCode.Delete)) {
+            DeleteActiveWayEdge();
+          }
           if (pickedEdge != null) {
             PuttingCursor.Instance.Show(true, CursorType.MAGNET, GetCurorPos());
           } else {

@@ -43,6 +43,7 @@ namespace Dranonor
 
         public void GetDataInfo(Placement pm)
         {
+            WebAjax.Instance.DataInfo(pm);
         }
 
         public void GetMonitoring()

@@ -302,6 +302,10 @@ namespace Dranonor
 				}
 			}
 			selected = true;
+			if(!BaseApp.Instance.IsEditing)
+			{
+				if(WebManager.Instance) WebManager.Instance.GetDataInfo(this);
+			}
 		}
 		
 		public override void OnDeselect()

@@ -109,6 +109,7 @@ namespace Dranonor
             StateManager.Instance.RegisterState<MoveRouteState>();
             StateManager.Instance.RegisterState<MoveRoutePointState>();
             StateManager.Instance.RegisterState<DragPlacementState>();
+            StateManager.Instance.RegisterState<DragDataPointState>();
             StateManager.Instance.RegisterState<FillFloorState>();
             StateManager.Instance.RegisterState<FillWallState>();
             StateManager.Instance.RegisterState<FillRouteState>();

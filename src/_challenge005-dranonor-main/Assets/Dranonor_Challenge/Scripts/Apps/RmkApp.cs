@@ -129,6 +129,7 @@ namespace Dranonor
         {
             StateManager.Instance.RegisterState<SelectState>();
             StateManager.Instance.RegisterState<DragPlacementState>();
+            StateManager.Instance.RegisterState<DragDataPointState>();
         }
 
         private void UpdateViewport()
