@@ -59,9 +59,10 @@ namespace UnityEngine
             Resources.Forget();
         }
 
-        // Lets go of every key and button still held, so a new run starts with none.
+        // Lets go of every key and button still held, so a new run starts with none, and with the mouse where a new start has it.
         public static void ReleaseAll()
         {
+            Input.HostMouse = Vector2.zero;
             foreach (KeyCode key in Input.HostHeldKeys())
             {
                 if (key >= KeyCode.Mouse0 && key <= KeyCode.Mouse6)
