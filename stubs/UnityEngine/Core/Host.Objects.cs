@@ -59,7 +59,10 @@ namespace UnityEngine
             {
                 work();
             }
-            EventSystems.EventSystem.TakePointer();
+            if (EventSystems.EventSystem.current != null)
+            {
+                EventSystems.EventSystem.current.Process();
+            }
             Run("Update");
             Coroutine.Resume(Coroutine.Phase.Update);
             Invocation.RunDue();

@@ -22,7 +22,6 @@ namespace UnityEngine.EventSystems
         bool m_Selecting;
         PointerEventData m_Pointer;
         bool m_HasPosition;
-        bool m_PointerOver;
         readonly List<RaycastResult> m_Results = new List<RaycastResult>();
 
         protected override void Awake()
@@ -73,28 +72,16 @@ namespace UnityEngine.EventSystems
             return IsPointerOverGameObject(-1);
         }
 
-        // the mouse: from the pointer state taken for the frame (TakePointer), not from what the scripts opened since
+        // the mouse: from the pointer data that Process took for the frame, not from what the scripts opened since
         public bool IsPointerOverGameObject(int pointerId)
         {
             if (pointerId < 0 || pointerId >= Input.touchCount)
             {
-                return m_PointerOver;
+                return m_Results.Count > 0;
             }
             List<RaycastResult> hits = new List<RaycastResult>();
             Raycast(Input.GetTouch(pointerId).position, hits);
             return hits.Count > 0;
-        }
-
-        // the input module's pointer data for this frame, taken before the scripts' Update, as Unity's input module does
-        internal static void TakePointer()
-        {
-            if (s_Current == null)
-            {
-                return;
-            }
-            List<RaycastResult> hits = new List<RaycastResult>();
-            Raycast(Input.mousePosition, hits);
-            s_Current.m_PointerOver = hits.Count > 0;
         }
 
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
@@ -263,13 +250,10 @@ namespace UnityEngine.EventSystems
             return a.Length.CompareTo(b.Length);
         }
 
-        // the standalone input module: Input's left mouse button and wheel become pointer events
-        protected virtual void Update()
+        // the standalone input module: Input's left mouse button and wheel become pointer events; the host runs it before the
+        // scripts' Update, as Unity runs the EventSystem first
+        internal void Process()
         {
-            if (s_Current != this)
-            {
-                return;
-            }
             PointerEventData p = m_Pointer ?? (m_Pointer = new PointerEventData(this));
             Vector2 pos = Input.mousePosition;
             p.Reset();
