@@ -30,7 +30,7 @@ namespace Dranonor.Tests
         static string Walls => Cmd("[" + string.Join(",", new[] { "c1,c2,0 0 0,6 0 0,w1", "c2,c3,6 0 0,6 0 6,w2", "c3,c4,6 0 6,0 0 6,w3", "c4,c1,0 0 6,0 0 0,w4" }.Select(w => w.Split(',')).Select(w =>
             "{'cmd':'CreateWall','sID':'" + w[0] + "','eID':'" + w[1] + "','sPos':'" + w[2] + "','ePos':'" + w[3] + "','pID':'P1','id':'" + w[4] + "','fit':true,'dcP':{'tp':'StraightManualWall','lbID':'" + WhiteWall + "','rbID':'" + WhiteWall + "'}}")) + "]");
         // commands the UI builds in C# (some classes are internal to the program)
-        static BaseCommand New(string cls, params object[] args) => (BaseCommand)System.Activator.CreateInstance(typeof(BaseCommand).Assembly.GetType("Dranonor." + cls), args);
+        internal static BaseCommand New(string cls, params object[] args) => (BaseCommand)System.Activator.CreateInstance(typeof(BaseCommand).Assembly.GetType("Dranonor." + cls), args);
         static T Result<T>(BaseCommand cmd) => (T)cmd.GetType().GetMethod("GetResult").Invoke(cmd, null);
         static void Near(Vector3 want, Vector3 got) => Assert.True((want - got).magnitude < 0.01f, want + " != " + got);
         static string Click(Vector3 world) { Vector3 p = Camera.main.WorldToScreenPoint(world); return string.Format(System.Globalization.CultureInfo.InvariantCulture, "click {0:0.#} {1:0.#}", p.x, Screen.height - p.y); }

@@ -36,12 +36,6 @@ namespace Dranonor.Tests
             return "cmd " + Q(json);
         }
 
-        // commands the UI builds in C# (some classes are internal to the program)
-        static BaseCommand New(string cls, params object[] args)
-        {
-            return (BaseCommand)System.Activator.CreateInstance(typeof(BaseCommand).Assembly.GetType("Dranonor." + cls), args);
-        }
-
         [Fact]
         public void J21RoutesPipesAndLeakLinesArePlottedEditedAndDestroyed()
         {
@@ -67,7 +61,7 @@ namespace Dranonor.Tests
                 s.Do(Cmd("{'cmd':'CreatePipeLine','id':'p2','pID':'P1','path':['0,0,3','5,0,3'],'color':'0,1,0,1','secTp':'Circle'}"), "frames 2");
                 LeakWaterLine leak = Find<LeakWaterLine>("l1");
                 float length = leak.GetAlarmLengthBySegIndex(0);
-                BaseCommand[] edits = { New("CmdChangePipeLineSection", Find<PipeLine>("p2"), LoftSection.SectionType.Square), New("CmdChangeLeakWaterLineAlarmLength", leak, 0, length + 3) };
+                BaseCommand[] edits = { CommandTests.New("CmdChangePipeLineSection", Find<PipeLine>("p2"), LoftSection.SectionType.Square), CommandTests.New("CmdChangeLeakWaterLineAlarmLength", leak, 0, length + 3) };
                 foreach (BaseCommand edit in edits)
                 {
                     CommandManager.Instance.Execute(edit);
