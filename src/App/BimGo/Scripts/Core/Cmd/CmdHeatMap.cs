@@ -324,6 +324,7 @@ namespace Dranonor
     private float                 scale                   = 1.0f;
     private float                 minValue                = 10.0f;
     private float                 maxValue                = 35.0f;
+    private string                heatmapObjId;
 
     protected KeyValuePair<string, string> sensorBuffer = new KeyValuePair<string, string>(string.Empty, string.Empty);
 
@@ -352,7 +353,7 @@ namespace Dranonor
         }
       }
 
-      string heatmapObjId = ObjectManager.Instance.GenObjectID();
+      this.heatmapObjId = ObjectManager.Instance.GenObjectID();
       var heatmapObj = ObjectManager.Instance.CreateObject<HeatmapObj>(heatmapObjId, FloorPlan.current);
       {
         heatmapObj.UserID = this.userId;
@@ -383,7 +384,7 @@ namespace Dranonor
 
     public override void UnExecute()
     {
-      ObjectManager.Instance.DestroyObject(this.eq);
+      ObjectManager.Instance.DestroyObject(this.heatmapObjId);
     }
 
     public override string ToJson()
