@@ -32,7 +32,13 @@ namespace Dranonor
 
         public void SetValue()
         {
-            current.Height = float.Parse(FloorHeight.text);
+            float height;
+            if (!float.TryParse(FloorHeight.text, out height))
+            {
+                FloorHeight.text = current.Height.ToString();
+                return;
+            }
+            current.Height = height;
             Brush.MANUALWALL_HEIGHT = current.Height;
             if (IsAllToggle.isOn)
             {
