@@ -22,6 +22,7 @@ namespace Dranonor
         List<WidgetText> TextDictList=new List<WidgetText>();
         List<WidgetButton> WidgetButtonList = new List<WidgetButton>();
         Vector3 presetPos = Vector2.zero;
+        private IEnumerator createPanelRoutine;
 
         public static PropListPanel Instance { get; private set; }
 
@@ -30,10 +31,19 @@ namespace Dranonor
             Instance = this;
         }
 
+        void OnEnable()
+        {
+            if (createPanelRoutine != null)
+            {
+                StartCoroutine(createPanelRoutine);
+            }
+        }
+
         // Use this for initialization
         void Start()
         {
-            StartCoroutine(CreatePanel());
+            createPanelRoutine = CreatePanel();
+            StartCoroutine(createPanelRoutine);
             Show(false);
             spriteDefault = Resources.Load<Sprite>("uGUI/PropListPanel/不按下");
             spriteClick = Resources.Load<Sprite>("uGUI/PropListPanel/按下");
@@ -208,7 +218,10 @@ namespace Dranonor
 									if (stringSplit[0].ToLower() == "url")
 									{
 										WWW www = new WWW(stringSplit[1]);
-										yield return www;
+										while (!www.isDone)
+										{
+											yield return null;
+										}
 										Texture2D tex = www.texture;
 										sprite = Sprite.Create(tex, new Rect(0.0f, 0.0f, tex.width, tex.height), new Vector2(0.5f, 0.5f));
 									}
