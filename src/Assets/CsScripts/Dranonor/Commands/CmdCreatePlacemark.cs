@@ -9,7 +9,7 @@ namespace Dranonor
     {
         protected string templateName;
         protected Vector3 worldSize;
-        protected Vector3 axis;
+        protected Vector3 axis = Vector3.up;
         protected string placemarkId;
         protected bool trackPos2d;
         bool turnWhenNegative;
@@ -91,7 +91,7 @@ namespace Dranonor
                         placemark.SetAxis(axis);
                         placemark.SetScale(scale);
                     }
-                    placemark.SetAxis(Vector3.up);
+                    placemark.SetAxis(pmkType == PlacemarkType.Screen ? axis : Vector3.up);
 
                     placemark.SetBillboardType(pmkType);
 
