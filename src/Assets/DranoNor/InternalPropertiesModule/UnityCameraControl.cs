@@ -78,7 +78,8 @@ namespace Dranonor
 			Texture2D t = new Texture2D (width, height, TextureFormat.RGB24, false);
 			t.ReadPixels (new Rect (0, 0, width, height), 0, 0);
 			t.Apply ();
-			byte[] byt = t.EncodeToPNG ();
+			byte[] byt = t.EncodeToJPG ();
+			Directory.CreateDirectory (Application.dataPath +"/tempphoto/");
 			File.WriteAllBytes (Application.dataPath +"/tempphoto/"+ Time.time +".jpg", byt);
 		}
 	}
