@@ -29,6 +29,9 @@ namespace Dranonor
 		void Update () {
 
 			if(isKeyDone && keyboard!=null){
+				if (keyboard.wasCanceled) {
+					mcScript.isShow = false;
+				}
 				if (keyboard.done) {
 					
 					UnityEngine.Debug.Log("=================Key is Done!");
@@ -52,11 +55,10 @@ namespace Dranonor
 						writer.WriteObjectEnd ();
 
 						StartCoroutine (UploadJsonToServer (updateUrl, writer.ToString ()));
+					} else {
+						keyboard = null;
 					}
 						
-				}
-				if (keyboard.wasCanceled) {
-					mcScript.isShow = false;
 				}
 			}
 		}
@@ -112,6 +114,7 @@ namespace Dranonor
 				PromptPanel.Instance.HidePanel ();
 				PromptPanel.Instance.ShowInfo("保存失败!",3.0f);
 				Debug.Log(www.error);
+				keyboard = null;
 			}else if (www.isDone) {
 				JsonData jsonData = JsonMapper.ToObject (www.text);
 				bool successful = (bool)jsonData["state"];
