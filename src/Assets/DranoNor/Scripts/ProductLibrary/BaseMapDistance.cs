@@ -95,7 +95,7 @@ namespace Dranonor
                 {
                     print("名称不能为空!");
                 }
-                else
+                else if (distance > 0)
                 {
                     BaseMapPanel.Instance.ResizeBaseMap(float.Parse(param) / 1000 / distance);
                     reDrw();
