@@ -90,6 +90,7 @@ namespace Dranonor
         public void LoadBaseMap(string url)
         {
             Show();
+            StopAllCoroutines();
             StartCoroutine(Load(url));
         }
 
