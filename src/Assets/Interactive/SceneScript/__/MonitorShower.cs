@@ -48,7 +48,7 @@ namespace Dranonor
 			} else if(type == Util.GetTypeBuffer("float")) {
 				strValue = valueOrigin.ToString();
 			} else if(type == Util.GetTypeBuffer("List<float>")) {
-				strValue = valueOrigin.ToString();
+				strValue = string.Join(",", ((List<float>)valueOrigin).ConvertAll(f => f.ToString()).ToArray());
 			}
 
 			string strValueCache;
