@@ -582,7 +582,8 @@ namespace Dranonor
             else
             {
                 button.transition = Selectable.Transition.SpriteSwap;
-                imageComponent.sprite = sprites[0];
+                if (imageComponent != null)
+                    imageComponent.sprite = sprites[0];
                 SpriteState ss = new SpriteState();
                 int pos = 0;
                 for (int i = 1; i < sprites.Count; i++)
