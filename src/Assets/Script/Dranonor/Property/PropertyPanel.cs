@@ -170,6 +170,17 @@ namespace Dranonor
                 pBtn.SetKeyValue(oldKey, propValue, pBtn.option);
                 return;
             }
+            if (newKey != oldKey)
+            {
+                for (int i = 0; i < objList.Count; i++)
+                {
+                    if (objList[i].propertyDict.ContainsKey(newKey))
+                    {
+                        pBtn.SetKeyValue(oldKey, propValue, pBtn.option);
+                        return;
+                    }
+                }
+            }
             for (int i = 0; i < objList.Count; i++)
             {
                 string v = propValue;
