@@ -5,10 +5,11 @@ public class TwinkleModifier : MonoBehaviour {
 	private GameObject target;
 	private Color targetColor = Color.red;
 	private float tweenTime = 1.0f;
-	private Dictionary<int, Color> rawColors;
+	private Dictionary<int, Color> rawColors = new Dictionary<int, Color>();
 	
 	void Start () {
-		rawColors = new Dictionary<int, Color>();
+		if(rawColors == null)
+			rawColors = new Dictionary<int, Color>();
 		
 		if(target == null)
 			SetTarget(gameObject);
