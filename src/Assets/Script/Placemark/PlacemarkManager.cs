@@ -127,6 +127,14 @@ namespace Dranonor
                         PickPlacemarkName = item.PlacemarkId;
                         if (lastPickPlacemarkName != PickPlacemarkName)
                         {
+                            if (lastPickPlacemarkName != string.Empty)
+                            {
+                                Placemark lastItem = PlacemarkList.Find(p => p.PlacemarkId == lastPickPlacemarkName);
+                                if (lastItem != null)
+                                {
+                                    EventManager.Instance.FireEvent(lastItem, EventType.OnMouseLeavePlacemark, new EventPlacemarkOnMouseLeave(lastItem));
+                                }
+                            }
                             lastPickPlacemarkName = PickPlacemarkName;
                             EventManager.Instance.FireEvent(item, EventType.OnMouseEnterPlacemark, new EventPlacemarkOnMouseEnter(item));
                         }
@@ -138,7 +146,7 @@ namespace Dranonor
                     }                    
                     break;
                 }
-                else if ( lastPickPlacemarkName != string.Empty && lastPickPlacemarkName == PickPlacemarkName)
+                else if ( lastPickPlacemarkName != string.Empty && lastPickPlacemarkName == item.PlacemarkId)
                 {
                     lastPickPlacemarkName = string.Empty;
                     EventManager.Instance.FireEvent(item, EventType.OnMouseLeavePlacemark, new EventPlacemarkOnMouseLeave(item));
