@@ -57,7 +57,7 @@ namespace Dranonor
             for (int i = 0; i < monos.Length; i++)
             {
                 MonoBehaviour mono = monos[i];
-                if (mono == this)
+                if (mono == this || mono.transform.parent != transform)
                 {
                     continue;
                 }
