@@ -35,7 +35,9 @@ namespace Dranonor
             {
                 ObjectManager.Instance.DestroyObject(mCreatingRoute);
                 CommandManager.Instance.CancelCommit();
+                mCreatingRoute = null;
             }
+            mCreateing = false;
             Selector.Instance.enabled = true;
         }
 
