@@ -55,13 +55,14 @@ namespace Dranonor
                 return;
             }
             objectDict.Remove(baseObj.UserID);
+            objectList.Remove(baseObj);
 
             for (int i = 0; i < objectList.Count; i++)
             {
                 BaseObject bo = objectList[i];
                 if (bo.UserID == baseObj.UserID)
                 {
-                    objectList.Remove(baseObj);
+                    objectDict[bo.UserID] = bo;
                 }
             }
         }
