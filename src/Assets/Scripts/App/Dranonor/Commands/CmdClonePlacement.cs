@@ -121,9 +121,9 @@ namespace Dranonor
 
             sourceID = jsonData["sID"].ToString();
             cloneID = jsonData["dID"].ToString();
-            planId = jsonData["pID"].ToString();
-            bundleId = jsonData["bID"].ToString();
-            name = jsonData["name"].ToString();
+            planId = jsonData["pID"] != null ? jsonData["pID"].ToString() : null;
+            bundleId = jsonData["bID"] != null ? jsonData["bID"].ToString() : null;
+            name = jsonData["name"] != null ? jsonData["name"].ToString() : null;
             cloneMem = ObjectFactory.CreateMemento(jsonData["mem"]["type"].ToString());
             cloneMem.DeseriallizeFromJson(jsonData["mem"]);
             buildParam = false;
