@@ -38,6 +38,8 @@ namespace Dranonor
         {
             LitJson.JsonWriter writer = new LitJson.JsonWriter();
             writer.WriteObjectStart();
+            writer.WritePropertyName("shown");
+            writer.Write(bShow);
             writer.WriteObjectEnd();
 
             return writer.ToString();
