@@ -551,7 +551,7 @@ namespace Dranonor {
 
 			FloorPlan topPlan = GetTopPlan ();
 
-			if (b) {
+			if (b && topPlan != null) {
                 HideAboveAndKeepBelowFloorPlan (topPlan);
                 topPlan.SetShowMode (FloorPlan.ShowMode.Simple);
                 int count = topPlan.roomList.Count;
