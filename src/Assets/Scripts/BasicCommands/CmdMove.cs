@@ -147,6 +147,11 @@ namespace Dranonor
                         t1["position"] = toPosition;
                         checkPosition = toPosition;
                     }
+                    else
+                    {
+                        checkPosition = useFromPos ? fromPos : bo.transform.position;
+                        t1["position"] = checkPosition;
+                    }
                 }
                 //  如果有指定起始移動點, 則override  bo的起始位置
                 if (useFromPos)
@@ -358,6 +363,11 @@ namespace Dranonor
                         fromPos = targetObj.transform.position;
                     }
                 }
+                // 加入群組
+                if (!String.IsNullOrEmpty(autoCreateGroup))
+                {
+                    ObjectManager.Instance.AddObjetctToGroup(autoCreateGroup, bo);
+                }
                 // Hack - 以前發生過的Event重新Send一次
                 if (ObjectManager.Instance.enableFireEvent)
                     EventManager.Instance.FireEvent(bo, EventType.CreateObjectMoveTo, new EventParamsCreateObject(bo));
@@ -385,10 +395,11 @@ namespace Dranonor
             Vector3 target = Vector3.zero;
             if (pointPath != null)
             {
-                if (pointPath.Length > 0)
+                if (pointPath.Length == 0)
                 {
-                    target = pointPath[0];
+                    return;
                 }
+                target = pointPath[0];
                 t1["path"] = pointPath;
             }
             else if (objUIDPath != null)
@@ -408,6 +419,10 @@ namespace Dranonor
                 if (pathList.Count > 0)
                 {
                     target = pathList[0].position;
+                }
+                if (pathList.Count == 0)
+                {
+                    return;
                 }
                 if (pathList.Count == 1)
                 {
