@@ -26,6 +26,7 @@ namespace Dranonor
         {
             BaseObject obj = UserObjectManager.Instance.FindObject(userId);
             BaseObject targetObj = UserObjectManager.Instance.FindObject(target);
+            if (obj == null || targetObj == null) return;
             targetObj.transform.position = obj.transform.position + obj.transform.rotation * offset;
             targetObj.transform.parent = obj.transform;
 
@@ -97,7 +98,7 @@ namespace Dranonor
         {
             BaseObject obj = FindObject();
             BaseObject targetObj = UserObjectManager.Instance.FindObject(target);
-            if( targetObj)
+            if( targetObj && obj)
                     targetObj.transform.parent = obj.transform.parent;
         }
 
