@@ -131,6 +131,11 @@ namespace Dranonor
 
         public override void UnExecute()
         {
+            for (int i = destroyWallCmdList.Count - 1; i >= 0; i--)
+            {
+                destroyWallCmdList[i].UnExecute();
+            }
+
             for (int i = 0; i < newWallCmdList.Count; i++)
             {
                 newWallCmdList[i].UnExecute();
