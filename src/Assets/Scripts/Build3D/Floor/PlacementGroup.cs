@@ -42,7 +42,8 @@ namespace Dranonor
                 {
                     string id = pg.childIDs[i];
                     BaseObject bo = pg.manager.FindObject<BaseObject>(id);
-                    _childDic.Add(id, bo.CreateMemento());
+                    if (bo != null)
+                        _childDic.Add(id, bo.CreateMemento());
                 }
             }
 
@@ -275,7 +276,8 @@ namespace Dranonor
                 for (int i = 0; i < childIDs.Count; i++)
                 {
                     BaseObject bo = manager.FindObject(childIDs[i]);
-                    bo.Build();
+                    if (bo != null)
+                        bo.Build();
                 }
 
                 needBuildChild = false;
@@ -287,7 +289,8 @@ namespace Dranonor
             for (int i = 0; i < childIDs.Count; i++)
             {
                 BaseObject bo = manager.FindObject(childIDs[i]);
-                bo.ParentObject = this;
+                if (bo != null)
+                    bo.ParentObject = this;
             }
         }
         //清除
@@ -312,6 +315,7 @@ namespace Dranonor
             for (int i = 0; i < childIDs.Count; i++)
             {
                 BaseObject bo = ObjectManager.Instance.FindObject<BaseObject>(childIDs[i]);
+                if (bo == null) continue;
                 BaseObject boClone = bo.Clone(manager.GenObjectID(), group);
                 group.childIDs.Add(boClone.ID);
             }
