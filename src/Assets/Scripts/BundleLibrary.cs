@@ -273,7 +273,7 @@ namespace Dranonor {
 				}
 				setMats.Clear();
 
-				Renderer[] renders = bundleObj.prefab.GetComponentsInChildren<Renderer>(true);
+				Renderer[] renders = bundleObj.prefab != null ? bundleObj.prefab.GetComponentsInChildren<Renderer>(true) : new Renderer[0];
 				for(int i=0; i<renders.Length; i++) {
 					Material[] rendermats = renders[i].sharedMaterials;
 					for(int j=0; j<rendermats.Length; j++) {
@@ -293,7 +293,9 @@ namespace Dranonor {
 					}
 					renders[i].sharedMaterials = rendermats;
 				}
-				bundleObj.material = renders[0].sharedMaterial;
+				if(renders.Length > 0) {
+					bundleObj.material = renders[0].sharedMaterial;
+				}
 				
 				
 			}
@@ -404,7 +406,7 @@ namespace Dranonor {
 			}
 			switch(bundleObj.contentType) {
 			case 0:
-				request.handle = WWW.LoadFromCacheOrDownload(url, int.Parse(bundleObj.version));
+				request.handle = bundleObj.version.Equals("2") ? new WWW(url) : WWW.LoadFromCacheOrDownload(url, int.Parse(bundleObj.version));
 				break;
 			case 1:
 				request.handle = new WWW(url);
