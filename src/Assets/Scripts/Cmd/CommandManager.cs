@@ -668,8 +668,10 @@ public class ConfigManager {
 			} else {
 				if (boObjId == "_default_") {
 				} else {
-					classId = int.Parse (boObjId);
-					boObjId = string.Empty;
+					if (int.TryParse (boObjId, out classId))
+						boObjId = string.Empty;
+					else
+						classId = -1;
 				}
 			}
 		}
