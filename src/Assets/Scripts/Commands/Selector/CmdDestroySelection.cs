@@ -63,15 +63,15 @@ namespace Dranonor
                   {
                     if (parentLoft.ClsID == 15)
                     {
-                      CommandManager.Instance.Execute(new CmdDestroyRoute(parentLoft.ID));
+                      mCmds.Add(new CmdDestroyRoute(parentLoft.ID));
                     }
                     else if(parentLoft.ClsID == 21)
                     {
-                      CommandManager.Instance.Execute(new CmdDestroyPipeLine(parentLoft.ID));
+                      mCmds.Add(new CmdDestroyPipeLine(parentLoft.ID));
                     }
                     else if(parentLoft.ClsID == 24)
                     {
-                      CommandManager.Instance.Execute(new CmdDestroyLeakWaterLine(parentLoft.ID));
+                      mCmds.Add(new CmdDestroyLeakWaterLine(parentLoft.ID));
                     }
                   }
                   else
@@ -121,7 +121,8 @@ namespace Dranonor
             for (int i = 0; i < mIDList.Count; ++i)
             {
                 BaseObject bo = ObjectManager.Instance.FindObject<BaseObject>(mIDList[i]);
-                Selector.Instance.Select(bo.gameObject);
+                if (bo != null)
+                    Selector.Instance.Select(bo.gameObject);
             }
         }
 
