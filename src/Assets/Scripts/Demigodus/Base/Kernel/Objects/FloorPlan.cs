@@ -1498,7 +1498,7 @@ namespace Dranonor
                     if (Mathf.Abs(pos.y) > POS_MAX || Mathf.Abs(pos.x) > POS_MAX
                         || Mathf.Abs(pos.z) > POS_MAX)
                     {
-                        Debug.Log("Skip Save Placement: " + u.GetBundleObj().prefabName);
+                        Debug.Log("Skip Save Placement: " + (u.GetBundleObj() != null ? u.GetBundleObj().prefabName : u.ID));
                         continue;
                     }
                     if (u.GetBundleObj() == null)
@@ -1884,7 +1884,7 @@ namespace Dranonor
                     if (Mathf.Abs(pos.y) > POS_MAX || Mathf.Abs(pos.x) > POS_MAX
                         || Mathf.Abs(pos.z) > POS_MAX)
                     {
-                        Debug.Log("Skip Save Placement: " + u.GetBundleObj().prefabName);
+                        Debug.Log("Skip Save Placement: " + (u.GetBundleObj() != null ? u.GetBundleObj().prefabName : u.ID));
                         continue;
                     }
                     if (u.GetBundleObj() == null)
