@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 using LitJson;
 
 namespace Dranonor
@@ -234,12 +235,22 @@ namespace Dranonor
             {
                 if (!value.Equals(bundleId))
                 {
+                    if (regBundleCallback && bundleObj != null)
+                    {
+                        bundleObj.CallbackEvent -= BundleCallback;
+                    }
                     bundleId = value;
                     regBundleCallback = false;
                     inited = false;
                     bundleObj = null;
                     Destroy(realObject);
                     Destroy(dumpObject);
+                    realObject = null;
+                    if (mIconPrefab != null)
+                    {
+                        Destroy(mIconPrefab);
+                        mIconPrefab = null;
+                    }
                 }
             }
         }
@@ -858,7 +869,7 @@ namespace Dranonor
             {
                 if (ctrl.childCount == 2)
                 {
-                    dir = mDoubleOpenDirList[mCurOpenDirIndex];
+                    dir = mDoubleOpenDirList[mCurOpenDirIndex % mDoubleOpenDirList.Length];
                 }
                 if (ctrl.childCount == 1)
                 {
@@ -911,7 +922,7 @@ namespace Dranonor
             if (!IsSingleOpen)
             {
                 mCurOpenDirIndex++;
-                if (mCurOpenDirIndex == mDoubleOpenDirList.Length)
+                if (mCurOpenDirIndex >= mDoubleOpenDirList.Length)
                 {
                     mCurOpenDirIndex = 0;
                 }
@@ -1112,7 +1123,7 @@ namespace Dranonor
             if (!mSuspendPercent.Equals(DefaultSuspendPercent))
             {
                 jsonWriter.WritePropertyName("suspendPercent");
-                jsonWriter.Write(mSuspendPercent.ToString("F3"));
+                jsonWriter.Write(mSuspendPercent.ToString("F3", CultureInfo.InvariantCulture));
             }
         }
 
@@ -1136,7 +1147,7 @@ namespace Dranonor
             }
             if (jsonData.Inst_Object.ContainsKey("suspendPercent"))
             {
-                mSuspendPercent = float.Parse(jsonData["suspendPercent"].ToString());
+                mSuspendPercent = float.Parse(jsonData["suspendPercent"].ToString(), CultureInfo.InvariantCulture);
             }
         }
 
@@ -1177,7 +1188,7 @@ namespace Dranonor
             if (!mSuspendPercent.Equals(DefaultSuspendPercent))
             {
                 jsonWriter.WritePropertyName("susPer");
-                jsonWriter.Write(mSuspendPercent.ToString("F3"));
+                jsonWriter.Write(mSuspendPercent.ToString("F3", CultureInfo.InvariantCulture));
             }
         }
 
@@ -1208,7 +1219,7 @@ namespace Dranonor
             }
             if (jsonData.Inst_Object.ContainsKey("susPer"))
             {
-                mSuspendPercent = float.Parse(jsonData["susPer"].ToString());
+                mSuspendPercent = float.Parse(jsonData["susPer"].ToString(), CultureInfo.InvariantCulture);
             }
         }
         
@@ -1288,7 +1299,7 @@ namespace Dranonor
                 _bundleId = jsonData["bID"].ToString();
                 _parentId = jsonData["pID"].ToString();
                 mPos = StringConverter.ParseVector3(jsonData["pos"].ToString());
-                suspendPercent = float.Parse(jsonData["susPer"].ToString());
+                suspendPercent = float.Parse(jsonData["susPer"].ToString(), CultureInfo.InvariantCulture);
                 if (jsonData.ContainsKey("isWin"))
                 {
                     isWindow = bool.Parse(jsonData["isWin"].ToString());
