@@ -53,6 +53,11 @@ namespace Dranonor
 			
 			if(!isOverAny) 
 				_Update();
+			else if(Input.GetMouseButtonUp(0))
+			{
+				mPickedPos = mStartMovePos + mMoveOffset;
+				_Update();
+			}
 			else
 			{
 				PuttingCursor.Instance.Show(false);
