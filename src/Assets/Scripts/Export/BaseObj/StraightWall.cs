@@ -58,7 +58,7 @@ namespace Dranonor.Export
 
                 normalData.Add(Util.GetfloatFixedTo(normals[id].x));
                 normalData.Add(Util.GetfloatFixedTo(normals[id].y));
-                normalData.Add(Util.GetfloatFixedTo(normals[id].z));
+                normalData.Add(Util.GetfloatFixedTo(-normals[id].z));
                 vertexData["normal"] = normalData;
 
                 texCoordData.Add(Util.GetfloatFixedTo(-(1.0f - uvs[id].x)));
