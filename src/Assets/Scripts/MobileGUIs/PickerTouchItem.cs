@@ -43,6 +43,15 @@ namespace Dranonor
 
         }
 
+        void OnDestroy()
+        {
+            var dragRecognizer = GetComponent<DragRecognizer>();
+            if (dragRecognizer != null)
+            {
+                dragRecognizer.OnGesture -= DRGHandler;
+            }
+        }
+
         public bool isTouchOnPickerUI()
         {
             bool ret = false;
