@@ -435,7 +435,7 @@ namespace Dranonor
                 {
                     CommandManager.Instance.Push(new CmdMovePositon(Selector.Instance.SelectedList, new Vector3(0, heightValue, 0)));
                 }
-                if (doingRot)
+                if (doingRot && (target == null || !target.CompareTag("Loft")))
                 {
                     CommandManager.Instance.Push(new CmdRotation(Selector.Instance.SelectedList, rotAnchor, rotAxis, rotAngle));
                 }
