@@ -391,7 +391,7 @@ namespace Dranonor {
                                 Vector3 disStart = _cornerAtStart.Position - mCornerPosList_StartMove[0];
                                 disStart.Normalize();
                                 float _tempV = Vector3.Dot(disStart, mPerpendicularWallDir);
-                                if (!_tempV.Equals(0) && !_tempV.Equals(1)) {
+                                if (!Util.IsFloat3ApproximatelyEqual(_tempV, 0f) && !Util.IsFloat3ApproximatelyEqual(_tempV, 1f)) {
                                     _cornerAtStart = null;
                                 }
                             }
@@ -400,7 +400,7 @@ namespace Dranonor {
                                 Vector3 disEnd = _cornerAtEnd.Position - mCornerPosList_StartMove[1];
                                 disEnd.Normalize();
                                 float _tempV = Vector3.Dot(disEnd, mPerpendicularWallDir);
-                                if (!_tempV.Equals(0) && !_tempV.Equals(1)) {
+                                if (!Util.IsFloat3ApproximatelyEqual(_tempV, 0f) && !Util.IsFloat3ApproximatelyEqual(_tempV, 1f)) {
                                     _cornerAtEnd = null;
                                 }
                             }
