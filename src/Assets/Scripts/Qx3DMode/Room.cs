@@ -236,6 +236,7 @@ namespace Dranonor
 
         public override void Build()
         {
+            surroundPoints.Clear();
             if (mLoadInitPos)
             {
                 if (loadWallCorners.Count != 0)
@@ -1008,6 +1009,7 @@ namespace Dranonor
 				m.ParentObject = ObjectManager.Instance.FindObject<BaseObject>(mParentID);
 
 				m.room_algorithm_data = this.roomData;
+				m.surroundPoints.Clear();
 
 				if (m.room_algorithm_data.mShouldBuild)
 				{
