@@ -41,8 +41,8 @@ namespace Dranonor
             {
                 jsonWriter.WritePropertyName("uvM");
                 jsonWriter.WriteArrayStart();
-                jsonWriter.Write(UVMultiple[0].ToString());
-                jsonWriter.Write(UVMultiple[1].ToString());
+                jsonWriter.Write(UVMultiple[0].ToString(System.Globalization.CultureInfo.InvariantCulture));
+                jsonWriter.Write(UVMultiple[1].ToString(System.Globalization.CultureInfo.InvariantCulture));
                 jsonWriter.WriteArrayEnd();
             }
         }
@@ -58,8 +58,8 @@ namespace Dranonor
             if (jsonData.Inst_Object.ContainsKey("uvM"))
             {
                 JsonData uvMjsonData = jsonData["uvM"];
-                UVMultiple[0] = float.Parse(uvMjsonData[0].ToString());
-                UVMultiple[1] = float.Parse(uvMjsonData[1].ToString());
+                UVMultiple[0] = float.Parse(uvMjsonData[0].ToString(), System.Globalization.CultureInfo.InvariantCulture);
+                UVMultiple[1] = float.Parse(uvMjsonData[1].ToString(), System.Globalization.CultureInfo.InvariantCulture);
             }
         }
     }
