@@ -156,7 +156,9 @@ namespace Dranonor
                     snik = Mathf.Abs(snik);
                 }
 
+                txtS.onValueChange.RemoveListener(OnChangeSnik);
                 txtS.text = snik.ToString();
+                txtS.onValueChange.AddListener(OnChangeSnik);
             }
             else
             {
