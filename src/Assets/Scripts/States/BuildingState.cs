@@ -159,6 +159,11 @@ public class BuildingState : MonoBehaviour
         string name = StateManager.Instance.Param as string;
         building = ObjectManager.Instance.FindObject<Building>(name);
         Building.current = building;
+        if (building == null)
+        {
+            StateManager.Instance.ChangePrevState();
+            return;
+        }
 
         EnterBuilding();
         Selector.Instance.ClearCandidate();
