@@ -408,7 +408,7 @@ namespace Dranonor
                 for (int i = 0; i < frame["snapshotData"].Count; i++)
                 {
                     JsonData data = frame["snapshotData"][i];
-                    if (data.ContainsKey("c"))
+                    if (data.ContainsKey("c") && frame.ContainsKey("camFlyTime"))
                     {
                         data["c"] += "," + frame["camFlyTime"];
                     }
@@ -724,7 +724,7 @@ namespace Dranonor
             this.animObj = null;
             for (int i = 0; i < this.animDatas.Count; i++)
             {
-                this.animDatas[i]["isIdleTime"] = null;
+                this.animDatas[i].Remove("isIdleTime");
             }
         }
         public void Stop()
@@ -865,6 +865,7 @@ namespace Dranonor
                         }
                         else if (data["type"].ToString() == SnapshotAnim.telnerio_AnimType_SNAPSHOT_ANIM_SEQUENCES)
                         {
+                            return false;
                         }
                         Func<bool, bool> func = new System.Func<bool, bool>((bool b) => {
                             if (b)
@@ -928,7 +929,7 @@ namespace Dranonor
             if (jsond.IsString)
             {
                 this.curPlayName = name;
-                Load(name);
+                Load(jsond.ToString());
             }
             else {
                 LoadByData(name);
