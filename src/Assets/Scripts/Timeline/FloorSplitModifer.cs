@@ -31,7 +31,10 @@ public class FloorSplitModifer : MonoBehaviour
 
     private void OnExecuteAnimComplete()
     {
-        this.Restore();
+        foreach (var pair in targetPosDic)
+        {
+            iTween.Stop(pair.Key);
+        }
 
         if (autoRemove) Destroy(this);
 
