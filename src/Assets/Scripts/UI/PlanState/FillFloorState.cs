@@ -192,7 +192,7 @@ namespace Dranonor
 
                     pickFloor = floor;
                     //如果选中的地板的材质组Id和当前选中的材质组Id不想同，设置颜色为高亮颜色
-                    if (pickFloor.TextureBundleID != bundleObj.id)
+                    if (bundleObj != null && pickFloor.TextureBundleID != bundleObj.id)
                         pickFloor.SetColor(highLightColor);
                     //如果选中的地板的材质组Id已经被设置了，设置推出颜色（设置颜色为初始颜色，没有高亮）
                     else
