@@ -279,7 +279,7 @@ namespace Dranonor
 				} else {
 					Vector3 dirA = segA [1] - segA [0];
 					Vector3 dirB = pathPointB [1] - pathPointB [0];
-					if (Vector3.Angle (dirA, dirB) == 0) {
+					if (Vector3.Dot (dirA, dirB) > 0) {
 						segList.Add (new Vector3[] { segA [0], pathPointB [0] });
 						segList.Add (new Vector3[] { pathPointB [1], segA [1] });
 					} else {
