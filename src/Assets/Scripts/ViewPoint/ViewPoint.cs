@@ -77,6 +77,8 @@ namespace Dranonor
 
             Camera.main.targetTexture = null;
             RenderTexture.active = null;
+            rt.Release();
+            Object.Destroy( rt );
 
             Camera.main.rect = srcRect;
             Camera.main.aspect = srcAspect;
