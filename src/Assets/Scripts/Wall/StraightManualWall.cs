@@ -85,7 +85,9 @@ namespace Dranonor
 							}
 						} else {
 							if (renderer != null) {
-								renderer.materials [1] = mLeftTextureBundleObj.material;
+								Material[] mats = renderer.materials;
+								mats [1] = mLeftTextureBundleObj.material;
+								renderer.materials = mats;
 							}
 						}
 					}
@@ -117,7 +119,9 @@ namespace Dranonor
 							}
 						} else {
 							if (renderer != null) {
-								renderer.materials [0] = mRightTextureBundleObj.material;
+								Material[] mats = renderer.materials;
+								mats [0] = mRightTextureBundleObj.material;
+								renderer.materials = mats;
 							}
 						}
 					}
