@@ -168,7 +168,7 @@ namespace Dranonor
 
             PrefabWall parentWall = ParentObject as PrefabWall;
             float ratio_y = parentWall.Height/parentWall.OriginalHeight;
-            float ratio_self = (Height - frameSize.y*ratio_y)/mBundleObj.size.y;
+            float ratio_self = (Height - frameSize.y*ratio_y)/bodySize.y;
 
             // Re-Pos the children
             for (int i = 0; i < mWallObjList.Count; i++)
@@ -195,7 +195,7 @@ namespace Dranonor
                         }
                         else
                         {
-                            obj1.transform.localPosition = new Vector3(0f, frameSize.y, 0f);
+                            obj1.transform.localPosition = new Vector3(0f, frameSize.y * ratio_y, 0f);
                         }
                     }
                     else
@@ -225,7 +225,7 @@ namespace Dranonor
                         }
                         else
                         {
-                            obj1.transform.localPosition = new Vector3(0f, frameSize.y, 0f);
+                            obj1.transform.localPosition = new Vector3(0f, frameSize.y * ratio_y, 0f);
                         }
                         obj2.transform.localScale = new Vector3(ratio, ratio_y, 1f);
                     }
