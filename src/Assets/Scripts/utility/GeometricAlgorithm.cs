@@ -1546,13 +1546,13 @@ public class GeometricAlgorithm
                         
             double min_d = double.MaxValue;
             double sec_d = double.MaxValue;
-            for (int i = 0; i < poly.Count - 1; i++)
+            for (int i = 0; i < poly.Count; i++)
             {
                 DVector3 tempVertex;
                 tempVertex = new DVector3();
                 double tempR = 0;
 
-                minDistanceAndPoint(poly[i], poly[i+1], current_ori, ref tempR, ref tempVertex);
+                minDistanceAndPoint(poly[i], poly[(i + 1) % poly.Count], current_ori, ref tempR, ref tempVertex);
                 if (tempR <= min_d)
                 {
                     sec_d = min_d;
@@ -1562,7 +1562,7 @@ public class GeometricAlgorithm
                 }
                 else if (tempR <= sec_d)
                 {
-                    min_d = tempR;
+                    sec_d = tempR;
                     candidate = new DVector3(tempVertex.x, tempVertex.y, tempVertex.z);
 
                 }
@@ -1593,11 +1593,11 @@ public class GeometricAlgorithm
                     new_ori.x = current_ori.x + step * (current_ori.x - vertexV2.x) / cal_d;
                     new_ori.z = current_ori.z + step * (current_ori.z - vertexV2.z) / cal_d;
 
-                    for (int i = 0; i < poly.Count - 1; i++)
+                    for (int i = 0; i < poly.Count; i++)
                     {
                         DVector3 tempVertex2;
                         tempVertex2 = new DVector3();
-                        minDistanceAndPoint(poly[i], poly[(i + 1)], new_ori, ref tempR2, ref tempVertex2);
+                        minDistanceAndPoint(poly[i], poly[(i + 1) % poly.Count], new_ori, ref tempR2, ref tempVertex2);
                         if (tempR2 < min_r)
                         {
                             min_r = tempR2;
