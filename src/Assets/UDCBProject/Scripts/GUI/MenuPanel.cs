@@ -72,6 +72,7 @@ namespace Dranonor
             item.SetZone(new Rect(border, idx * itemSize.y, itemSize.x, itemSize.y));
             item.SetStyle(menuItemStyle);
             menuItems.Insert(idx, item);
+            ReCalMenuItemZone();
             CalMenuSize();
             return item;
         }
