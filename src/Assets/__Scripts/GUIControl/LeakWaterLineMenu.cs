@@ -50,7 +50,8 @@ namespace Dranonor
         {
             if (oldSeg != -1 && oldSeg != waterLine.SegmentSelectedIndex)
             {
-                AcceptModify();
+                if (panelParam.activeSelf)
+                    AcceptModify();
                 oldSeg = waterLine.SegmentSelectedIndex;
                 oldLen = waterLine.GetAlarmLengthBySegIndex(oldSeg);
                 txtLen.text = oldLen.ToString("F2");
