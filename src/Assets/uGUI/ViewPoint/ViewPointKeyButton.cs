@@ -108,7 +108,8 @@ namespace Dranonor
             }
 
             ViewPointKey vpKey = GetViewPointKey();
-            float newVal = float.Parse(input);
+            float newVal;
+            if (!float.TryParse(input, out newVal)) return;
             if (newVal != vpKey.keepTime)
             {
                 vpKey.keepTime = newVal;
@@ -125,7 +126,8 @@ namespace Dranonor
             }
 
             ViewPointKey vpKey = GetViewPointKey();
-            float newVal = float.Parse(input);
+            float newVal;
+            if (!float.TryParse(input, out newVal)) return;
             if (newVal != vpKey.transTime)
             {
                 vpKey.transTime = newVal;
