@@ -288,7 +288,7 @@ namespace Dranonor
             if (data.ContainsKey("color"))
             {
                 Color color = (Color)data["color"];
-                mTextMesh.color = color;
+                SetColor(color);
             }
             if (data.ContainsKey(FONTSIZE))
             {
