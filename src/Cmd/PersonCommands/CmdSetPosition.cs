@@ -45,7 +45,11 @@ namespace Dranonor
 
 		public override void UnExecute()
 		{
-			BaseObject bo = ObjectManager.Instance.FindObject(id);
+			BaseObject bo = null;
+			if (!string.IsNullOrEmpty(id))
+				bo = ObjectManager.Instance.FindObject(id);
+			else
+				bo = UserObjectManager.Instance.FindObject(userId);
 			if (bo == null)
 				return;
 			bo.transform.position = oldpos;
