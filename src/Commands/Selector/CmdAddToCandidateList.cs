@@ -128,6 +128,9 @@ namespace Dranonor
 
             writer.WriteObjectStart();
 
+            writer.WritePropertyName("enable");
+            writer.Write(enable);
+
             writer.WriteObjectEnd();
 
             return writer.ToString();
