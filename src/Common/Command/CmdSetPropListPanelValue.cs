@@ -57,7 +57,7 @@ class CmdChangePropListPanelItems : BaseCommand{
 		Sprite spriteDefault = PropListPanel.Instance? PropListPanel.Instance.spriteDefault : Resources.Load<Sprite>("uGUI/PropListPanel/不按下");
 		Sprite spriteClick 	 = PropListPanel.Instance? PropListPanel.Instance.spriteClick 	: Resources.Load<Sprite>("uGUI/PropListPanel/按下");
 		
-		List<WidgetButton> buttons = PropListPanel.Instance.GetButtons();
+		List<WidgetButton> buttons = PropListPanel.Instance? PropListPanel.Instance.GetButtons() : new List<WidgetButton>();
 		
 		for(int i=0; i<items.Count; ++i){
 			string key = items[i].ToString();
