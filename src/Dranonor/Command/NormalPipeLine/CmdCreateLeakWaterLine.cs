@@ -95,7 +95,7 @@ namespace Dranonor
             base.FromJson(jsonData);
 
             mID = jsonData["id"].ToString();
-            mParentID = jsonData["pID"].ToString();
+            mParentID = jsonData["pID"] != null ? jsonData["pID"].ToString() : null;
 
              LitJson.JsonData pathArray = jsonData["path"];
              for (int i = 0; i < pathArray.Count; i++)
