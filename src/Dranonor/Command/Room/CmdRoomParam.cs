@@ -103,6 +103,7 @@ namespace Dranonor
         public CmdRoomCopyParam(Room room, Room other)
         {
             mID = room.ID;
+            otherID = other.ID;
             otherTitle = other.name;
             thisTitle = room.name;
             otherUserID = other.UserID;
@@ -126,7 +127,17 @@ namespace Dranonor
             {
                 waitReport = true;
             }
+            else
+            {
+                thisTitle = room.name;
+                thisUserID = room.UserID;
 
+                thisFloorParam = GetFloorParam(room.GetFloor());
+                thisCeilingParam = GetFloorParam(room.GetCeiling());
+                thisRoofParam = GetFloorParam(room.GetRoof());
+            }
+
+            otherID = other.ID;
             otherTitle = other.name;
             otherUserID = other.UserID;
 
