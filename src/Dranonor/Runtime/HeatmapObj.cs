@@ -1,6 +1,7 @@
 // Heat map: a segX x segY plane coloured by interpolating monitor values (sensors' live data or a grid property of refObj).
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using LitJson;
 using UnityEngine;
 
@@ -60,10 +61,10 @@ namespace Dranonor
 				jsonWriter.WritePropertyName("pos"); jsonWriter.Write(StringConverter.ToString(_pos));
 				jsonWriter.WritePropertyName("segX"); jsonWriter.Write(_segX);
 				jsonWriter.WritePropertyName("segY"); jsonWriter.Write(_segY);
-				jsonWriter.WritePropertyName("width"); jsonWriter.Write(_width.ToString());
-				jsonWriter.WritePropertyName("height"); jsonWriter.Write(_height.ToString());
-				jsonWriter.WritePropertyName("minValue"); jsonWriter.Write(_minValue.ToString());
-				jsonWriter.WritePropertyName("maxValue"); jsonWriter.Write(_maxValue.ToString());
+				jsonWriter.WritePropertyName("width"); jsonWriter.Write(_width.ToString(CultureInfo.InvariantCulture));
+				jsonWriter.WritePropertyName("height"); jsonWriter.Write(_height.ToString(CultureInfo.InvariantCulture));
+				jsonWriter.WritePropertyName("minValue"); jsonWriter.Write(_minValue.ToString(CultureInfo.InvariantCulture));
+				jsonWriter.WritePropertyName("maxValue"); jsonWriter.Write(_maxValue.ToString(CultureInfo.InvariantCulture));
 				if (_sensors != null)
 				{
 					jsonWriter.WritePropertyName("sensors");
@@ -87,10 +88,10 @@ namespace Dranonor
 				_pos = StringConverter.ParseVector3(jsonData["pos"].ToString());
 				_segX = int.Parse(jsonData["segX"].ToString());
 				_segY = int.Parse(jsonData["segY"].ToString());
-				_width = float.Parse(jsonData["width"].ToString());
-				_height = float.Parse(jsonData["height"].ToString());
-				_minValue = float.Parse(jsonData["minValue"].ToString());
-				_maxValue = float.Parse(jsonData["maxValue"].ToString());
+				_width = float.Parse(jsonData["width"].ToString(), CultureInfo.InvariantCulture);
+				_height = float.Parse(jsonData["height"].ToString(), CultureInfo.InvariantCulture);
+				_minValue = float.Parse(jsonData["minValue"].ToString(), CultureInfo.InvariantCulture);
+				_maxValue = float.Parse(jsonData["maxValue"].ToString(), CultureInfo.InvariantCulture);
 				_sensors = null;
 				if (jsonData.ContainsKey("sensors"))
 				{
