@@ -104,8 +104,8 @@ namespace Dranonor
 				wp.name = _name;
 				wp.ID = _id;
 				wp.pos = _pos;
-				wp.inPts = _inPts;
-				wp.outPts = _outPts;
+				wp.inPts = new List<string>(_inPts);
+				wp.outPts = new List<string>(_outPts);
 			}
 		}
 
