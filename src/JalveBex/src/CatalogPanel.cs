@@ -155,6 +155,7 @@ namespace Dranonor
 		public void Clear()
 		{
 			familyList.Clear();
+			familyUIList.Clear();
 		}
 
 		public bool ActiveTable(int idx)
@@ -222,7 +223,9 @@ namespace Dranonor
 			}
 			else
 			{
-				Texture2D tex = new Texture2D(www.texture.width, www.texture.height, TextureFormat.ARGB32, false);
+				Texture2D sizeTex = www.texture;
+				Texture2D tex = new Texture2D(sizeTex.width, sizeTex.height, TextureFormat.ARGB32, false);
+				Destroy(sizeTex);
 				www.LoadImageIntoTexture(tex);
 
 				obj.icon = tex;
