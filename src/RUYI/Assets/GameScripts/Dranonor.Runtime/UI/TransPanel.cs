@@ -320,7 +320,7 @@ namespace Dranonor
 
         private void LeftSelectionHeight()
         {
-            Vector3 forward = Camera.main.transform.InverseTransformDirection(Vector3.back);
+            Vector3 forward = Camera.main.transform.TransformDirection(Vector3.back);
             Vector3 n = forward;
             n.y = 0;
             n.Normalize();
