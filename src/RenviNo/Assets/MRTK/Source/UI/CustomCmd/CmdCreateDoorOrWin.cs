@@ -132,7 +132,7 @@ namespace Dranonor
 
 			base.FromJson(jsonData);
 			mID = jsonData["id"].ToString();
-            mName = jsonData["name"].ToString();
+            mName = jsonData["name"] != null ? jsonData["name"].ToString() : null;
             mBundleID = jsonData["bID"].ToString();
             mPosition = StringConverter.ParseVector3(jsonData["pos"].ToString());
             mWallID = jsonData["wID"].ToString();
