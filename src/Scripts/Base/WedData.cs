@@ -183,7 +183,7 @@ namespace Dranonor
                 {
                     try
                     {
-                        int length = i - startIndex;
+                        int length = (i == str.Length - 1 && str[i] != ',' && str[i] != '\r' && str[i] != '\n') ? i + 1 - startIndex : i - startIndex;
                         if (length > 0)
                         {
                             resList[row,col++] = str.Substring(startIndex, length).Trim();
@@ -194,7 +194,7 @@ namespace Dranonor
                         Debug.Log("bundle string spllit errer : id : " + id);
                     }
                     startIndex = i + 1;
-                    if (str[i] == '\n')
+                    if (str[i] == '\n' || (i == str.Length - 1 && col > 0))
                     {
                         col = 0;
                         row++;
