@@ -94,7 +94,7 @@ namespace Dranonor
             base.FromJson(jsonData);
 
             mID = jsonData["id"].ToString();
-            mParentID = jsonData["pID"].ToString();
+            mParentID = jsonData["pID"] != null ? jsonData["pID"].ToString() : null;
 
             JsonData pathData = jsonData["path"];
             for (int i = 0; i < pathData.Count; ++i)
