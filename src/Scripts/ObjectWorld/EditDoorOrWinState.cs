@@ -94,6 +94,8 @@ namespace Dranonor
           mSelectedDoorOrWin.ParentObject = mOldWall;
           mSelectedDoorOrWin.Position = mSeledOldPos;
           mOldWall.BuildAboutDoorOrWinsInfo();
+          mOldWall.Build();
+          mSelectedDoorOrWin.PickEnabled = true;
         } else {
           mSelectedDoorOrWin.Position = targetWall.Project(mPickedPos);
           CmdMoveDoorOrWin cmd = new CmdMoveDoorOrWin(mSelectedDoorOrWin, 
