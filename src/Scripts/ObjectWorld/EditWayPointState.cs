@@ -146,14 +146,14 @@ namespace Dranonor
             if (pickedEdge != null) {
               pos = MousePickPoint(refPt, linePickReferPlane);
               pos.y = 0;
-              Vector3 multiWorldPos = FloorPlan.current.transform.parent.InverseTransformPoint(pos);
+              Vector3 multiWorldPos = FloorPlan.current ? FloorPlan.current.transform.parent.InverseTransformPoint(pos) : World.current.transform.InverseTransformPoint(pos);
               WayPoint insertWp = InsertWayPoint(multiWorldPos, pickedEdge);
               activeWP = insertWp;
               ShowPreviewWayPoint(true);
             } else {
               pos = MousePickPoint(refPt, referPlane);
               pos.y = 0;
-              Vector3 multiWorldPos = FloorPlan.current.transform.parent.InverseTransformPoint(pos);
+              Vector3 multiWorldPos = FloorPlan.current ? FloorPlan.current.transform.parent.InverseTransformPoint(pos) : World.current.transform.InverseTransformPoint(pos);
               CreateNextWayPoint(multiWorldPos);
               ShowPreviewWayPoint(true);
             }
