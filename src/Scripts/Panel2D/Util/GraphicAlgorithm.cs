@@ -149,7 +149,7 @@ namespace Dranonor
                 float dotRes = Vector3.Dot(vecSegOne, vecSegTwo);
                 dotRes = Mathf.Abs(dotRes);
 
-                if (Mathf.Abs((dotRes - 1)) < 0.00000001f)
+                if (Mathf.Abs((dotRes - 1)) < 0.0001f)
                 {
                     //平行条件下  才有可能重合
                     if (IsPointOnSegmentNotEndpoint(seg_one[0], seg_two))
