@@ -151,7 +151,7 @@ namespace Dranonor
         /// <param name="bo"></param>
         public void Show(bool bo)
         {
-            placemarkRoot.transform.parent.gameObject.SetActive(bo);
+            PlacemarkObject.gameObject.SetActive(bo);
         }
         public GameObject GetMarkObject()
         {
@@ -454,7 +454,7 @@ namespace Dranonor
                     else if (trackType == TrackType.ORIENTED_ALL)
                     {//全3维翻转    
                         Vector3 o = v - this.transform.position;
-                        this.transform.LookAt(v - o);
+                        this.transform.LookAt(this.transform.position + o);
                     }
                     else if (trackType == TrackType.AXIS)
                     {
