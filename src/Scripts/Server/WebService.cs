@@ -230,6 +230,15 @@ namespace Dranonor
                 WWW www = new WWW(url + "monitor",wf);
                 yield return www;
                 rsData = www.text;
+                if (!string.IsNullOrEmpty(www.error) || string.IsNullOrEmpty(rsData))
+                {
+                    if (!isRunMonitorInvoke)
+                    {
+                        Invoke("RunMonitor", monitorTime);
+                    }
+                    isRunMonitorInvoke = true;
+                    yield break;
+                }
             }
             else
             {
@@ -253,7 +262,7 @@ namespace Dranonor
                 while (i < jsonData.Value.Count)
                 {
                     var json = jsonData.Value[i];
-                    data.Add(json["cn"].ToString(), json["value"].ToString() + "  " + json["unit"].ToString());
+                    data.Add(json["cn"].ToString(), json["value"].ToString() + (json.Inst_Object.ContainsKey("unit") ? "  " + json["unit"].ToString() : string.Empty));
                     i++;
                 }
             }
