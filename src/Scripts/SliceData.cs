@@ -144,8 +144,8 @@ public class SliceData
                         {
                             if (num_w >= 0 && num_w < TEX_WIDTH && num_h >= 0 && num_h < TEX_HEIGHT)
                             {
-                                float _x = num_w * space_h/TEX_HEIGHT;
-                                float _y = num_h * space_w / TEX_WIDTH;
+                                float _x = num_w * space_w / TEX_WIDTH;
+                                float _y = num_h * space_h / TEX_HEIGHT;
                                 if ((_x - p.x) * (_x - p.x) + (_y - p.y) * (_y - p.y) > r * r)
                                     continue;
                                 float value = p.value - ((_x - p.x) * (_x - p.x) + (_y - p.y) * (_y - p.y)) / R - expected_value;
@@ -156,7 +156,7 @@ public class SliceData
                 }
                 else if (p.value < expected_value)
                 {
-                    float r = Mathf.Sqrt((p.value - expected_value) * R);
+                    float r = Mathf.Sqrt((expected_value - p.value) * R);
                     int d_w = (int)(r * TEX_HEIGHT / space_h);
                     int d_h = (int)(r * TEX_WIDTH / space_w);
                     int a = (int)(p.x * TEX_WIDTH / space_w);
@@ -167,8 +167,10 @@ public class SliceData
                         {
                             if (num_w >= 0 && num_w < TEX_WIDTH && num_h >= 0 && num_h < TEX_HEIGHT)
                             {
-                                float _x = num_w * space_h / TEX_HEIGHT;
-                                float _y = num_h * space_w / TEX_WIDTH;
+                                float _x = num_w * space_w / TEX_WIDTH;
+                                float _y = num_h * space_h / TEX_HEIGHT;
+                                if ((_x - p.x) * (_x - p.x) + (_y - p.y) * (_y - p.y) > r * r)
+                                    continue;
                                 float value = p.value - expected_value + ((_x - p.x) * (_x - p.x) + 
                                     (_y - p.y) * (_y - p.y)) / R;
                                 value_table[num_w, num_h] += value;
@@ -394,7 +396,7 @@ public class SliceData
                 if(value >= max_data)
                     value = max_data - 0.001f;
 
-                Color color = color_table.GetColor((int)((value-min_data)*99/(this.max_data - this.min_data)));
+                Color color = color_table.GetColor((int)((value-min_data)*99/(this.max_data > this.min_data ? (this.max_data - this.min_data) : 1f)));
                 texture.SetPixel(i, j, color);
             }
         texture.Apply();
@@ -439,7 +441,7 @@ public class SliceData
                 if (value >= max_data)
                     value = max_data - 0.001f;
 
-                Color color = color_table.GetColor((int)((value - min_data) * 99 / (this.max_data - this.min_data)));
+                Color color = color_table.GetColor((int)((value - min_data) * 99 / (this.max_data > this.min_data ? (this.max_data - this.min_data) : 1f)));
                 texture.SetPixel(i, j, color);
             }
         texture.Apply();
@@ -483,7 +485,7 @@ public class SliceData
                 if (value >= max_data)
                     value = max_data - 0.001f;
 
-                Color color = color_table.GetColor((int)((value - min_data) * 99 / (this.max_data - this.min_data)));
+                Color color = color_table.GetColor((int)((value - min_data) * 99 / (this.max_data > this.min_data ? (this.max_data - this.min_data) : 1f)));
                 texture.SetPixel(i, j, color);
             }
         texture.Apply();
