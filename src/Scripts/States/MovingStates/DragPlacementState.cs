@@ -18,6 +18,7 @@ namespace Dranonor
 
 			object param = StateManager.Instance.Param;
 			this.bundleObj = param as BundleObj;
+			this.resultPlacement = null;
 
 			DragIcon.Instance.AllowedIconOutside = false;
 			DragIcon.Instance.ShowIcon(true, this.bundleObj);
@@ -37,6 +38,7 @@ namespace Dranonor
 		void OnDisable()
 		{
 			DragIcon.Instance.ShowIcon(false);
+			ObjectManager.Instance.OnCreateObject -= OnCreateObject;
 
 			// delete putting object;
 			if (puttingObject)
