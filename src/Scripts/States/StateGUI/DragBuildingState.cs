@@ -26,6 +26,11 @@ namespace Dranonor
             if (this.prefabName != name)
             {
                 this.prefabName = name;
+                if (this.puttingObject)
+                {
+                    ObjectManager.Instance.DestroyObject(this.puttingObject.GetComponent<BaseObject>());
+                    this.puttingObject = null;
+                }
                 GameObject puttingObject = CreatePlacement();
                 this.puttingObject = puttingObject;
             }
