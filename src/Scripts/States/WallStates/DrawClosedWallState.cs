@@ -104,6 +104,11 @@ namespace Dranonor
                 }
                 CommandManager.Instance.CancelCommit();
                 this.mClosedWalls.Clear();  //  取消回溯
+                this.mCreateing = false;
+                this.mClosedLastWall = null;
+                this.mCreatingWall = null;
+                this.mAdjusting = false;
+                this.mOverlapWall = null;
             }
         }
 
