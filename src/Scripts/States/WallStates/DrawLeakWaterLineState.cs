@@ -37,6 +37,8 @@ namespace Dranonor
             {
                 ObjectManager.Instance.DestroyObject(mCreatingRoute);
                 CommandManager.Instance.CancelCommit();
+                this.mCreatingRoute = null;
+                this.mCreateing = false;
             }
             Selector.Instance.enabled = true;
         }
