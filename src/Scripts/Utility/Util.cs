@@ -185,18 +185,27 @@ namespace Dranonor
             {
                 return;
             }
-            object cur = obj;
+            object[] chain = new object[keys.Length];
+            chain[0] = obj;
             for (int i = 0; i < keys.Length - 1; i++)
             {
-                object next = GetStep(cur, keys[i]);
+                object next = GetStep(chain[i], keys[i]);
                 if (next == null)
                 {
                     next = new Dictionary<string, object>();
-                    SetStep(cur, keys[i], next);
+                    SetStep(chain[i], keys[i], next);
+                    next = GetStep(chain[i], keys[i]) ?? next;
                 }
-                cur = next;
+                chain[i + 1] = next;
             }
-            SetStep(cur, keys[keys.Length - 1], value);
+            SetStep(chain[keys.Length - 1], keys[keys.Length - 1], value);
+            for (int i = keys.Length - 2; i >= 0; i--)
+            {
+                if (chain[i + 1].GetType().IsValueType)
+                {
+                    SetStep(chain[i], keys[i], chain[i + 1]);
+                }
+            }
         }
 
         public static void DelPropertyByPath(object obj, string path, bool useNamePath = true)
@@ -481,6 +490,10 @@ namespace Dranonor
             }
             if (a is JsonData ja)
             {
+                if (b is JsonData jbo && (ja.IsArray || ja.IsObject))
+                {
+                    return ReferenceEquals(ja, jbo) || ja.ToJson() == jbo.ToJson();
+                }
                 a = GetValueByJsonData(ja, false, true);
             }
             if (b is JsonData jb)
