@@ -156,7 +156,9 @@ namespace Dranonor
             GameObject picked = null;
             if (cam.orthographic)
             {
-                foreach (RaycastHit hit in Physics.RaycastAll(ray, float.PositiveInfinity))
+                RaycastHit[] hits = Physics.RaycastAll(ray, float.PositiveInfinity);
+                Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
+                foreach (RaycastHit hit in hits)
                 {
                     Transform tr = hit.transform;
                     if (PickManager.FindTopObjectTransform(ref tr) && (picked == null || IsSelected(tr.gameObject)))
