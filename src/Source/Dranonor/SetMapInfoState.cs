@@ -9,6 +9,7 @@ namespace Dranonor
 
         private Plane dragPlane;
         private float settingDis;
+        private string settingDisText;
         private GameObject tools;
         private Image pivot;
         private Image start;
@@ -50,6 +51,7 @@ namespace Dranonor
             this.endPos = endPos;
             this.startPos = startPos;
             this.settingDis = distance;
+            this.settingDisText = null;
         }
 
         public void ResetMapInfo()
@@ -140,11 +142,12 @@ namespace Dranonor
 
             Vector3 displayPos = cam.WorldToScreenPoint((startPos + endPos) * 0.5f);
 
-            string inputString = settingDis.ToString("F2");
+            string inputString = settingDisText ?? settingDis.ToString("F2");
             string resultString = GUI.TextField(new Rect(displayPos.x - 50, (Screen.height - displayPos.y) + 10, 100, 25), inputString);
 
             if (resultString != inputString)
             {
+                settingDisText = resultString;
                 float newResult = settingDis;
                 if (float.TryParse(resultString, out newResult))
                 {
