@@ -204,7 +204,7 @@ namespace Dranonor
         }
         void ApplyBatch()
         {
-            if (applyDrag)
+            if (applyDrag && dragObjList.Count > 0)
             {
                 BaseObject parentObj = ObjectManager.Instance.FindObject(sourceObj.ParentObject.ID);
                 CommandManager.Instance.Begin("Apply Batch");
