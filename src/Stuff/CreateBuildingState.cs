@@ -50,6 +50,7 @@ namespace Dranonor
         {
             Selector.Instance.enabled = true;
             puttingBuilding.SetActive(false);
+            ObjectManager.Instance.OnCreateObject -= OnCreateObject;
         }
 
 		void Update () 
