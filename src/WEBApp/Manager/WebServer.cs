@@ -86,7 +86,10 @@ namespace Dranonor
             Debug.Log("MQTT Server Connected!");
             if (topics.Length > 0)
             {
-                client.Subscribe(topics, new byte[] { 2 });
+                byte[] qosLevels = new byte[topics.Length];
+                for (int i = 0; i < qosLevels.Length; i++)
+                    qosLevels[i] = 2;
+                client.Subscribe(topics, qosLevels);
             }
         }
 
