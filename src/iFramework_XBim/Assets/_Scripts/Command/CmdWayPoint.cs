@@ -69,7 +69,8 @@ namespace Dranonor
         }
         public override void Execute()
         {
-            this.wayPoint = ObjectManager.Instance.CreateObject<WayPoint>(id, FloorPlan.current);
+            FloorPlan floor = this.inFloor ? ObjectManager.Instance.FindObject<FloorPlan>(this.floorId) : FloorPlan.current;
+            this.wayPoint = ObjectManager.Instance.CreateObject<WayPoint>(id, floor);
            
             this.wayPoint.BuildByParam(name, pos);
             if (this.inPtId != string.Empty) 
