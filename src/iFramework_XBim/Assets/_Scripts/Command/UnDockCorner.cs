@@ -118,8 +118,11 @@ namespace Dranonor
 			writer.Write(mNewWallID);
 			writer.WritePropertyName("cmd");
 			writer.Write(CmdName);
-			writer.WritePropertyName("cWCmd");
-			writer.Write(mNewWallCmd.ToJson());
+			if (mNewWallCmd != null)
+			{
+				writer.WritePropertyName("cWCmd");
+				writer.Write(mNewWallCmd.ToJson());
+			}
 			//写入墙体的属性
 			writer.WritePropertyName("param");
 			writer.WriteObjectStart();
@@ -145,7 +148,14 @@ namespace Dranonor
 		{
 			mDestroyWallCmds.Clear();
 			mNewWallID = jsonData["nWID"].ToString();
-			mNewWallCmd.FromJson(JsonMapper.ToObject(jsonData["cWCmd"].ToString()));
+			if (jsonData.ContainsKey("cWCmd"))
+			{
+				mNewWallCmd.FromJson(JsonMapper.ToObject(jsonData["cWCmd"].ToString()));
+			}
+			else
+			{
+				mNewWallCmd = null;
+			}
 			if (jsonData.ContainsKey("param"))
 			{
 				JsonData p = jsonData["param"];
