@@ -104,7 +104,9 @@ namespace Dranonor
 
         private void OnRadiusChange(string input) 
         {
-            loft.SetSectionRadius(float.Parse(input));
+            float radius;
+            if (!float.TryParse(input, out radius)) return;
+            loft.SetSectionRadius(radius);
             loft.Build();
         }
     }
