@@ -90,7 +90,7 @@ namespace Dranonor
             base.FromJson(jsonData);
 
             mID = jsonData["id"].ToString();
-            mParentID = jsonData["pID"].ToString();
+            mParentID = jsonData["pID"] != null ? jsonData["pID"].ToString() : null;
              LitJson.JsonData sectionTypeString = jsonData["secTp"];
              mSectionType = (LoftSection.SectionType)(Enum.Parse(typeof(LoftSection.SectionType), sectionTypeString.ToString()));
 
