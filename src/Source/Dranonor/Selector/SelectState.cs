@@ -391,6 +391,7 @@ namespace Dranonor
             if (Global.mainCamera.orthographic)
             {
                 RaycastHit[] hits = Physics.RaycastAll(ray, float.PositiveInfinity);
+                System.Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
                 foreach (RaycastHit raycastHit in hits)
                 {
                     Transform trans = raycastHit.transform;
