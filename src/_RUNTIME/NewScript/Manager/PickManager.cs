@@ -143,6 +143,7 @@ namespace Dranonor
             } else if (Global.mainCamera.orthographic) {
                 // 如果是正交摄像机，调用所有对象建立碰撞盒（已经肯定不会是GUI的情况下）
                 RaycastHit[] hits = Physics.RaycastAll(pickRay, float.PositiveInfinity);
+                System.Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
                 foreach (var hit in hits) {
                     Transform tr = hit.transform;
 
