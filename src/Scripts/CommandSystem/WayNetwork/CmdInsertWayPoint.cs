@@ -53,7 +53,7 @@ namespace Dranonor
 
         public override void Execute()
         {
-            wayPoint = ObjectManager.Instance.CreateObject<WayPoint>(id, FloorPlan.current);
+            wayPoint = ObjectManager.Instance.CreateObject<WayPoint>(id, inFloor ? ObjectManager.Instance.FindObject<FloorPlan>(floorId) : FloorPlan.current);
             wayPoint.BuildByParam(name, pos);
 
             if (edgeStartId != string.Empty && edgeEndId != string.Empty)
