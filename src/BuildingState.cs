@@ -138,7 +138,7 @@ public class BuildingState : MonoBehaviour
             {
                 lastPickedBaseObj.OnDeselect();
             }
-            if ((pickedBaseObj.ClsID == 3)||(pickedBaseObj.ClsID == 4))
+            if ((pickedBaseObj.ClsID == ObjectFactory.CLSID_PLACEMENT)||(pickedBaseObj.ClsID == ObjectFactory.CLSID_PLACEMENTGROUP))
             {
                 pickedBaseObj.OnSelect();
                 lastPickedBaseObj = pickedBaseObj;

@@ -39,37 +39,37 @@ namespace Dranonor
                     mCmds.Add(new CmdDestroyWallCorner(bo.ID));
                     mGenerateRooms = true;
                 }
-                else if (bo.ClsID == 10)
+                else if (bo.ClsID == ObjectFactory.CLSID_DOORORWINDOW)
                 {
                     // doors and windows: already added by the first loop (a second command undid the door twice)
                 }
-                else if (bo.ClsID == 21)  //燃气管道
+                else if (bo.ClsID == ObjectFactory.CLSID_PIPELINE)  //燃气管道
                 {
                     mCmds.Add(new CmdDestroyPipeLine(bo.ID));
                 }
-                else if (bo.ClsID == 24)  //漏水管线
+                else if (bo.ClsID == ObjectFactory.CLSID_LEAKWATERLINE)  //漏水管线
                 {
                     mCmds.Add(new CmdDestroyLeakWaterLine(bo.ID));
                 }
-                else if (bo.ClsID == 15)  //风管线
+                else if (bo.ClsID == ObjectFactory.CLSID_ROUTE)  //风管线
                 {
                     mCmds.Add(new CmdDestroyRoute(bo.ID));
                 }
-                else if (bo.ClsID == 23) // Loft构成的管线
+                else if (bo.ClsID == ObjectFactory.CLSID_LOFTPOINT) // Loft构成的管线
                 {
                   LoftPoint loftPoint = bo as LoftPoint;
                   Loft parentLoft = bo.ParentObject as Loft;
                   if (parentLoft.PipePoints.Count == 2)
                   {
-                    if (parentLoft.ClsID == 15)
+                    if (parentLoft.ClsID == ObjectFactory.CLSID_ROUTE)
                     {
                       mCmds.Add(new CmdDestroyRoute(parentLoft.ID));
                     }
-                    else if(parentLoft.ClsID == 21)
+                    else if(parentLoft.ClsID == ObjectFactory.CLSID_PIPELINE)
                     {
                       mCmds.Add(new CmdDestroyPipeLine(parentLoft.ID));
                     }
-                    else if(parentLoft.ClsID == 24)
+                    else if(parentLoft.ClsID == ObjectFactory.CLSID_LEAKWATERLINE)
                     {
                       mCmds.Add(new CmdDestroyLeakWaterLine(parentLoft.ID));
                     }
@@ -79,7 +79,7 @@ namespace Dranonor
                     mCmds.Add(new CmdDelLoftPoint(bo.ID));
                   }
                 }
-                else if (bo.ClsID == 17) //说明是文字标识物体
+                else if (bo.ClsID == ObjectFactory.CLSID_TEXT3D) //说明是文字标识物体
                 {
                     mCmds.Add(new CmdDestoryText3D(bo.ID));
                 }

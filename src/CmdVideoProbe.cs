@@ -24,7 +24,7 @@ public class CmdVideoProbeFlash : ObjectCommand{
 		
 		BaseObject target = objects[0];
 		
-		if(target.ClsID != 25){
+		if(target.ClsID != ObjectFactory.CLSID_VIDEOPROBE){
 			Debug.Log("target isn't a VideoProbe");
 			return;
 		}
@@ -108,7 +108,7 @@ public class CmdVideoProbeSetting : ObjectCommand{
 		
 		BaseObject target = objects[0];
 		
-		if(target.ClsID != 25){
+		if(target.ClsID != ObjectFactory.CLSID_VIDEOPROBE){
 			Debug.Log("target isn't a VideoProbe");
 			return;
 		}

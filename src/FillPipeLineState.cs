@@ -81,7 +81,7 @@ namespace Dranonor
         {
             PromptPanel.Instance.ShowInfo(Language.get(PromptPanelMesg.StartClickMesg));
 
-            if (mPickedObj != null && mPickedObj.ClsID == 21)
+            if (mPickedObj != null && mPickedObj.ClsID == ObjectFactory.CLSID_PIPELINE)
             {
                 PuttingCursor.Instance.Show(true, CursorType.FILL, mPickedOrgPos);
             }

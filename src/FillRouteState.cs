@@ -110,7 +110,7 @@ namespace Dranonor
         {
             PromptPanel.Instance.ShowInfo(Language.get(PromptPanelMesg.StartClickMesg));
 
-            if (mPickedObj != null && mPickedObj.ClsID == 15)
+            if (mPickedObj != null && mPickedObj.ClsID == ObjectFactory.CLSID_ROUTE)
             {
                 PuttingCursor.Instance.Show(true, CursorType.FILL, mPickedOrgPos);
             }

@@ -97,7 +97,7 @@ namespace Dranonor
                 for (int i = 0; i < items.Count; i++)
                 {
                     BaseObject item = items[i];
-                    if(item.ClsID == 3)
+                    if(item.ClsID == ObjectFactory.CLSID_PLACEMENT)
                     {
                         Placement placement = item as Placement;
                         MonitorData data = placement.GetMonitorData();

@@ -789,7 +789,7 @@ namespace Dranonor
 
             public string MementoType()
             {
-                return mType == 21 ? "PipeLine" : (mType == 24 ? "LeakWaterLine" : "Route");
+                return mType == ObjectFactory.CLSID_PIPELINE ? "PipeLine" : (mType == ObjectFactory.CLSID_LEAKWATERLINE ? "LeakWaterLine" : "Route");
             }
 
 

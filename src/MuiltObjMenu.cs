@@ -134,7 +134,7 @@ namespace Dranonor
             for (int i = 0; i < selObjs.Count; i++)
             {
                 BaseObject bo = selObjs[i];
-                if (bo.ClsID == 3 || bo.ClsID == 25 || bo.ClsID == 4)
+                if (bo.ClsID == ObjectFactory.CLSID_PLACEMENT || bo.ClsID == ObjectFactory.CLSID_VIDEOPROBE || bo.ClsID == ObjectFactory.CLSID_PLACEMENTGROUP)
                 {
                     objs.Add(bo.gameObject);
                 }

@@ -58,7 +58,7 @@ namespace Dranonor
 
         public override bool CheckType(BaseObject bo)
         {
-            return (bo.ClsID == 21 && (menuTag == bo.TagString || bo.TagString == "LoftPoint"));
+            return (bo.ClsID == ObjectFactory.CLSID_PIPELINE && (menuTag == bo.TagString || bo.TagString == "LoftPoint"));
         }
 
         public override bool Show(bool show, GameObject obj)

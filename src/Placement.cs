@@ -247,12 +247,12 @@ namespace Dranonor
 		{
 			if(parentObject == null)
 				return;
-			if (parentObject.ClsID == 2)
+			if (parentObject.ClsID == ObjectFactory.CLSID_FLOORPLAN)
 			{
 				FloorPlan floorPlan = parentObject as FloorPlan;
 				floorPlan.placementList.Remove(this);
 			}
-			else if (parentObject.ClsID == 4)
+			else if (parentObject.ClsID == ObjectFactory.CLSID_PLACEMENTGROUP)
 			{
 				PlacementGroup parentPlacementGroup = parentObject as PlacementGroup;
 				parentPlacementGroup.placementList.Remove(this);
@@ -261,13 +261,13 @@ namespace Dranonor
 		
 		protected override void NotifyParentChanged()
 		{
-			if(parentObject.ClsID == 2)
+			if(parentObject.ClsID == ObjectFactory.CLSID_FLOORPLAN)
 			{
 				FloorPlan floorPlan = parentObject as FloorPlan;
 				transform.parent = floorPlan.placementRoot;
 				floorPlan.placementList.Add(this);
 			}
-			else if(parentObject.ClsID == 4)
+			else if(parentObject.ClsID == ObjectFactory.CLSID_PLACEMENTGROUP)
 			{
 				PlacementGroup parentPlacementGroup = parentObject as PlacementGroup;
 				transform.parent = parentPlacementGroup.transform;

@@ -483,17 +483,17 @@ namespace Dranonor
             {
                 string childID = child.Key.ToString();                  //子对象ID
                 LitJson.JsonData childJsonData = child.Value;
-                if (((int)childJsonData["clsId"]) == 3)     //节点
+                if (((int)childJsonData["clsId"]) == ObjectFactory.CLSID_PLACEMENT)     //节点
                 {
                     Placement pm = ObjectManager.Instance.CreateObject<Placement>(childID, this);
                     pm.LoadJson_Simplify(childJsonData);
                 }
-                else if (((int)childJsonData["clsId"]) == 4)   //组
+                else if (((int)childJsonData["clsId"]) == ObjectFactory.CLSID_PLACEMENTGROUP)   //组
                 {
                     PlacementGroup pg = ObjectManager.Instance.CreateObject<PlacementGroup>(childID, this);
                     pg.LoadJson_Simplify(childJsonData);
                 }
-                else if (((int)childJsonData["clsId"]) == 25)   //监控
+                else if (((int)childJsonData["clsId"]) == ObjectFactory.CLSID_VIDEOPROBE)   //监控
                 {
                     VideoProbe vp = ObjectManager.Instance.CreateObject<VideoProbe>(childID, this);
                     vp.LoadJson_Simplify(childJsonData);

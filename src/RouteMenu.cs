@@ -16,7 +16,7 @@ namespace Dranonor
 
         public override bool CheckType(BaseObject bo)
         {
-            return bo.ClsID != 21 && (menuTag == bo.TagString || bo.TagString == "LoftPoint");
+            return bo.ClsID != ObjectFactory.CLSID_PIPELINE && (menuTag == bo.TagString || bo.TagString == "LoftPoint");
         }
 
         public override bool Show(bool show, GameObject obj)
@@ -69,15 +69,15 @@ namespace Dranonor
         {
             if (loft != null)
             {
-                if (loft.ClsID == 15)
+                if (loft.ClsID == ObjectFactory.CLSID_ROUTE)
                 {
                     CommandManager.Instance.Execute(new CmdDestroyRoute(loft.ID));
                 }
-                else if (loft.ClsID == 21)
+                else if (loft.ClsID == ObjectFactory.CLSID_PIPELINE)
                 {
                     CommandManager.Instance.Execute(new CmdDestroyPipeLine(loft.ID));
                 }
-                else if (loft.ClsID == 24)
+                else if (loft.ClsID == ObjectFactory.CLSID_LEAKWATERLINE)
                 {
                     CommandManager.Instance.Execute(new CmdDestroyLeakWaterLine(loft.ID));
                 }
@@ -87,15 +87,15 @@ namespace Dranonor
                 Loft selfLoft = loftPoint.ParentObject as Loft;
                 if (selfLoft.PipePoints.Count == 2)
                 {
-                    if (selfLoft.ClsID == 15)
+                    if (selfLoft.ClsID == ObjectFactory.CLSID_ROUTE)
                     {
                         CommandManager.Instance.Execute(new CmdDestroyRoute(selfLoft.ID));
                     }
-                    else if (selfLoft.ClsID == 21)
+                    else if (selfLoft.ClsID == ObjectFactory.CLSID_PIPELINE)
                     {
                         CommandManager.Instance.Execute(new CmdDestroyPipeLine(selfLoft.ID));
                     }
-                    else if (selfLoft.ClsID == 24)
+                    else if (selfLoft.ClsID == ObjectFactory.CLSID_LEAKWATERLINE)
                     {
                         CommandManager.Instance.Execute(new CmdDestroyLeakWaterLine(selfLoft.ID));
                     }

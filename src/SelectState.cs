@@ -94,11 +94,11 @@ namespace Dranonor
         //创建新物体的时候调用，把新物体添加到可选物体列表里面。
         void OnCreateObject(BaseObject bo)
         {
-            if (bo.ClsID == 1 && LevelController.Instance.isInner == false) //摆楼宇
+            if (bo.ClsID == ObjectFactory.CLSID_BUILDING && LevelController.Instance.isInner == false) //摆楼宇
             {
                 Selector.Instance.AddCandidate(bo.gameObject);
             }
-            if (bo.ClsID == 10)
+            if (bo.ClsID == ObjectFactory.CLSID_DOORORWINDOW)
             {
                 if (bo.ParentObject.ParentObject == FloorPlan.current)
                 {
@@ -106,27 +106,27 @@ namespace Dranonor
                 }
             }
             else if (
-                    bo.ClsID == 15 ||
-                    bo.ClsID == 23 ||
-                    bo.ClsID == 21 ||
-                    bo.ClsID == 24
+                    bo.ClsID == ObjectFactory.CLSID_ROUTE ||
+                    bo.ClsID == ObjectFactory.CLSID_LOFTPOINT ||
+                    bo.ClsID == ObjectFactory.CLSID_PIPELINE ||
+                    bo.ClsID == ObjectFactory.CLSID_LEAKWATERLINE
                     )
             {
                 Selector.Instance.AddCandidate(bo.gameObject);
             }
-            else if (bo.ClsID == 17) //3DText
+            else if (bo.ClsID == ObjectFactory.CLSID_TEXT3D) //3DText
             {
                 Selector.Instance.AddCandidate(bo.gameObject);
             }
-            else if (bo.ClsID == 1)
+            else if (bo.ClsID == ObjectFactory.CLSID_BUILDING)
             {
                 if (LevelController.Instance.isInner == false)
                     Selector.Instance.AddCandidate(bo.gameObject);
             }
             else if (
-                      bo.ClsID == 11 ||
-                      bo.ClsID == 13 ||
-                      bo.ClsID == 12
+                      bo.ClsID == ObjectFactory.CLSID_FLOOR ||
+                      bo.ClsID == ObjectFactory.CLSID_CEILING ||
+                      bo.ClsID == ObjectFactory.CLSID_ROOF
                     )
             {
                 if (bo.ParentObject.ParentObject == FloorPlan.current)
@@ -138,11 +138,11 @@ namespace Dranonor
             {
                 Selector.Instance.AddCandidate(bo.gameObject);
             }
-            else if (bo.ClsID == 18)
+            else if (bo.ClsID == ObjectFactory.CLSID_WAYPOINT)
             {
                 Selector.Instance.AddCandidate(bo.gameObject);
             }
-            else if (bo.ClsID == 19)
+            else if (bo.ClsID == ObjectFactory.CLSID_POSPOINT)
             {
                 Selector.Instance.AddCandidate(bo.gameObject);
             }
@@ -336,14 +336,14 @@ namespace Dranonor
             {
                 GameObject lastSelectedObj = Selector.Instance.SelectedList[0];
                 BaseObject bo = lastSelectedObj.GetComponent<BaseObject>();
-                if (bo.ClsID == 3 ||
-                    bo.ClsID == 4 ||
-                    bo.ClsID == 25 ||
-                    bo.ClsID == 1)
+                if (bo.ClsID == ObjectFactory.CLSID_PLACEMENT ||
+                    bo.ClsID == ObjectFactory.CLSID_PLACEMENTGROUP ||
+                    bo.ClsID == ObjectFactory.CLSID_VIDEOPROBE ||
+                    bo.ClsID == ObjectFactory.CLSID_BUILDING)
                 {
                     StateManager.Instance.ChangeState("MovePlacementState", pickedPos);
                 }
-                else if (bo.ClsID == 10)
+                else if (bo.ClsID == ObjectFactory.CLSID_DOORORWINDOW)
                 {
                     StateManager.Instance.ChangeState("EditDoorOrWinState");
                 }
@@ -352,25 +352,25 @@ namespace Dranonor
                     if (!cam.orthographic) return;
                     StateManager.Instance.ChangeState("MoveWallState");
                 }
-                if (bo.ClsID == 15 || 
-                    bo.ClsID == 21
-                    || bo.ClsID == 24)
+                if (bo.ClsID == ObjectFactory.CLSID_ROUTE || 
+                    bo.ClsID == ObjectFactory.CLSID_PIPELINE
+                    || bo.ClsID == ObjectFactory.CLSID_LEAKWATERLINE)
                 {
                     StateManager.Instance.ChangeState("MoveRouteState");
                 }
-                if (bo.ClsID == 23)
+                if (bo.ClsID == ObjectFactory.CLSID_LOFTPOINT)
                 {
                     StateManager.Instance.ChangeState("MoveRoutePointState");
                 }
-                if (bo.ClsID == 17)
+                if (bo.ClsID == ObjectFactory.CLSID_TEXT3D)
                 {
                     StateManager.Instance.ChangeState("MoveText3DState");
                 }
-                if (bo.ClsID == 18)
+                if (bo.ClsID == ObjectFactory.CLSID_WAYPOINT)
                 {
                     StateManager.Instance.ChangeState("EditWayPointState", 1);
                 }
-                if (bo.ClsID == 19)
+                if (bo.ClsID == ObjectFactory.CLSID_POSPOINT)
                 {
                     StateManager.Instance.ChangeState("EditPosPointState", 1);
                 }

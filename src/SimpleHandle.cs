@@ -382,7 +382,7 @@ namespace Dranonor
                     obj.transform.Translate(0.0f, deltaH, 0.0f, Space.World);                    
                 }
             }
-            if (target != null && target.ClsID == 23)
+            if (target != null && target.ClsID == ObjectFactory.CLSID_LOFTPOINT)
             {
                 LoftPoint pt = target as LoftPoint;
                 Vector3 p = pt.GetPosition();
@@ -402,7 +402,7 @@ namespace Dranonor
                     obj.transform.Translate(deltaOffset, Space.World);
                 }
             }
-            else if (target.ClsID == 23)
+            else if (target.ClsID == ObjectFactory.CLSID_LOFTPOINT)
             {                
                 LoftPoint pt = target as LoftPoint;
                 Vector3 p = pt.GetPosition();
@@ -459,7 +459,7 @@ namespace Dranonor
                     }
                 }
             }
-            else if (target.ClsID == 23)
+            else if (target.ClsID == ObjectFactory.CLSID_LOFTPOINT)
             {
                 LoftPoint pt = target as LoftPoint;
                 Vector3 p = pt.GetPosition();
@@ -486,7 +486,7 @@ namespace Dranonor
             {
                 BaseObject obj = objs[i].GetComponent<BaseObject>();
 
-                if (obj.ClsID == 25)
+                if (obj.ClsID == ObjectFactory.CLSID_VIDEOPROBE)
                 {
                     VideoProbe probe = obj as VideoProbe;
                     probe.CreateViewFrustum();

@@ -38,7 +38,7 @@ namespace Dranonor
 
         public override bool CheckType(BaseObject bo)
         {
-            return menuTag == bo.TagString && bo.ClsID == 25;
+            return menuTag == bo.TagString && bo.ClsID == ObjectFactory.CLSID_VIDEOPROBE;
         }
 
         public override bool Show(bool show, GameObject obj)

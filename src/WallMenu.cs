@@ -65,7 +65,7 @@ namespace Dranonor
 				{
 					Debug.Log("wall == null");
 				}
-                else if (wall.ClsID == 8 || wall.ClsID == 9)   //内外饰线的菜单系统直接转移至wall
+                else if (wall.ClsID == ObjectFactory.CLSID_SUBPREFABWALL || wall.ClsID == ObjectFactory.CLSID_SUBSTRAIGHTMANUALWALL)   //内外饰线的菜单系统直接转移至wall
                 {
                     wall = wall.ParentObject as Wall;
                 }

@@ -106,7 +106,7 @@ namespace Dranonor{
 			List<BaseObject> list = UserObjectManager.Instance.objectList;
 			for (int i = 0; i < list.Count; i++) {
 				BaseObject bo = list[i];
-				if (bo.ClsID != 3) continue;
+				if (bo.ClsID != ObjectFactory.CLSID_PLACEMENT) continue;
 
 				Placement pm = bo as Placement;
 				MonitorData md = pm.GetMonitorData();

@@ -37,7 +37,7 @@ namespace Dranonor.Export{
             {
                 Dranonor.Wall Wall = this.uFloorPlan.wallList[i];
 
-                if(Wall.ClsID == 6)
+                if(Wall.ClsID == ObjectFactory.CLSID_STRAIGHTMANUALWALL)
                 {
                     StraightManualWall Straight = Wall as StraightManualWall;
                     StraightWall straightWall = null;
@@ -87,7 +87,7 @@ namespace Dranonor.Export{
                     }
 
                 }
-                else if(Wall.ClsID == 7)
+                else if(Wall.ClsID == ObjectFactory.CLSID_PREFABWALL)
                 {
                     if (Wall.subWallList.Count > 0)
                     {
