@@ -100,7 +100,7 @@ namespace Dranonor
 
         public override int ClsID
         {
-            get { return 10; }
+            get { return ObjectFactory.CLSID_DOORORWINDOW; }
         }
 
         public override string TagString
@@ -1262,7 +1262,7 @@ namespace Dranonor
             public void SerializeToJson(JsonWriter jsonWriter)
             {
                 jsonWriter.WritePropertyName("type");
-                jsonWriter.Write(10);
+                jsonWriter.Write(ObjectFactory.CLSID_DOORORWINDOW);
                 jsonWriter.WritePropertyName("id");
                 jsonWriter.Write(_id);
                 jsonWriter.WritePropertyName("name");

@@ -38,7 +38,7 @@ namespace Dranonor
         }
         public override int ClsID
         {
-            get { return 11; }
+            get { return ObjectFactory.CLSID_FLOOR; }
         }
         public override string TagString
         {
@@ -794,7 +794,7 @@ namespace Dranonor
             public void SerializeToJson(JsonWriter jsonWriter)
             {
                 jsonWriter.WritePropertyName("type");
-                jsonWriter.Write(11);
+                jsonWriter.Write(ObjectFactory.CLSID_FLOOR);
                 jsonWriter.WritePropertyName("id");
                 jsonWriter.Write(this.id);
 

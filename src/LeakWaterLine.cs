@@ -46,7 +46,7 @@ namespace Dranonor
 
         public override int ClsID
         {
-            get { return 24; }
+            get { return ObjectFactory.CLSID_LEAKWATERLINE; }
         }
 
         public override string TagString

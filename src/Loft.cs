@@ -13,7 +13,7 @@ namespace Dranonor
         }
         public override int ClsID
         {
-            get { return 15; }
+            get { return ObjectFactory.CLSID_ROUTE; }
         }
         public override string TagString
         {
@@ -753,7 +753,7 @@ namespace Dranonor
             private string mID;
             private string mParentID;
             private Vector3 mPos;
-            private int mType = 15;
+            private int mType = ObjectFactory.CLSID_ROUTE;
 
             private List<IMemento> mRoutePointsIMemList = new List<IMemento>();
             private List<Vector3> mPathPoint = new List<Vector3>();

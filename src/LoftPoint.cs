@@ -11,7 +11,7 @@ namespace Dranonor
         }
         public override int ClsID
         {
-            get { return 23; }
+            get { return ObjectFactory.CLSID_LOFTPOINT; }
         }
         private Loft mParent;
         private GameObject mAnchor;

@@ -137,7 +137,7 @@ namespace Dranonor
         {
             get
             {
-                return 21;
+                return ObjectFactory.CLSID_PIPELINE;
             }
         }
 
@@ -366,7 +366,7 @@ namespace Dranonor
         {
             get
             {
-                return 15;
+                return ObjectFactory.CLSID_ROUTE;
             }
         }
 

@@ -7,7 +7,7 @@ namespace Dranonor
 		public static string DefaultName = "物体";
 		public static Color DefaultColor = Color.white;
 		public override string Cls { get { return "Placement"; } }
-		public override int ClsID	{ get { return 3; } }
+		public override int ClsID	{ get { return ObjectFactory.CLSID_PLACEMENT; } }
 		public override string TagString { get { return "Placement"; } }
 
 		protected string bundleId = null;
@@ -841,7 +841,7 @@ namespace Dranonor
 			
 			public void SerializeToJson(LitJson.JsonWriter jsonWriter)
 			{
-				jsonWriter.WritePropertyName("type"); jsonWriter.Write(3);
+				jsonWriter.WritePropertyName("type"); jsonWriter.Write(ObjectFactory.CLSID_PLACEMENT);
 				jsonWriter.WritePropertyName("id"); jsonWriter.Write(_id);
 				jsonWriter.WritePropertyName("pID"); jsonWriter.Write(_parentId);
 				

@@ -62,7 +62,7 @@ namespace Dranonor
             }
             public void SerializeToJson(JsonWriter jsonWriter)
             {
-                jsonWriter.WritePropertyName("type"); jsonWriter.Write(4);
+                jsonWriter.WritePropertyName("type"); jsonWriter.Write(ObjectFactory.CLSID_PLACEMENTGROUP);
 
                 jsonWriter.WritePropertyName("id"); jsonWriter.Write(_id);
                 jsonWriter.WritePropertyName("pID"); jsonWriter.Write(_parentId);

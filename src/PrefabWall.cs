@@ -81,7 +81,7 @@ namespace Dranonor
 
         public override int ClsID
         {
-            get { return 7; }
+            get { return ObjectFactory.CLSID_PREFABWALL; }
         }
 
         public override IMemento CreateMemento()

@@ -12,7 +12,7 @@ namespace Dranonor
         }
         public override int ClsID
         {
-            get { return 12; }
+            get { return ObjectFactory.CLSID_ROOF; }
         }
 
         public override string TagString

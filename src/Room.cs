@@ -17,7 +17,7 @@ namespace Dranonor
         private Roof roof;
 
         public override string Cls { get { return "Room"; } }
-        public override int ClsID { get { return 14; } }  // Tag.Room
+        public override int ClsID { get { return ObjectFactory.CLSID_ROOM; } }  // Tag.Room
         public override string TagString { get { return "Room"; } }
 
 		public List<Vector3> SurroundPointsV3  //!!不要直接存，获取时变换并计算。

@@ -298,7 +298,7 @@ namespace Dranonor
 		/// </summary>
 		public override int ClsID { 
 			get { 
-				return 6; 
+				return ObjectFactory.CLSID_STRAIGHTMANUALWALL; 
 			}
 		}
 

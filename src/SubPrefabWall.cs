@@ -8,7 +8,7 @@ namespace Dranonor
     public class SubPrefabWall : PrefabWall
     {
         public override string Cls { get { return "SubPrefabWall"; } }
-        public override int ClsID { get { return 8; } }
+        public override int ClsID { get { return ObjectFactory.CLSID_SUBPREFABWALL; } }
 
         protected override void NotifyParentChanged()
         {

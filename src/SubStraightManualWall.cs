@@ -7,7 +7,7 @@ namespace Dranonor
     public class SubStraightManualWall : StraightManualWall
     {
         public override string Cls { get { return "SubStraightManualWall"; } }
-        public override int ClsID { get { return 9; } }
+        public override int ClsID { get { return ObjectFactory.CLSID_SUBSTRAIGHTMANUALWALL; } }
 
         public override void Build()
         {

@@ -55,7 +55,7 @@ namespace Dranonor
         }
         public override int ClsID
         {
-            get { return 17; }
+            get { return ObjectFactory.CLSID_TEXT3D; }
         }
 
         public override string TagString
@@ -562,7 +562,7 @@ namespace Dranonor
             public void SerializeToJson(JsonWriter jsonWriter)
             {
                 jsonWriter.WritePropertyName("type");
-                jsonWriter.Write(17);
+                jsonWriter.Write(ObjectFactory.CLSID_TEXT3D);
 
                 jsonWriter.WritePropertyName("id");
                 jsonWriter.Write(mID);

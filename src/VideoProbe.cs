@@ -5,7 +5,7 @@ namespace Dranonor
 {
 	public class VideoProbe : Placement {
 		public override string Cls { get { return "VideoProbe"; } }
-		public override int ClsID { get { return 25; } }
+		public override int ClsID { get { return ObjectFactory.CLSID_VIDEOPROBE; } }
 
 		public static float Aspect = 4.0f / 3.0f;
 		public static Color DefaultBodyColor = new Color(0.0f, 1.0f, 0.0f, 0.25f);
@@ -258,7 +258,7 @@ namespace Dranonor
 
 			public new void SerializeToJson(LitJson.JsonWriter jsonWriter)
 			{
-				jsonWriter.WritePropertyName("type"); jsonWriter.Write(25);
+				jsonWriter.WritePropertyName("type"); jsonWriter.Write(ObjectFactory.CLSID_VIDEOPROBE);
 				jsonWriter.WritePropertyName("id"); jsonWriter.Write(_id);
 				jsonWriter.WritePropertyName("pID"); jsonWriter.Write(_parentId);
 				jsonWriter.WritePropertyName("bID"); jsonWriter.Write(_bundleId);

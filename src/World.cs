@@ -16,7 +16,7 @@ namespace Dranonor
         }
 
 		public override int ClsID {
-			get{ return 0; }   
+			get{ return ObjectFactory.CLSID_WORLD; }   
 		}
 
 		public override string TagString
