@@ -251,7 +251,7 @@ namespace Dranonor
                         customTextureBundleObj.type = BundleType.Custom;
                         customTextureBundleObj.ready = false;
                         customTextureBundleObj.request = false;
-                        customTextureBundleObj.contentType = 2;
+                        customTextureBundleObj.contentType = BundleContentType.tex_2d;
                         BundleLibrary.Instance.AddBundleObj(customTextureBundleObj);
                     }
 
@@ -355,7 +355,7 @@ namespace Dranonor
             body.SetActive(false);
             obj.prefab = body;
 
-            obj.contentType = 0;
+            obj.contentType = BundleContentType.Prefab;
             obj.title = "自定义模型";
             obj.prefabName = "自定义模型";
 

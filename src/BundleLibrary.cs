@@ -104,7 +104,7 @@ namespace Dranonor {
 						Debug.LogWarning("--------- BundleObject: " + obj.id + "下载失败！！");
 					} else {
 						switch(obj.contentType) {
-						case 0:
+						case BundleContentType.Prefab:
 							if(obj.version.Equals("2")) { // 预处理
 								StartCoroutine(InitBundleCoroutine(www, obj));
 							}
@@ -123,7 +123,7 @@ namespace Dranonor {
 						case 1:
 							InitString(www.text, obj);
 							break;
-						case 2:
+						case BundleContentType.tex_2d:
 							InitTexture(www, obj);
 							break;
 						}
@@ -358,9 +358,9 @@ namespace Dranonor {
 				} else if (kv.Key == "ext") {
 					string ext = kv.Value.ToString();
 					if(ext == "bundle") {
-						bundleObj.contentType = 0;
+						bundleObj.contentType = BundleContentType.Prefab;
 					} else if(ext == "jpg") {
-						bundleObj.contentType = 2;
+						bundleObj.contentType = BundleContentType.tex_2d;
 					}
 				} else if (kv.Key == "type") {
 					string type = kv.Value.ToString();
@@ -394,24 +394,24 @@ namespace Dranonor {
 			WebRequest request = new WebRequest();
 			string url = HostUrl + "/" + bundleObj.id;
 			switch (bundleObj.contentType) {
-			case 0:
+			case BundleContentType.Prefab:
 				url += ".bundle?v=" + bundleObj.version;
 				break;
 			case 1:
 				url += ".json?v=" + bundleObj.version;
 				break;
-			case 2:
+			case BundleContentType.tex_2d:
 				url += ".jpg?v=" + bundleObj.version;
 				break;
 			}
 			switch(bundleObj.contentType) {
-			case 0:
+			case BundleContentType.Prefab:
 				request.handle = bundleObj.version.Equals("2") ? new WWW(url) : WWW.LoadFromCacheOrDownload(url, int.Parse(bundleObj.version));
 				break;
 			case 1:
 				request.handle = new WWW(url);
 				break;
-			case 2:
+			case BundleContentType.tex_2d:
 				request.handle = new WWW(url);				
 				break;
 			default:
@@ -684,7 +684,7 @@ namespace Dranonor {
 				obj.type = BundleType.Custom;
 				obj.ready = false;
 				obj.request = false;
-				obj.contentType = 2;
+				obj.contentType = BundleContentType.tex_2d;
 				
 				BundleLibrary.Instance.AddBundleObj(obj);
 				customTexObj = obj;

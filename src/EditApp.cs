@@ -560,7 +560,7 @@ namespace Dranonor
                         bundle.type = BundleType.Custom;
                         bundle.ready = false;
                         bundle.request =false;
-                        bundle.contentType = 2;
+                        bundle.contentType = BundleContentType.tex_2d;
                         BundleLibrary.Instance.AddBundleObj(bundle);
                     }
                 }
@@ -601,7 +601,7 @@ namespace Dranonor
             bundleCustom.title = "添加";
             bundleCustom.icon = Resources.Load<Texture2D>("GUI/CatalogCustom/CustomAdd");
             bundleCustom.type = BundleType.Custom;
-            bundleCustom.contentType = 2;
+            bundleCustom.contentType = BundleContentType.tex_2d;
             BundleLibrary.Instance.AddBundleObj(bundleCustom);
             CatalogPanel.Instance.AddObject(Language.get("Function"), Language.get("用户自定义贴图"), bundleCustom.title, bundleCustom.id, false);
 

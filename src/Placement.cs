@@ -352,7 +352,7 @@ namespace Dranonor
 				return;
 			if (bundleObj == null) 
 			{
-				BundleObj bdobj = BundleLibrary.Instance.FindOrCreateBundleObj(bundleId, 0);
+				BundleObj bdobj = BundleLibrary.Instance.FindOrCreateBundleObj(bundleId, BundleContentType.Prefab);
 				if (bdobj == null) 
 				{
 					Debug.LogWarning(bundleId + " not found in BundleLibrary!");
@@ -379,7 +379,7 @@ namespace Dranonor
 					GameObject.Destroy(dumpObject);
 					dumpObject = null;
 				}
-				if(bundleObj.contentType == 0) //prefab
+				if(bundleObj.contentType == BundleContentType.Prefab) //prefab
 				{				
 					SetupPrefabObject();
 				}
@@ -438,7 +438,7 @@ namespace Dranonor
 					GameObject.Destroy(dumpObject);
 					dumpObject = null;
 				}
-				if(bundleObj.contentType == 0) //prefab
+				if(bundleObj.contentType == BundleContentType.Prefab) //prefab
 				{				
 					SetupPrefabObject();
 				}

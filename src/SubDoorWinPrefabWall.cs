@@ -28,7 +28,7 @@ namespace Dranonor
                     dumpObject = null;
                 }
 
-                if (mBundleObj.contentType == 0){
+                if (mBundleObj.contentType == BundleContentType.Prefab){
                     SetupPrefabObject();
                 }
 
