@@ -168,9 +168,9 @@ public class GeometricAlgorithm
         for (int i = 0; i < poly_in.Count; i++)
         {
             int relation = InsidePolygon(poly_out, poly_in[i]);
-            if (relation == 2)
+            if (relation == RelationType.OUTSIDE)
                 return 2;
-            if (relation == 0)
+            if (relation == RelationType.INSIDE)
                 flag = false;
         }
         if (flag)
@@ -178,9 +178,9 @@ public class GeometricAlgorithm
             for (int j = 0; j < poly_out.Count; j++)
             {
                 int relation = InsidePolygon(poly_in, poly_out[j]);
-                if (relation == 0)
+                if (relation == RelationType.INSIDE)
                     return 2;
-                if (relation == 2) flag = false;
+                if (relation == RelationType.OUTSIDE) flag = false;
             }
             if (flag)
                 return 1;
@@ -1469,7 +1469,7 @@ public class GeometricAlgorithm
         {
             for (current.z = min_z; current.z <= max_z; current.z += step_z)
             {
-                if (InsidePolygon(poly, current) == 0)
+                if (InsidePolygon(poly, current) == RelationType.INSIDE)
                 {
                     double rToS = double.MaxValue;
                     for (int j = 0; j < poly.Count; j++)
@@ -1514,7 +1514,7 @@ public class GeometricAlgorithm
             DVector3 tempVect = poly[i] + poly[i + 1] + poly[i + 2];
             tempVect.x /= 3;
             tempVect.z /= 3;
-            if (InsidePolygon(poly, tempVect) == 0)
+            if (InsidePolygon(poly, tempVect) == RelationType.INSIDE)
             {
                 double radius = 0;
                 DVector3 tResult;
@@ -1603,7 +1603,7 @@ public class GeometricAlgorithm
                             min_r = tempR2;
                         }
                     }
-                } while (InsidePolygon(poly, new_ori) != 0);
+                } while (InsidePolygon(poly, new_ori) != RelationType.INSIDE);
             } while (min_r < min_d && step > error);
 
             current_ori = new_ori;

@@ -198,7 +198,7 @@ namespace Dranonor
                             }
                             #endregion
                             #region normal filter
-                            if (outside_poly1 != null && GeometricAlgorithm.InsidePolygon(outside_poly1, w_end) == 2 && GeometricAlgorithm.InsidePolygon(outside_poly1, w_start) == 2)
+                            if (outside_poly1 != null && GeometricAlgorithm.InsidePolygon(outside_poly1, w_end) == GeometricAlgorithm.RelationType.OUTSIDE && GeometricAlgorithm.InsidePolygon(outside_poly1, w_start) == GeometricAlgorithm.RelationType.OUTSIDE)
                             {
                                 for (int i = 0; i < outside_poly1.Count; i++)
                                 {
@@ -219,7 +219,7 @@ namespace Dranonor
                             var is_inner_outside = false;
                             foreach (var inner_poly in inside_poly_list1)
                             {
-                                if (GeometricAlgorithm.InsidePolygon(inner_poly, w_end) == 0 && GeometricAlgorithm.InsidePolygon(inner_poly, w_start) == 0)
+                                if (GeometricAlgorithm.InsidePolygon(inner_poly, w_end) == GeometricAlgorithm.RelationType.INSIDE && GeometricAlgorithm.InsidePolygon(inner_poly, w_start) == GeometricAlgorithm.RelationType.INSIDE)
                                 {
                                     is_inner_outside = true;
                                     break;
