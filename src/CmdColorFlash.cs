@@ -13,7 +13,7 @@ namespace Dranonor
 
         public CmdColorFlash(string id, Color clr, bool en)
         {
-            eq = id;
+            sceneObjectId = id;
             color = clr;
             enable = en;
         }

@@ -14,10 +14,10 @@ namespace Dranonor
 
         public CmdCustomTexture(string pID, string newID)
         {
-            this.eq = pID;
+            this.sceneObjectId = pID;
             this.newTexID = newID;
             this.oldTexID = string.Empty;
-            Placement placement = ObjectManager.Instance.FindObject<Placement>(this.eq);
+            Placement placement = ObjectManager.Instance.FindObject<Placement>(this.sceneObjectId);
             if (placement != null)
             {
                 this.oldTexID = placement.GetCustomTextureID();
@@ -77,7 +77,7 @@ namespace Dranonor
             jsonWriter.WritePropertyName("cmd");
             jsonWriter.Write(CmdCustomTexture.CmdName);
             jsonWriter.WritePropertyName("id");
-            jsonWriter.Write(this.eq);
+            jsonWriter.Write(this.sceneObjectId);
             bool flag = !string.IsNullOrEmpty(this.oldTexID);
             if (flag)
             {

@@ -16,7 +16,7 @@ namespace Dranonor
 
 		public CmdDestroyObject(BaseObject bo)
 		{
-			eq = bo.ID;
+			sceneObjectId = bo.ID;
 			parentId = bo.ParentObject.ID;
 			mem = bo.CreateMemento();
 		}
@@ -34,7 +34,7 @@ namespace Dranonor
 			for(int i = 0; i < boList.Count; i++)
 			{
 				ObjectManager.Instance.DestroyObject(boList[i].ID);
-				eq = boList[i].ID;
+				sceneObjectId = boList[i].ID;
 			}
 		}
 
@@ -42,7 +42,7 @@ namespace Dranonor
 		{
 			string ctype = mem.MementoType();
 			BaseObject par = ObjectManager.Instance.FindObject(parentId);
-			BaseObject bo = ObjectManager.Instance.CreateObject(eq, par, ctype);
+			BaseObject bo = ObjectManager.Instance.CreateObject(sceneObjectId, par, ctype);
 			bo.RestoreMemento(mem);
 			bo.Build();
 		}
@@ -54,7 +54,7 @@ namespace Dranonor
 			writer.WritePropertyName("cmd");
 			writer.Write(CmdName);
 			writer.WritePropertyName("id");
-			writer.Write(eq);
+			writer.Write(sceneObjectId);
 			writer.WritePropertyName("pID");
 			writer.Write(parentId);
 			writer.WritePropertyName("mem");

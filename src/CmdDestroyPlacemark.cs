@@ -49,16 +49,16 @@ namespace Dranonor
 
             if (jsonData.ContainsKey("id"))
             {
-                eq = jsonData["id"].ToString();
+                sceneObjectId = jsonData["id"].ToString();
             }
             else
             {
-                eq = string.Empty;
+                sceneObjectId = string.Empty;
             }
 
             if (jsonData.ContainsKey("uid"))
             {
-                er = jsonData["uid"].ToString();
+                userObjectId = jsonData["uid"].ToString();
             }
 
             if (jsonData.ContainsKey("templateName"))

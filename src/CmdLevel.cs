@@ -8,7 +8,7 @@ namespace Dranonor
 
     public CmdLevelFromOutsideToInside(Building building)
     {
-      this.eq = building.ID;
+      this.sceneObjectId = building.ID;
     }
 
     public override void Execute()
@@ -18,12 +18,12 @@ namespace Dranonor
       {
         return;
       }
-      var lov = building as Building;
-      if (lov == null)
+      var targetBuilding = building as Building;
+      if (targetBuilding == null)
       {
         return;
       }
-      LevelController.Instance.FromOutsideToInside(lov);
+      LevelController.Instance.FromOutsideToInside(targetBuilding);
     }
 
     public override void UnExecute()

@@ -42,13 +42,13 @@ namespace Dranonor
 
         public CmdMoveTo(BaseObject bo)
         {
-            this.eq = bo.ID;
+            this.sceneObjectId = bo.ID;
             oneShot = false;
         }
 
         protected virtual void Reset()
         {
-            this.eq = null;  // reset object UID
+            this.sceneObjectId = null;  // reset object UID
             this.position = Vector3.zero;
             this.time = 2;
             this.delay = 0;
@@ -71,7 +71,7 @@ namespace Dranonor
                 // 產生類型是placement 的物件,using bundleId
                 Placement plcmnt = ObjectManager.Instance.CreateObject<Placement>(newID, FloorPlan.current);
                 plcmnt.BuildParam("AutoCreatePlacement", bundleId);
-                plcmnt.UserID = this.er;
+                plcmnt.UserID = this.userObjectId;
 
                 bo = plcmnt;
                 // 複製字典
@@ -107,7 +107,7 @@ namespace Dranonor
 
             iTween.Stop(bo.gameObject);
             Hashtable t1 = iTween.Hash(
-                "name", "BaseObj_" + eq,
+                "name", "BaseObj_" + sceneObjectId,
                 "delay", delay,
                 "orienttopath", orienttopath,
                 "easetype", easetype,
@@ -331,7 +331,7 @@ namespace Dranonor
 
         public CmdMovePath(BaseObject bo)
         {
-            this.eq = bo.ID;
+            this.sceneObjectId = bo.ID;
             oneShot = false;
         }
         
@@ -345,7 +345,7 @@ namespace Dranonor
                 // 產生類型是placement 的物件,using bundleId
                 Placement plcmnt = ObjectManager.Instance.CreateObject<Placement>(newID, FloorPlan.current);
                 plcmnt.BuildParam("AutoCreatePlacement", bundleId);
-                plcmnt.UserID = this.er;
+                plcmnt.UserID = this.userObjectId;
 
                 bo = plcmnt;
                 // 複製字典
@@ -379,7 +379,7 @@ namespace Dranonor
 
             iTween.Stop(bo.gameObject);
             Hashtable t1 = iTween.Hash(
-                "name", "BaseObj_" + eq,
+                "name", "BaseObj_" + sceneObjectId,
                 "delay", delay,
                 "orienttopath", orienttopath,
                 "easetype", easetype,

@@ -14,9 +14,9 @@ namespace Dranonor
 		{
 		}
 		
-        public CmdMoveDoorOrWin(DoorOrWindow corner, Vector3 offset, Wall oldWall, Wall newWall)
+        public CmdMoveDoorOrWin(DoorOrWindow doorOrWin, Vector3 offset, Wall oldWall, Wall newWall)
 		{
-            doorOrWinID = corner.ID;
+            doorOrWinID = doorOrWin.ID;
             offSetMove = offset;
             mOldWallID = oldWall.ID;
             mNewWallID = newWall.ID;

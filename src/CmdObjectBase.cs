@@ -13,8 +13,8 @@ namespace Dranonor
         /// <summary>
         /// 執行這個Command的對象
         /// </summary>
-        protected string eq;
-        protected string er;
+        protected string sceneObjectId;
+        protected string userObjectId;
 
         protected KeyValuePair<string, string> fromBuffer = new KeyValuePair<string, string>(string.Empty, string.Empty);
         protected KeyValuePair<string, string> toBuffer = new KeyValuePair<string, string>(string.Empty, string.Empty);
@@ -30,17 +30,17 @@ namespace Dranonor
             BaseObject obj = null;
 
             // 場景物件
-            if (!string.IsNullOrEmpty(eq))
+            if (!string.IsNullOrEmpty(sceneObjectId))
             {
-                obj = ObjectManager.Instance.FindObject(eq);
+                obj = ObjectManager.Instance.FindObject(sceneObjectId);
             }
             // 使用者物件
             else
             {
-                obj = UserObjectManager.Instance.FindObject(er);  
+                obj = UserObjectManager.Instance.FindObject(userObjectId);  
                 if( obj != null)
                 {
-                    eq = obj.ID;
+                    sceneObjectId = obj.ID;
                 }
             }
             return obj;
@@ -56,17 +56,17 @@ namespace Dranonor
             BaseObject obj = null;
 
             // 場景物件
-            if (!string.IsNullOrEmpty(eq))
+            if (!string.IsNullOrEmpty(sceneObjectId))
             {
-                obj = ObjectManager.Instance.FindObject(eq);
+                obj = ObjectManager.Instance.FindObject(sceneObjectId);
             }
             // 使用者物件
-            else if (!string.IsNullOrEmpty(er))
+            else if (!string.IsNullOrEmpty(userObjectId))
             {
-                obj = UserObjectManager.Instance.FindObject(er);
+                obj = UserObjectManager.Instance.FindObject(userObjectId);
                 if (obj != null)
                 {
-                    eq = obj.ID;
+                    sceneObjectId = obj.ID;
                 }
             }
 
@@ -145,19 +145,19 @@ namespace Dranonor
             base.FromJson(jsonData);
             if (jsonData.ContainsKey("id"))
             {
-                eq = jsonData["id"].ToString();
+                sceneObjectId = jsonData["id"].ToString();
             }
             else
             {
-                eq = string.Empty;
+                sceneObjectId = string.Empty;
             }
             if (jsonData.ContainsKey("uid"))
             {
-                er = jsonData["uid"].ToString();
+                userObjectId = jsonData["uid"].ToString();
             }
             else
             {
-                er = string.Empty;
+                userObjectId = string.Empty;
             }
             if (jsonData.ContainsKey("fromBuffer"))
             {

@@ -23,10 +23,10 @@ namespace Dranonor
                 //没有ID的情况就直接用Code去保存
                 //无Code的情况直接退出
                 string target;
-                if (!string.IsNullOrEmpty(eq))
-                    target = eq;
+                if (!string.IsNullOrEmpty(sceneObjectId))
+                    target = sceneObjectId;
                 else
-                    target = er;
+                    target = userObjectId;
 
                 if (string.IsNullOrEmpty(target))
                     return;

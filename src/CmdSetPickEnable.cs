@@ -11,7 +11,7 @@ namespace Dranonor
         }
         public CmdSetPickEnable(BaseObject bo, bool s)
         {
-            eq = bo.ID;
+            sceneObjectId = bo.ID;
             newPickEnable = s;
         }
 
@@ -34,13 +34,13 @@ namespace Dranonor
         public override void UnExecute()
         {
             BaseObject bo = null;
-            if (!string.IsNullOrEmpty(eq))
+            if (!string.IsNullOrEmpty(sceneObjectId))
             {
-                bo = ObjectManager.Instance.FindObject(eq);
+                bo = ObjectManager.Instance.FindObject(sceneObjectId);
             }
             else
             {
-                bo = UserObjectManager.Instance.FindObject(er);
+                bo = UserObjectManager.Instance.FindObject(userObjectId);
             }
             if (bo == null)
                 return;

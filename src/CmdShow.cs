@@ -11,7 +11,7 @@ namespace Dranonor
 		}
 		public CmdShow(BaseObject bo, bool s)
 		{
-			eq = bo.ID;
+			sceneObjectId = bo.ID;
 			newShow = s;
 		}
 		public static string CmdName = "Show";
@@ -35,13 +35,13 @@ namespace Dranonor
 		public override void UnExecute()
 		{
 			BaseObject bo = null;
-			if (!string.IsNullOrEmpty(eq))
+			if (!string.IsNullOrEmpty(sceneObjectId))
 			{
-				bo = ObjectManager.Instance.FindObject(eq);
+				bo = ObjectManager.Instance.FindObject(sceneObjectId);
 			}
 			else
 			{
-				bo = UserObjectManager.Instance.FindObject(er);
+				bo = UserObjectManager.Instance.FindObject(userObjectId);
 			}
 			if (bo == null)
 				return;
@@ -55,7 +55,7 @@ namespace Dranonor
 			writer.WritePropertyName("cmd");
 			writer.Write(CmdName);
 			writer.WritePropertyName("id");
-			writer.Write(eq);
+			writer.Write(sceneObjectId);
 			writer.WritePropertyName("shown");
 			writer.Write(newShow);
 			writer.WriteObjectEnd();
