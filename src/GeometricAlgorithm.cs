@@ -1271,12 +1271,12 @@ public class GeometricAlgorithm
         for (int i = 0; i < vertex_index.Count * 3; i++)
         {
             int ii = i % (vertex_index.Count);
-            int iii = (ii + 1) % (vertex_index.Count);
-            int iiii = (ii + 2) % (vertex_index.Count);
+            int next = (ii + 1) % (vertex_index.Count);
+            int afterNext = (ii + 2) % (vertex_index.Count);
 
             int i_index = vertex_index[ii];
-            int ii_index = vertex_index[iii];
-            int iii_index = vertex_index[iiii];
+            int ii_index = vertex_index[next];
+            int iii_index = vertex_index[afterNext];
             List<DVector3> subArea = new List<DVector3>();
             for (int j = 0; j < 3; j++)
             {
@@ -1330,7 +1330,7 @@ public class GeometricAlgorithm
             }
             if (isInsideArc)
             {
-                vertex_index.RemoveAt(iii);
+                vertex_index.RemoveAt(next);
                 tri[n_i++] = iii_index;
                 tri[n_i++] = ii_index;
                 tri[n_i++] = i_index;

@@ -544,24 +544,24 @@ namespace Dranonor
                 return false;
             }
 
-            Vector3 agbp = seg_one[0] - seg_two[0];
-            Vector3 agbc = seg_two[1] - seg_two[0];
-            Vector3 agbq = seg_one[1] - seg_two[0];
-            Vector3 fCDa = -agbp;
+            Vector3 fABa = seg_one[0] - seg_two[0];
+            Vector3 fABc = seg_two[1] - seg_two[0];
+            Vector3 fABq = seg_one[1] - seg_two[0];
+            Vector3 fCDa = -fABa;
             Vector3 fCDb = seg_one[1] - seg_one[0];
             Vector3 fCDc = seg_two[1] - seg_one[0];
-            Vector3 agbpXagbc = Vector3.Cross(agbp, agbc);
-            Vector3 agbcXagbq = Vector3.Cross(agbc, agbq);
+            Vector3 fABaXfABc = Vector3.Cross(fABa, fABc);
+            Vector3 fABcXfABq = Vector3.Cross(fABc, fABq);
 
             Vector3 fCDaXfCDb = Vector3.Cross(fCDa, fCDb);
             Vector3 fCDbXfCDc = Vector3.Cross(fCDb, fCDc);
 
-            agbpXagbc = agbpXagbc.magnitude < 0.01f ? Vector3.zero : agbpXagbc;
-            agbcXagbq = agbcXagbq.magnitude < 0.01f ? Vector3.zero : agbcXagbq;
+            fABaXfABc = fABaXfABc.magnitude < 0.01f ? Vector3.zero : fABaXfABc;
+            fABcXfABq = fABcXfABq.magnitude < 0.01f ? Vector3.zero : fABcXfABq;
             fCDaXfCDb = fCDaXfCDb.magnitude < 0.01f ? Vector3.zero : fCDaXfCDb;
             fCDbXfCDc = fCDbXfCDc.magnitude < 0.01f ? Vector3.zero : fCDbXfCDc;
 
-            float dotRes_ABC_ABQ = Vector3.Dot(agbpXagbc, agbcXagbq);
+            float dotRes_ABC_ABQ = Vector3.Dot(fABaXfABc, fABcXfABq);
             float dotRes_CDA_CDC = Vector3.Dot(fCDaXfCDb, fCDbXfCDc);
 
             if (dotRes_ABC_ABQ >= 0 && dotRes_CDA_CDC >= 0)
@@ -585,15 +585,15 @@ namespace Dranonor
                 return false;
             }
 
-            Vector3 agbp = seg_one_0 - seg_two_0;
-            Vector3 agbc = seg_two_1 - seg_two_0;
-            Vector3 agbq = seg_one_1 - seg_two_0;
+            Vector3 fABa = seg_one_0 - seg_two_0;
+            Vector3 fABc = seg_two_1 - seg_two_0;
+            Vector3 fABq = seg_one_1 - seg_two_0;
 
-            agbp.y = 0;
-            agbc.y = 0;
-            agbq.y = 0;
+            fABa.y = 0;
+            fABc.y = 0;
+            fABq.y = 0;
 
-            Vector3 fCDa = -agbp;
+            Vector3 fCDa = -fABa;
             Vector3 fCDb = seg_one_1 - seg_one_0;
             Vector3 fCDc = seg_two_1 - seg_one_0;
 
@@ -601,18 +601,18 @@ namespace Dranonor
             fCDb.y = 0;
             fCDc.y = 0;
 
-            Vector3 agbpXagbc = Vector3.Cross(agbp, agbc);
-            Vector3 agbcXagbq = Vector3.Cross(agbc, agbq);
+            Vector3 fABaXfABc = Vector3.Cross(fABa, fABc);
+            Vector3 fABcXfABq = Vector3.Cross(fABc, fABq);
 
             Vector3 fCDaXfCDb = Vector3.Cross(fCDa, fCDb);
             Vector3 fCDbXfCDc = Vector3.Cross(fCDb, fCDc);
 
-            agbpXagbc = agbpXagbc.magnitude < 0.01f ? Vector3.zero : agbpXagbc;
-            agbcXagbq = agbcXagbq.magnitude < 0.01f ? Vector3.zero : agbcXagbq;
+            fABaXfABc = fABaXfABc.magnitude < 0.01f ? Vector3.zero : fABaXfABc;
+            fABcXfABq = fABcXfABq.magnitude < 0.01f ? Vector3.zero : fABcXfABq;
             fCDaXfCDb = fCDaXfCDb.magnitude < 0.01f ? Vector3.zero : fCDaXfCDb;
             fCDbXfCDc = fCDbXfCDc.magnitude < 0.01f ? Vector3.zero : fCDbXfCDc;
 
-            float dotRes_ABC_ABQ = Vector3.Dot(agbpXagbc, agbcXagbq);
+            float dotRes_ABC_ABQ = Vector3.Dot(fABaXfABc, fABcXfABq);
             float dotRes_CDA_CDC = Vector3.Dot(fCDaXfCDb, fCDbXfCDc);
 
             if (dotRes_ABC_ABQ >= 0 && dotRes_CDA_CDC >= 0)

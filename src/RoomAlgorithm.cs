@@ -93,7 +93,7 @@ namespace Dranonor
                             {
                                 DVector3 start = outside_poly[i];
                                 DVector3 end = outside_poly[(i + 1) % outside_poly.Count];
-                                var ell = true;
+                                var edgeUnmatched = true;
                                 foreach (var seg in deleteWalls_segments)
                                 {
                                     if ((GeometricAlgorithm.IsEqualDouble(seg[0].x, start.x) && GeometricAlgorithm.IsEqualDouble(seg[0].y, start.z)
@@ -102,11 +102,11 @@ namespace Dranonor
                                         && GeometricAlgorithm.IsEqualDouble(seg[1].x, start.x) && GeometricAlgorithm.IsEqualDouble(seg[1].y, start.z))
                                        )
                                     {
-                                        ell = false;
+                                        edgeUnmatched = false;
                                         break;
                                     }
                                 }
-                                if (ell)
+                                if (edgeUnmatched)
                                 {
                                     starts.Add(start);
                                     ends.Add(end);
@@ -119,7 +119,7 @@ namespace Dranonor
                             {
                                 DVector3 start = inner_poly[j];
                                 DVector3 end = inner_poly[(j + 1) % inner_poly.Count];
-                                var ell = true;
+                                var edgeUnmatched = true;
                                 foreach (var seg in deleteWalls_segments)
                                 {
                                     if ((GeometricAlgorithm.IsEqualDouble(seg[0].x, start.x) && GeometricAlgorithm.IsEqualDouble(seg[0].y, start.z)
@@ -128,11 +128,11 @@ namespace Dranonor
                                         && GeometricAlgorithm.IsEqualDouble(seg[1].x, start.x) && GeometricAlgorithm.IsEqualDouble(seg[1].y, start.z))
                                        )
                                     {
-                                        ell = false;
+                                        edgeUnmatched = false;
                                         break;
                                     }
                                 }
-                                if (ell)
+                                if (edgeUnmatched)
                                 {
                                     starts.Add(start);
                                     ends.Add(end);
@@ -252,7 +252,7 @@ namespace Dranonor
                             {
                                 DVector3 start = outside_poly[i];
                                 DVector3 end = outside_poly[(i + 1) % outside_poly.Count];
-                                var ell = true;
+                                var edgeUnmatched = true;
                                 foreach (var seg in inserted_wall_segments)
                                 {
                                     if ((GeometricAlgorithm.IsEqualDouble(seg[0].x, start.x) && GeometricAlgorithm.IsEqualDouble(seg[0].y, start.z)
@@ -261,11 +261,11 @@ namespace Dranonor
                                         && GeometricAlgorithm.IsEqualDouble(seg[1].x, start.x) && GeometricAlgorithm.IsEqualDouble(seg[1].y, start.z))
                                        )
                                     {
-                                        ell = false;
+                                        edgeUnmatched = false;
                                         break;
                                     }
                                 }
-                                if (ell)
+                                if (edgeUnmatched)
                                 {
                                     starts.Add(start);
                                     ends.Add(end);
@@ -280,7 +280,7 @@ namespace Dranonor
                             {
                                 DVector3 start = inner_poly[j];
                                 DVector3 end = inner_poly[(j + 1) % inner_poly.Count];
-                                var ell = true;
+                                var edgeUnmatched = true;
                                 foreach (var seg in inserted_wall_segments)
                                 {
                                     if ((GeometricAlgorithm.IsEqualDouble(seg[0].x, start.x) && GeometricAlgorithm.IsEqualDouble(seg[0].y, start.z)
@@ -289,11 +289,11 @@ namespace Dranonor
                                         && GeometricAlgorithm.IsEqualDouble(seg[1].x, start.x) && GeometricAlgorithm.IsEqualDouble(seg[1].y, start.z))
                                        )
                                     {
-                                        ell = false;
+                                        edgeUnmatched = false;
                                         break;
                                     }
                                 }
-                                if (ell)
+                                if (edgeUnmatched)
                                 {
                                     starts.Add(start);
                                     ends.Add(end);
