@@ -458,9 +458,9 @@ namespace Dranonor
                     }
                     else if (trackType == TrackType.AXIS)
                     {
-                        Vector3 vv = this.transform.position + trackGameObject.transform.rotation * Vector3.forward;
-                        Vector3 aa = trackGameObject.transform.rotation * axis;
-                        transform.LookAt(vv, aa);
+                        Vector3 lookTarget = this.transform.position + trackGameObject.transform.rotation * Vector3.forward;
+                        Vector3 upAxis = trackGameObject.transform.rotation * axis;
+                        transform.LookAt(lookTarget, upAxis);
                     }
                     else if (trackType == TrackType.ORIENTED_X)
                     {

@@ -357,9 +357,9 @@ namespace Dranonor
 
 		public bool RemoveOutPoint(WayPoint wp)
 		{
-		    bool tem = outPts.Remove(wp.ID);
+		    bool removed = outPts.Remove(wp.ID);
             ResetEdgeRender(0);
-			return tem;
+			return removed;
 		}
 
 		public bool RemoveNeighborsPoint(WayPoint wp)

@@ -321,9 +321,9 @@ namespace Dranonor
             float height = Screen.height;
             if (printScreenTextureType == 0 && width > 1920)
             {
-                float bz = (width - 1920) / width;
+                float shrinkRatio = (width - 1920) / width;
                 width = (int)1920;
-                height = height - (height * bz);
+                height = height - (height * shrinkRatio);
             }
             if (printScreenTextureType == 1)
             {

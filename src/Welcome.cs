@@ -47,11 +47,10 @@ public class Welcome : MonoBehaviour {
         float width = 200.0f;
         float height = 100.0f;
         float x = Screen.width * 0.5f - width;
-        float xx = x;
         float y = Screen.height * 0.5f - height * 0.5f;
 
-        GUI.Label(new Rect(xx, y - 32.0f, width * 2.0f, 32.0f), "Mobile");
-        if (GUI.Button(new Rect(xx, y, width * 2.0f, height * 0.5f), "预览"))
+        GUI.Label(new Rect(x, y - 32.0f, width * 2.0f, 32.0f), "Mobile");
+        if (GUI.Button(new Rect(x, y, width * 2.0f, height * 0.5f), "预览"))
         {
             menu = false;
             SceneData.jsonString = Resources.Load<TextAsset>("Scenes/TestSceneMobilemobule").text;
