@@ -46,7 +46,7 @@ namespace Dranonor
             txtName.onValueChange.AddListener(OnChangeName);
             txtL.onValueChange.AddListener(OnChangeLength);
             txtW.onValueChange.AddListener(OnChangeWidth);
-            txtS.onValueChange.AddListener(OnChangeSnik);
+            txtS.onValueChange.AddListener(OnChangeSink);
         }
 
         void Start()
@@ -145,20 +145,20 @@ namespace Dranonor
                 txtL.text = bounds.x.ToString();
                 txtW.text = bounds.z.ToString();
 
-                float snik = building.transform.position.y;
+                float sink = building.transform.position.y;
 
-                if (snik >= 0)
+                if (sink >= 0)
                 {
-                    snik = 0;
+                    sink = 0;
                 }
                 else
                 {
-                    snik = Mathf.Abs(snik);
+                    sink = Mathf.Abs(sink);
                 }
 
-                txtS.onValueChange.RemoveListener(OnChangeSnik);
-                txtS.text = snik.ToString();
-                txtS.onValueChange.AddListener(OnChangeSnik);
+                txtS.onValueChange.RemoveListener(OnChangeSink);
+                txtS.text = sink.ToString();
+                txtS.onValueChange.AddListener(OnChangeSink);
             }
             else
             {
@@ -274,7 +274,7 @@ namespace Dranonor
             }
         }
 
-        private void OnChangeSnik(string input)
+        private void OnChangeSink(string input)
         {
             if (string.IsNullOrEmpty(input))
             {

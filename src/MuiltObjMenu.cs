@@ -175,13 +175,13 @@ namespace Dranonor
 
         public void OnUserIDChange(string newID)
         {
-            string ik = newID.Trim();
-            if (string.IsNullOrEmpty(ik))
+            string trimmedId = newID.Trim();
+            if (string.IsNullOrEmpty(trimmedId))
             {
                 return;
             }
 
-            ChangeSelectedUserID(ik, txtUIDIdx.text);
+            ChangeSelectedUserID(trimmedId, txtUIDIdx.text);
         }
 
         private void OnUIDIdxChange(string idx)

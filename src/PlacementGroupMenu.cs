@@ -282,21 +282,21 @@ namespace Dranonor
 
         public void OnUserIDChange(string newID)
         {
-            string ik = newID.Trim();
-            if (string.IsNullOrEmpty(ik))
+            string trimmedId = newID.Trim();
+            if (string.IsNullOrEmpty(trimmedId))
             {
                 group.UserID = string.Empty;
                 return;
             }
-            BaseObject bo = UserObjectManager.Instance.FindObject(ik);
+            BaseObject bo = UserObjectManager.Instance.FindObject(trimmedId);
             if (bo == null)
             {
-                group.UserID = ik;
+                group.UserID = trimmedId;
             }
             else if (bo != group)
             {
                 txtUserID.text = string.IsNullOrEmpty(group.UserID) ? string.Empty : group.UserID;
-                InfoPushPanel.Instance.ShowInfo("存在同名的UserID : " + ik, 3.0f);
+                InfoPushPanel.Instance.ShowInfo("存在同名的UserID : " + trimmedId, 3.0f);
                 ColorFlash cf = bo.gameObject.AddComponent<ColorFlash>();
                 cf.id = bo.ID;
             }

@@ -440,22 +440,22 @@ namespace Dranonor
 
         public void OnUserIDChange(string newID)
         {
-            string nid = newID.Trim();
-            if (string.IsNullOrEmpty(nid))
+            string trimmedId = newID.Trim();
+            if (string.IsNullOrEmpty(trimmedId))
             {
                 placement.UserID = string.Empty;
                 return; 
             }
-            BaseObject obj = UserObjectManager.Instance.FindObject(nid);
+            BaseObject obj = UserObjectManager.Instance.FindObject(trimmedId);
             if (obj == null)
             {
-                placement.UserID = nid;
+                placement.UserID = trimmedId;
             }
             else if (obj != placement)
             {
                 txtUserID.text = string.IsNullOrEmpty(placement.UserID) ? string.Empty : placement.UserID;
 
-                InfoPushPanel.Instance.ShowInfo("存在同名的UserID : " + nid, 3);
+                InfoPushPanel.Instance.ShowInfo("存在同名的UserID : " + trimmedId, 3);
 
                 ColorFlash cf = obj.gameObject.AddComponent<ColorFlash>();
                 cf.id = obj.ID;

@@ -145,14 +145,14 @@ namespace Dranonor
             {
                 return;
             }
-            float fiv;
-            if (!float.TryParse(input, out fiv))
+            float value;
+            if (!float.TryParse(input, out value))
             {
                 return;
             }
-            if (fiv != videoProbe.fieldOfView)
+            if (value != videoProbe.fieldOfView)
             {
-                videoProbe.fieldOfView = fiv;
+                videoProbe.fieldOfView = value;
                 videoProbe.CreateViewFrustum();
             }
         }
@@ -163,14 +163,14 @@ namespace Dranonor
             {
                 return;
             }
-            float fiv;
-            if (!float.TryParse(input, out fiv))
+            float value;
+            if (!float.TryParse(input, out value))
             {
                 return;
             }
-            if (fiv != videoProbe.viewLength)
+            if (value != videoProbe.viewLength)
             {
-                videoProbe.viewLength = fiv;
+                videoProbe.viewLength = value;
                 videoProbe.CreateViewFrustum();
             }
         }
@@ -181,14 +181,14 @@ namespace Dranonor
             {
                 return;
             }
-            float fiv;
-            if (!float.TryParse(input, out fiv))
+            float value;
+            if (!float.TryParse(input, out value))
             {
                 return;
             }
-            if (fiv != videoProbe.Pitch)
+            if (value != videoProbe.Pitch)
             {
-                videoProbe.Pitch = fiv;
+                videoProbe.Pitch = value;
                 videoProbe.CreateViewFrustum();
             }
         }
