@@ -80,7 +80,7 @@ namespace Dranonor
             alarmToggle.transform.localScale = new Vector3(1, 1, 1);
             toggles[i] = alarmToggle;
             Tooltips.Instance.RegisterTip(alarmToggle.gameObject, alarmToggle.name);
-            GetTiemsState();
+            StoreItemsState();
         }
 
         public void ClickAlarmToggle(Toggle toggle)
@@ -138,9 +138,9 @@ namespace Dranonor
                     }
                 }
             }
-            GetTiemsState();
+            StoreItemsState();
         }
-        private void GetTiemsState()
+        private void StoreItemsState()
         {
             Toggle[] items = FunctionPanel.Instance.Toggles;
             bool[] itemStates = new bool[items.Length];

@@ -50,10 +50,10 @@ namespace Dranonor
         {
             bShow = false;
             fShow = false;
-            BuildingState sIstate = (BuildingState)StateManager.Instance.GetState("BuildingState");
-            if (null != sIstate)
+            BuildingState buildingState = (BuildingState)StateManager.Instance.GetState("BuildingState");
+            if (null != buildingState)
             {
-                sIstate.FoldingPlans();
+                buildingState.FoldingPlans();
             }
         }
 
@@ -98,16 +98,16 @@ namespace Dranonor
                 if (GUI.Button(r, new GUIContent(string.Empty, fShow ? "楼层展开" : "恢复" ), btnStyle))
                 {
                     fShow = !fShow;
-                    BuildingState sIstate = (BuildingState)StateManager.Instance.GetState("BuildingState");
-                    if (null != sIstate)
+                    BuildingState buildingState = (BuildingState)StateManager.Instance.GetState("BuildingState");
+                    if (null != buildingState)
                     {
                         if (fShow)
                         {
-                            sIstate.ExpandPlans();
+                            buildingState.ExpandPlans();
                         }
                         else
                         {
-                            sIstate.FoldingPlans();
+                            buildingState.FoldingPlans();
                         }
                     }
                 }

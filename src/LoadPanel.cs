@@ -48,10 +48,10 @@ namespace Dranonor
             loadingContext = Language.get("上传中请等待");
 
             // 判断是否出现英文版
-            string isEn = string.Empty;
+            string uiSuffix = string.Empty;
             if (Language.language.Equals("en"))
             {
-                isEn = "_en";
+                uiSuffix = "_en";
             }
 
             LoadLabelStyle = new GUIStyle();
@@ -74,24 +74,24 @@ namespace Dranonor
             image2BGStyle.normal.background = Resources.Load<Texture2D>("GUI/Upload/BackGround_02");
 
             button1Style = new GUIStyle();
-            button1Style.normal.background = Resources.Load<Texture2D>("GUI/Upload/Confirm_Stand" + isEn);
-            button1Style.hover.background = Resources.Load<Texture2D>("GUI/Upload/Confirm_Stand_on" + isEn);
+            button1Style.normal.background = Resources.Load<Texture2D>("GUI/Upload/Confirm_Stand" + uiSuffix);
+            button1Style.hover.background = Resources.Load<Texture2D>("GUI/Upload/Confirm_Stand_on" + uiSuffix);
             button1Style.active.background = button1Style.hover.background;
 
             button2Style = new GUIStyle();
-            button2Style.normal.background = Resources.Load<Texture2D>("GUI/Upload/Cancel_Stand" + isEn);
-            button2Style.hover.background = Resources.Load<Texture2D>("GUI/Upload/Cancel_Stand_on" + isEn);
+            button2Style.normal.background = Resources.Load<Texture2D>("GUI/Upload/Cancel_Stand" + uiSuffix);
+            button2Style.hover.background = Resources.Load<Texture2D>("GUI/Upload/Cancel_Stand_on" + uiSuffix);
             button2Style.active.background = button2Style.hover.background;
 
             button3Style = new GUIStyle();
-            if (isEn.Equals("_en"))
+            if (uiSuffix.Equals("_en"))
             {
                 button3Style.normal.background = Resources.Load<Texture2D>("GUI/Upload/Share_en");
             }
             else
             {
-                button3Style.normal.background = Resources.Load<Texture2D>("GUI/Upload/Confirm_share" + isEn);
-                button3Style.hover.background = Resources.Load<Texture2D>("GUI/Upload/Confirm_share_on" + isEn);
+                button3Style.normal.background = Resources.Load<Texture2D>("GUI/Upload/Confirm_share" + uiSuffix);
+                button3Style.hover.background = Resources.Load<Texture2D>("GUI/Upload/Confirm_share_on" + uiSuffix);
                 button3Style.active.background = button3Style.hover.background;
             }
         }

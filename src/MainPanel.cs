@@ -28,10 +28,10 @@ namespace Dranonor
             panelWidth = Screen.width;
 
             // 判断是否出现英文版
-            string isEn = string.Empty;
+            string uiSuffix = string.Empty;
             if (Language.language.Equals("en"))
             {
-                isEn = "_en";
+                uiSuffix = "_en";
             }
             // 背景
             mainBgStyle = new GUIStyle();
@@ -45,15 +45,15 @@ namespace Dranonor
             }
             else
             {
-                logoImgGUIStyle.normal.background = Resources.Load<Texture2D>("GUI/MainPanel/MainMenuTop_Logo_01" + isEn);
-                logoImgGUIStyle.hover.background = Resources.Load<Texture2D>("GUI/MainPanel/MainMenuTop_Logo_02" + isEn);
+                logoImgGUIStyle.normal.background = Resources.Load<Texture2D>("GUI/MainPanel/MainMenuTop_Logo_01" + uiSuffix);
+                logoImgGUIStyle.hover.background = Resources.Load<Texture2D>("GUI/MainPanel/MainMenuTop_Logo_02" + uiSuffix);
             }
             logoImgGUIStyle.active.background = logoImgGUIStyle.normal.background;
 
             exportDCBStyle = new GUIStyle();
-            exportDCBStyle.normal.background = Resources.Load<Texture2D>("GUI/MainPanel/Export" + isEn);
-            exportDCBStyle.hover.background = Resources.Load<Texture2D>("GUI/MainPanel/Export_Hover" + isEn);
-            exportDCBStyle.active.background = Resources.Load<Texture2D>("GUI/MainPanel/Export_Down" + isEn);
+            exportDCBStyle.normal.background = Resources.Load<Texture2D>("GUI/MainPanel/Export" + uiSuffix);
+            exportDCBStyle.hover.background = Resources.Load<Texture2D>("GUI/MainPanel/Export_Hover" + uiSuffix);
+            exportDCBStyle.active.background = Resources.Load<Texture2D>("GUI/MainPanel/Export_Down" + uiSuffix);
         }
 
         [HideInInspector]

@@ -53,29 +53,29 @@ namespace Dranonor
             StartTimer(time);
         }
 
-        public void ShowImage(PromptImageType tit)
+        public void ShowImage(PromptImageType imageType)
         {
-            changeImage(tit);
-            AlwaysShowImager = tit;
+            changeImage(imageType);
+            AlwaysShowImager = imageType;
         }
 
-        public void ShowImage(PromptImageType tit, string httpUrl)
+        public void ShowImage(PromptImageType imageType, string httpUrl)
         {
-            changeImage(tit);
-            AlwaysShowImager = tit;
+            changeImage(imageType);
+            AlwaysShowImager = imageType;
             url = httpUrl;
             AlwaysShowUrl = httpUrl;
         }
 
-        public void ShowImage(PromptImageType tit, float time)
+        public void ShowImage(PromptImageType imageType, float time)
         {
-            changeImage(tit);
+            changeImage(imageType);
             StartTimer(time);
         }
 
-        public void ShowImage(PromptImageType tit, string httpUrl, float time)
+        public void ShowImage(PromptImageType imageType, string httpUrl, float time)
         {
-            changeImage(tit);
+            changeImage(imageType);
             url = httpUrl;
             StartTimer(time);
         }
@@ -134,11 +134,11 @@ namespace Dranonor
             url = string.Empty;
         }
 
-        private void changeImage(PromptImageType tit)
+        private void changeImage(PromptImageType imageType)
         {
-            if (tit != PromptImageType.Hide)
+            if (imageType != PromptImageType.Hide)
             {
-                curImagerIndex = (int)tit - 1;
+                curImagerIndex = (int)imageType - 1;
             }
             else
             {
