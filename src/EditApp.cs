@@ -289,10 +289,10 @@ namespace Dranonor
             {
                 Camera.main.orthographicSize--;
             }
-            float sof = Time.deltaTime;
-            if (sof > 0.05f)
+            float frameTime = Time.deltaTime;
+            if (frameTime > 0.05f)
             {
-                sof = 0.05f;
+                frameTime = 0.05f;
             }
             moveOffset.Set(0, 0, 0);
             bool needMove = false;
@@ -306,32 +306,32 @@ namespace Dranonor
                 }
                 if (Input.GetKey(KeyCode.A))
                 {
-                    moveOffset.x -= movSpeed.x * boost * sof;
+                    moveOffset.x -= movSpeed.x * boost * frameTime;
                 }
                 if (Input.GetKey(KeyCode.D))
                 {
-                    moveOffset.x += movSpeed.x * boost * sof;
+                    moveOffset.x += movSpeed.x * boost * frameTime;
                 }
                 if (Input.GetKey(KeyCode.W))
                 {
-                    moveOffset.y += movSpeed.y * boost * sof;
+                    moveOffset.y += movSpeed.y * boost * frameTime;
                 }
                 if (Input.GetKey(KeyCode.S))
                 {
-                    moveOffset.y -= movSpeed.y * boost * sof;
+                    moveOffset.y -= movSpeed.y * boost * frameTime;
                 }
             }
             if (moveOffset != Vector3.zero)
             {
-                UpdateMove(moveOffset.x, moveOffset.y, moveOffset.z, sof);
+                UpdateMove(moveOffset.x, moveOffset.y, moveOffset.z, frameTime);
             }
         }
 
         private void UpdateMove(float x, float y, float z, float frameTime)
         {
-            Vector3 tlp = new Vector3(x, y, z);
-            Vector3 wp = Camera.main.transform.rotation * tlp;
-            Camera.main.transform.position += wp;
+            Vector3 localOffset = new Vector3(x, y, z);
+            Vector3 worldOffset = Camera.main.transform.rotation * localOffset;
+            Camera.main.transform.position += worldOffset;
         }
 
         private GameObject FindCurrentObject()
@@ -465,14 +465,14 @@ namespace Dranonor
                     CatalogPanel.Instance.AddObject(Language.get("Function"), Language.get("管线"), bundle.title, bundle.id, false);
                 }
             }
-            BundleObj lwl = new BundleObj();
-            lwl.id = "LeakWaterLine";
-            lwl.title = "漏水线";
-            lwl.type = BundleType.LeakWaterLine;
-            lwl.icon = Resources.Load<Texture2D>("GUI/CatalogCustom/LeakWaterLine");
-            if (BundleLibrary.Instance.AddBundleObj(lwl))
+            BundleObj leakWaterLineBundle = new BundleObj();
+            leakWaterLineBundle.id = "LeakWaterLine";
+            leakWaterLineBundle.title = "漏水线";
+            leakWaterLineBundle.type = BundleType.LeakWaterLine;
+            leakWaterLineBundle.icon = Resources.Load<Texture2D>("GUI/CatalogCustom/LeakWaterLine");
+            if (BundleLibrary.Instance.AddBundleObj(leakWaterLineBundle))
             {
-                CatalogPanel.Instance.AddObject(Language.get("Function"), Language.get("漏水线"), lwl.title, lwl.id, false);
+                CatalogPanel.Instance.AddObject(Language.get("Function"), Language.get("漏水线"), leakWaterLineBundle.title, leakWaterLineBundle.id, false);
             }
             BundleObj bundleVWP = new BundleObj();
             bundleVWP.id = "WayPoint";

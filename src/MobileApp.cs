@@ -56,25 +56,25 @@ namespace Dranonor
         protected override void SetupGUI()
         {
             // 切换2d/3d  
-            Switch3DPanel panel2 = this.guiPanelRoot.AddComponent<Switch3DPanel>();
-            panel2.enabled = false;
+            Switch3DPanel switch3DPanel = this.guiPanelRoot.AddComponent<Switch3DPanel>();
+            switch3DPanel.enabled = false;
 
-            LevelPanel panel4 = this.guiPanelRoot.AddComponent<LevelPanel>();
-            panel4.enabled = false;
+            LevelPanel levelPanel = this.guiPanelRoot.AddComponent<LevelPanel>();
+            levelPanel.enabled = false;
 
             // 信息发布
-            PlanPanel panel5 = this.guiPanelRoot.AddComponent<PlanPanel>();
-            panel5.enabled = false;
+            PlanPanel planPanel = this.guiPanelRoot.AddComponent<PlanPanel>();
+            planPanel.enabled = false;
 
-            PromptPanel panel6 = this.guiPanelRoot.AddComponent<PromptPanel>();
+            PromptPanel promptPanel = this.guiPanelRoot.AddComponent<PromptPanel>();
 
-            TooltipPanel panel7 = this.guiPanelRoot.AddComponent<TooltipPanel>();
+            TooltipPanel tooltipPanel = this.guiPanelRoot.AddComponent<TooltipPanel>();
 
-            PreviewEffectPanel panel9 = this.guiPanelRoot.AddComponent<PreviewEffectPanel>();
-            panel9.enabled = false;
+            PreviewEffectPanel previewEffectPanel = this.guiPanelRoot.AddComponent<PreviewEffectPanel>();
+            previewEffectPanel.enabled = false;
 
-            EffectPanel panel10 = this.guiPanelRoot.AddComponent<EffectPanel>();
-            panel10.enabled = false;
+            EffectPanel effectPanel = this.guiPanelRoot.AddComponent<EffectPanel>();
+            effectPanel.enabled = false;
 
             GameObject root = GameObject.Find("uGUI");
             GameObject panel = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("UGUI/Prefabs/FunctionPanel")) as GameObject;

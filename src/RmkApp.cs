@@ -35,7 +35,7 @@ namespace Dranonor
         {
 
             // 切换2d/3d
-            Switch3DPanel panel2 = this.guiPanelRoot.AddComponent<Switch3DPanel>();
+            Switch3DPanel switch3DPanel = this.guiPanelRoot.AddComponent<Switch3DPanel>();
 
             // 构件库
             GameObject panelObj = new GameObject("CatalogPanel");
@@ -50,38 +50,38 @@ namespace Dranonor
             this.SetupCatalogPanelFromJson();
 
             // 鼠标提醒
-            GUIPanel panel7 = this.guiPanelRoot.AddComponent<TooltipPanel>();
-            panel7.Depth = GUIPanel.TopDepth;
+            GUIPanel tooltipPanel = this.guiPanelRoot.AddComponent<TooltipPanel>();
+            tooltipPanel.Depth = GUIPanel.TopDepth;
 
-            panel7.Depth = GUIPanel.TopDepth + 1;
+            tooltipPanel.Depth = GUIPanel.TopDepth + 1;
             // 提醒
-            PromptPanel panel6 = this.guiPanelRoot.AddComponent<PromptPanel>();
+            PromptPanel promptPanel = this.guiPanelRoot.AddComponent<PromptPanel>();
             // 和2d相关
-            LevelPanel panel4 = this.guiPanelRoot.AddComponent<LevelPanel>();
+            LevelPanel levelPanel = this.guiPanelRoot.AddComponent<LevelPanel>();
             // 信息发布
-            PlanPanel panel5 = this.guiPanelRoot.AddComponent<PlanPanel>();
-            panel5.enabled = false;
+            PlanPanel planPanel = this.guiPanelRoot.AddComponent<PlanPanel>();
+            planPanel.enabled = false;
 
             //布局编辑
-            SnapPanel panel8 = this.guiPanelRoot.AddComponent<SnapPanel>();
+            SnapPanel snapPanel = this.guiPanelRoot.AddComponent<SnapPanel>();
 
             //工具箱
-            ToolBoxPanel panle9 = this.guiPanelRoot.AddComponent<ToolBoxPanel>();
+            ToolBoxPanel toolBoxPanel = this.guiPanelRoot.AddComponent<ToolBoxPanel>();
 
             //效果
-            LoadPanel panel11 = this.guiPanelRoot.AddComponent<LoadPanel>();
+            LoadPanel loadPanel = this.guiPanelRoot.AddComponent<LoadPanel>();
 
             // PrintScreenPanel
-            PrintScreenPanel panel13 = this.guiPanelRoot.AddComponent<PrintScreenPanel>();
-            panel13.enabled = false;
+            PrintScreenPanel printScreenPanel = this.guiPanelRoot.AddComponent<PrintScreenPanel>();
+            printScreenPanel.enabled = false;
 
-            InteriorPanel panel14 = this.guiPanelRoot.AddComponent<InteriorPanel>();
-            panel14.enabled = false;
+            InteriorPanel interiorPanel = this.guiPanelRoot.AddComponent<InteriorPanel>();
+            interiorPanel.enabled = false;
 
 
-            GUIPanel panel15 = this.guiPanelRoot.AddComponent<TutorialsPanel>();
-            panel15.Depth = GUIPanel.TopDepth;
-            panel15.enabled = false;
+            GUIPanel tutorialsPanel = this.guiPanelRoot.AddComponent<TutorialsPanel>();
+            tutorialsPanel.Depth = GUIPanel.TopDepth;
+            tutorialsPanel.enabled = false;
 
             string lng = string.Empty;
             if (Language.language.Equals("en"))
