@@ -322,13 +322,13 @@ namespace Dranonor {
 			dumpCube.GetComponent<Renderer> ().material = material;
 
 			GameObject go = Resources.Load ("Prefabs/BuildingNameText") as GameObject;
-			GameObject name = GameObject.Instantiate (go);
-			TextMesh nameMesh = name.GetComponent<TextMesh> ();
+			GameObject nameText = GameObject.Instantiate (go);
+			TextMesh nameMesh = nameText.GetComponent<TextMesh> ();
 			nameMesh.text = this.name;
 			Vector3 names = nameMesh.GetComponent<Renderer> ().bounds.size;
-			name.transform.parent = body.transform;
-			name.transform.localRotation = Quaternion.AngleAxis (90, Vector3.right);
-			name.transform.localPosition = new Vector3 (-names.x * 0.5f, volume.y * 1.25f, -names.z * 0.5f);
+			nameText.transform.parent = body.transform;
+			nameText.transform.localRotation = Quaternion.AngleAxis (90, Vector3.right);
+			nameText.transform.localPosition = new Vector3 (-names.x * 0.5f, volume.y * 1.25f, -names.z * 0.5f);
 			body.SetActive (ShouldShowDumpBody ());
 
 			for (int i = 0; i < planList.Count; i++) {

@@ -44,7 +44,7 @@ public class CheckBundle : MonoBehaviour {
         }
     }
 
-    void CheckAllBundles2()
+    void CheckNextBundleBatch()
     {
         int max = startIdx;
         startIdx += 100;

@@ -31,7 +31,7 @@ namespace Dranonor
         public const string CLS_PIPELINE = "PipeLine";
         public const string CLS_LOFT = "Loft";
         public const string CLS_LOFTPOINT = "LoftPoint";
-        public const string ClS_LINE = "Line";
+        public const string CLS_LINE = "Line";
         public const string CLS_LEAKWATERLINE = "LeakWaterLine";
         public const string CLS_VIDEOPROBE = "VideoProbe";
         public const string CLS_TIMER = "Timer";
@@ -160,7 +160,7 @@ namespace Dranonor
                 case CLS_PIPELINE:
                     baseObj = obj.AddComponent<PipeLine>();
                     break;
-                case ClS_LINE:
+                case CLS_LINE:
                     baseObj = obj.AddComponent<Line>();
                     break;
                 case CLS_VIDEOPROBE:
