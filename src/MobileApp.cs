@@ -200,8 +200,8 @@ namespace Dranonor
             OrbitCamera.Instance.enablePan = false;
             OrbitCamera.Instance.enableZoom = false;
 
-            if (SceneData.showMobileGuid) {
-                SceneUseGuid.Instance.showGuid1();
+            if (SceneData.showMobileGuide) {
+                SceneUseGuid.Instance.showGuide1();
                 SceneUseGuid.Instance.setBtnVisable(true);
             }
 

@@ -41,8 +41,8 @@ namespace Dranonor
 		
 		void onTouchEndedAnywhere()
 		{
-			if (SceneData.showMobileGuid) {
-				SceneUseGuid.Instance.showGuid ();
+			if (SceneData.showMobileGuide) {
+				SceneUseGuid.Instance.showGuide ();
 			}
 		}
 
@@ -63,7 +63,7 @@ namespace Dranonor
 		
 		void onTouchMovedAnywhere()
 		{
-			if (SceneData.showMobileGuid) {
+			if (SceneData.showMobileGuide) {
 				SceneUseGuid.Instance.hiddenAll ();
 			}
 

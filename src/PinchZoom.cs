@@ -24,8 +24,8 @@ namespace Dranonor
 
 		void onTouchEndedAnywhere()
 		{
-			if (SceneData.showMobileGuid) {
-				SceneUseGuid.Instance.showGuid ();
+			if (SceneData.showMobileGuide) {
+				SceneUseGuid.Instance.showGuide ();
 			}
 		}
 		
@@ -41,7 +41,7 @@ namespace Dranonor
 		
 		void onTouchMovedAnywhere()
 		{
-			if (SceneData.showMobileGuid) {
+			if (SceneData.showMobileGuide) {
 				SceneUseGuid.Instance.hiddenAll ();
 			}
 			Zoom();

@@ -14,7 +14,7 @@ namespace Dranonor
         //会话
         public static string userSession;
         //移动端显示提示
-        public static bool  showMobileGuid;
+        public static bool  showMobileGuide;
         //是否返回欢迎界面
         public static bool isBacktoWelcome;
     }

@@ -6,95 +6,95 @@ namespace Dranonor
 	{
 
 		public static SceneUseGuid Instance{ get; private set;}
-		public GameObject guid1;
-		public GameObject guid2;
-		public GameObject guid3;
+		public GameObject guide1;
+		public GameObject guide2;
+		public GameObject guide3;
 		public GameObject btnNextStep;
-		public int guidStep;
+		public int guideStep;
 		public GameObject btnStart;
 
 		// Use this for initialization
 		void Awake ()
 		{
 			Instance = this;
-			guidStep = 1;
+			guideStep = 1;
 		}
 
-		public void showGuid1(){
-			if (guid1 != null) {
-				guid1.gameObject.SetActive (true);
-				guid2.gameObject.SetActive (false);
-				guid3.gameObject.SetActive (false);
+		public void showGuide1(){
+			if (guide1 != null) {
+				guide1.gameObject.SetActive (true);
+				guide2.gameObject.SetActive (false);
+				guide3.gameObject.SetActive (false);
 			}
 		}
-		public void showGuid2(){
-			if (guid2 != null) {
-				guid1.gameObject.SetActive (false);
-				guid2.gameObject.SetActive (true);
-				guid3.gameObject.SetActive (false);
+		public void showGuide2(){
+			if (guide2 != null) {
+				guide1.gameObject.SetActive (false);
+				guide2.gameObject.SetActive (true);
+				guide3.gameObject.SetActive (false);
 			}
 		}
-		public void showGuid3(){
-			if (guid3 != null) {
-				guid1.gameObject.SetActive (false);
-				guid2.gameObject.SetActive (false);
-				guid3.gameObject.SetActive (true);
+		public void showGuide3(){
+			if (guide3 != null) {
+				guide1.gameObject.SetActive (false);
+				guide2.gameObject.SetActive (false);
+				guide3.gameObject.SetActive (true);
 			}
 		}
 
-		public void hiddenGuid1(){
-			if (guid1 != null) {
-				guid1.gameObject.SetActive (false);
+		public void hiddenGuide1(){
+			if (guide1 != null) {
+				guide1.gameObject.SetActive (false);
 			}
 		}
-		public void hiddenGuid2(){
-			if (guid2 != null) {
-				guid2.gameObject.SetActive (false);
+		public void hiddenGuide2(){
+			if (guide2 != null) {
+				guide2.gameObject.SetActive (false);
 			}
 		}
-		public void hiddenGuid3(){
-			if (guid3 != null) {
-				guid3.gameObject.SetActive (false);
+		public void hiddenGuide3(){
+			if (guide3 != null) {
+				guide3.gameObject.SetActive (false);
 			}
 		}
 
 		public void hiddenAll(){
-			guid1.gameObject.SetActive (false);
-			guid2.gameObject.SetActive (false);
-			guid3.gameObject.SetActive (false);
+			guide1.gameObject.SetActive (false);
+			guide2.gameObject.SetActive (false);
+			guide3.gameObject.SetActive (false);
 			setBtnVisable (false);
 			setBtnStartVisable (false);
 		}
 
-		public void showGuid(){
-			if (guidStep == 1) {
-				showGuid1 ();
+		public void showGuide(){
+			if (guideStep == 1) {
+				showGuide1 ();
 				setBtnVisable (true);
 			}
-			if (guidStep == 2) {
-				showGuid2 ();
+			if (guideStep == 2) {
+				showGuide2 ();
 				setBtnVisable (true);
 			}
-			if (guidStep == 3) {
-				showGuid3 ();
+			if (guideStep == 3) {
+				showGuide3 ();
 				setBtnStartVisable (true);
 			}
-			if (guidStep == 4) {
+			if (guideStep == 4) {
 				hiddenAll ();
-				SceneData.showMobileGuid = false;
+				SceneData.showMobileGuide = false;
 			}
 		}
 
 		public void nextStep(){
-			if (guidStep == 1 || guidStep==2 || guidStep==3) {
-				guidStep++;
+			if (guideStep == 1 || guideStep==2 || guideStep==3) {
+				guideStep++;
 			}
 			hiddenAll ();
-			showGuid ();
+			showGuide ();
 		}
 
 		public void startMomoda(){
-			guidStep = 4;
+			guideStep = 4;
 			hiddenAll ();
 		}
 

@@ -13,8 +13,8 @@ namespace Dranonor
 		
 		void onTouchEndedAnywhere()
 		{
-			if (SceneData.showMobileGuid) {
-				SceneUseGuid.Instance.showGuid ();
+			if (SceneData.showMobileGuide) {
+				SceneUseGuid.Instance.showGuide ();
 			}
 		}
 		
@@ -30,7 +30,7 @@ namespace Dranonor
 		
 		void onTouchMovedAnywhere()
 		{
-			if (SceneData.showMobileGuid) {
+			if (SceneData.showMobileGuide) {
 				SceneUseGuid.Instance.hiddenAll ();
 			}
 			
