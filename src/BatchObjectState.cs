@@ -142,7 +142,7 @@ namespace Dranonor
                 float objLenZ = sourceObj.transform.localScale.z;
                 float prefabLen = (increaseRotation % 180 == 0) ? (prefabLenX * objLenX) : (prefabLenZ * objLenZ);
                 float sourceNum = len / prefabLen;
-                this.objNum = (int)Mathf.CeilToInt(sourceNum);
+                this.objNum = Mathf.CeilToInt(sourceNum);
                 float pushLen = this.objNum * prefabLen ;
                 Vector3 changeEndPos = this.dragStartPos + direction * pushLen;
 

@@ -43,7 +43,7 @@ namespace Dranonor {
 
 		public override int ClsID {
 			get {
-				return (int)BaseObjectType.Building;
+				return BaseObjectType.Building;
 			}
 		}
 		public override string TagString {
@@ -637,7 +637,7 @@ namespace Dranonor {
 				List<IMemento> mems = _planMemsList; 
  		
 				jsonWriter.WritePropertyName ("type");
-				jsonWriter.Write ((int)BaseObjectType.Building);
+				jsonWriter.Write (BaseObjectType.Building);
 
 				jsonWriter.WritePropertyName ("name");
 				jsonWriter.Write (_name);

@@ -16,7 +16,7 @@ namespace Dranonor
         List<BaseObject> bos = FindObjects();
         for (int i = 0; i < bos.Count; ++i)
         {
-          GameObject go = (bos[i] as BaseObject).gameObject;
+          GameObject go = bos[i].gameObject;
 
           Selector.Instance.AddCandidate(go);
         }
@@ -74,7 +74,7 @@ namespace Dranonor
         List<BaseObject> bos = FindObjects();
         for (int i = 0; i < bos.Count; ++i)
         {
-          GameObject go = (bos[i] as BaseObject).gameObject;
+          GameObject go = bos[i].gameObject;
 
           Selector.Instance.RemoveCandidate(go);
         }

@@ -64,7 +64,7 @@ namespace Dranonor
             eventPath = (string)jsonData["event"];
             if (jsonData.ContainsKey ("param"))
             {
-                param = jsonData["param"] as JsonData;
+                param = jsonData["param"];
             }
         }
     }

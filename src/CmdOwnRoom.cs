@@ -204,7 +204,7 @@ namespace Dranonor
             for (int i = 0; i < cmds.Count; i++)
             {
                 CmdDestroyRoom cmd = new CmdDestroyRoom();
-                cmd.FromJson(cmds[i] as JsonData);
+                cmd.FromJson(cmds[i]);
                 mCmdList.Add(cmd);
             }
 

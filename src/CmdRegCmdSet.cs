@@ -61,7 +61,7 @@ namespace Dranonor
         {
             base.FromJson(jsonData);
             path = (string)jsonData["path"];
-            cmds = jsonData["cmds"] as JsonData;
+            cmds = jsonData["cmds"];
         }
     }
 }

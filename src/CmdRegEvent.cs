@@ -87,7 +87,7 @@ namespace Dranonor
             if (jsonData.ContainsKey("priority"))
                 priority = (int)jsonData["priority"];
             eventPath = (string)jsonData["event"];
-            cmds = jsonData["cmds"] as JsonData;
+            cmds = jsonData["cmds"];
         }
     }
 }

@@ -40,7 +40,7 @@ namespace Dranonor
         public override void FromJson(JsonData jsonData)
         {
             base.FromJson(jsonData);
-            config = jsonData["config"] as JsonData;
+            config = jsonData["config"];
         }
     }
 }

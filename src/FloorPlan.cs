@@ -1688,12 +1688,12 @@ namespace Dranonor
 
                     if (child["cls"].ToString() == "Placement")
                     {
-                        Placement u = this.manager.CreateObject<Placement>(objSID, this) as Placement;
+                        Placement u = this.manager.CreateObject<Placement>(objSID, this);
                         u.LoadJson(child);
                     }
                     else if (child["cls"].ToString() == "PlacementGroup")
                     {
-                        PlacementGroup g = this.manager.CreateObject<PlacementGroup >(objSID, this) as PlacementGroup;
+                        PlacementGroup g = this.manager.CreateObject<PlacementGroup >(objSID, this);
                         g.LoadJson(child);
                     }
 
@@ -1709,7 +1709,7 @@ namespace Dranonor
                     string objSID = kvp.Key.ToString();
                     JsonData child = kvp.Value;
 
-                    WallCorner c = this.manager.CreateObject<WallCorner>(objSID, this) as WallCorner;
+                    WallCorner c = this.manager.CreateObject<WallCorner>(objSID, this);
                     c.LoadJson(child);
 
                 }
@@ -1748,7 +1748,7 @@ namespace Dranonor
                     string objSID = kvp.Key.ToString();
                     JsonData child = kvp.Value;
 
-                    var u = this.manager.CreateObject<Route>(objSID, this) as Route;
+                    var u = this.manager.CreateObject<Route>(objSID, this);
                     u.LoadJson(child);
                 }
             }
@@ -1762,7 +1762,7 @@ namespace Dranonor
                     string objSID = kvp.Key.ToString();
                     JsonData child = kvp.Value;
 
-                    var u = this.manager.CreateObject<Text3D>(objSID, this) as Text3D;
+                    var u = this.manager.CreateObject<Text3D>(objSID, this);
                     u.LoadJson(child);
                 }
             }
@@ -1776,7 +1776,7 @@ namespace Dranonor
                     string objSID = kvp.Key.ToString();
                     JsonData child = kvp.Value;
 
-                    var u = this.manager.CreateObject<WayPoint>(objSID, this) as WayPoint;
+                    var u = this.manager.CreateObject<WayPoint>(objSID, this);
                     u.LoadJson(child);
                 }
             }
@@ -1790,7 +1790,7 @@ namespace Dranonor
                     string objSID = kvp.Key.ToString();
                     JsonData child = kvp.Value;
 
-                    var rp = this.manager.CreateObject<PipeLine>(objSID, this) as PipeLine;
+                    var rp = this.manager.CreateObject<PipeLine>(objSID, this);
                     rp.LoadJson(child);
                 }
             }
@@ -1804,7 +1804,7 @@ namespace Dranonor
                     string objSID = kvp.Key.ToString();
                     JsonData child = kvp.Value;
 
-                    var rp = this.manager.CreateObject<LeakWaterLine>(objSID, this) as LeakWaterLine;
+                    var rp = this.manager.CreateObject<LeakWaterLine>(objSID, this);
                     rp.LoadJson(child);
                 }
             }
@@ -1825,7 +1825,7 @@ namespace Dranonor
                         string objSID = kvp.Key.ToString();
                         JsonData child = kvp.Value;
 
-                        var u = this.manager.CreateObject<Room>(objSID, this) as Room;
+                        var u = this.manager.CreateObject<Room>(objSID, this);
                         u.LoadJson(child);
                     }
                 }
@@ -2088,17 +2088,17 @@ namespace Dranonor
 
                     if (int.Parse(child["clsId"].ToString()) == (int)BaseObject.ClassIndex.Placement)
                     {
-                        Placement u = this.manager.CreateObject<Placement>(objSID, this) as Placement;
+                        Placement u = this.manager.CreateObject<Placement>(objSID, this);
                         u.LoadJson_Simplify(child);
                     }
                     else if (int.Parse(child["clsId"].ToString()) == (int)BaseObject.ClassIndex.PlacementGroup)
                     {
-                        PlacementGroup g = this.manager.CreateObject<PlacementGroup>(objSID, this) as PlacementGroup;
+                        PlacementGroup g = this.manager.CreateObject<PlacementGroup>(objSID, this);
                         g.LoadJson_Simplify(child);
                     }
                     else if(int.Parse(child["clsId"].ToString()) == (int)BaseObject.ClassIndex.VideoProbe)
                     {
-                        VideoProbe videoProbe = this.manager.CreateObject<VideoProbe>(objSID, this) as VideoProbe;
+                        VideoProbe videoProbe = this.manager.CreateObject<VideoProbe>(objSID, this);
                         videoProbe.LoadJson_Simplify(child);
                     }
                 }
@@ -2113,7 +2113,7 @@ namespace Dranonor
                     string objSID = kvp.Key.ToString();
                     JsonData child = kvp.Value;
 
-                    WallCorner c = this.manager.CreateObject<WallCorner>(objSID, this) as WallCorner;
+                    WallCorner c = this.manager.CreateObject<WallCorner>(objSID, this);
                     
                     c.LoadJson_Simplify(child);
                 }
@@ -2153,7 +2153,7 @@ namespace Dranonor
                     string objSID = kvp.Key.ToString();
                     JsonData child = kvp.Value;
 
-                    var u = this.manager.CreateObject<Route>(objSID, this) as Route;
+                    var u = this.manager.CreateObject<Route>(objSID, this);
                     u.LoadJson_Simplify(child);
                 }
             }
@@ -2167,7 +2167,7 @@ namespace Dranonor
                     string objSID = kvp.Key.ToString();
                     JsonData child = kvp.Value;
 
-                    var u = this.manager.CreateObject<Text3D>(objSID, this) as Text3D;
+                    var u = this.manager.CreateObject<Text3D>(objSID, this);
                     u.LoadJson_Simplify(child);
                 }
             }
@@ -2181,7 +2181,7 @@ namespace Dranonor
                     string objSID = kvp.Key.ToString();
                     JsonData child = kvp.Value;
 
-                    var u = this.manager.CreateObject<WayPoint>(objSID, this) as WayPoint;
+                    var u = this.manager.CreateObject<WayPoint>(objSID, this);
                     u.LoadJson_Simplify(child);
                 }
             }
@@ -2195,7 +2195,7 @@ namespace Dranonor
                     string objSID = kvp.Key.ToString();
                     JsonData child = kvp.Value;
 
-                    var rp = this.manager.CreateObject<PipeLine>(objSID, this) as PipeLine;
+                    var rp = this.manager.CreateObject<PipeLine>(objSID, this);
                     rp.LoadJson_Simplify(child);
                 }
             }
@@ -2209,7 +2209,7 @@ namespace Dranonor
                     string objSID = kvp.Key.ToString();
                     JsonData child = kvp.Value;
 
-                    var rp = this.manager.CreateObject<LeakWaterLine>(objSID, this) as LeakWaterLine;
+                    var rp = this.manager.CreateObject<LeakWaterLine>(objSID, this);
                     rp.LoadJson_Simplify(child);
                 }
             }
@@ -2231,7 +2231,7 @@ namespace Dranonor
                         string objSID = kvp.Key.ToString();
                         JsonData child = kvp.Value;
 
-                        var u = this.manager.CreateObject<Room>(objSID, this) as Room;
+                        var u = this.manager.CreateObject<Room>(objSID, this);
                         u.LoadJson_Simplify(child);
                     }
                 }

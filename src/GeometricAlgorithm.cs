@@ -865,10 +865,10 @@ public class GeometricAlgorithm
                             break;
                         }
                     }
-                    lines_start_index_list.Add((int)gentest_point_index);
-                    lines_end_index_list.Add((int )current_link_index);
-                    lines_start_index_list.Add((int)current_link_index);
-                    lines_end_index_list.Add((int)gentest_point_index);
+                    lines_start_index_list.Add(gentest_point_index);
+                    lines_end_index_list.Add(current_link_index);
+                    lines_start_index_list.Add(current_link_index);
+                    lines_end_index_list.Add(gentest_point_index);
                     break;
                 }
             }

@@ -149,8 +149,8 @@ namespace Dranonor
 			}
 
 			float value = float.Parse(valueString.ToString());
-			float min = float.Parse(((JsonData)config["min"]).ToString());
-			float max = float.Parse(((JsonData)config["max"]).ToString());
+			float min = float.Parse(config["min"].ToString());
+			float max = float.Parse(config["max"].ToString());
 
 			float valueCoefficient = (value - min) / (max - min);
 			if(valueCoefficient <= 0) {
@@ -165,7 +165,7 @@ namespace Dranonor
 			WidgetProgress prg = GetProgress(tagName);
 			prg.SetValue(percent);
 
-			if(((JsonData)config).ContainsKey("styleConfig")) {
+			if(config.ContainsKey("styleConfig")) {
 				//获取当前监控项颜色的配置，如果没有则加载，如果已加载则复用
 				List<KeyValuePair<float ,Color> > colorConfig;
 				if(!_progressBarColorConfig.ContainsKey(tagName)) {

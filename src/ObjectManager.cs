@@ -152,7 +152,7 @@ namespace Dranonor
 
             if (objectDict.ContainsKey(id)) {
                 T obj = objectDict[id] as T;
-                return obj as T;
+                return obj;
             }
 
             return null;

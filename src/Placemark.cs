@@ -419,8 +419,8 @@ namespace Dranonor
                                 }
                             }
 
-                            v3.x = (float)px;
-                            v3.y = -(float)py;
+                            v3.x = px;
+                            v3.y = -py;
                             this.placemarkRootRectTransform.anchoredPosition = v3;
                         }
                         else

@@ -704,7 +704,7 @@ namespace Dranonor
             List<Wall> ods = new List<Wall>();
             for (int i = 0; i < subWallList.Count; i++)
             {
-                Wall od = subWallList[i] as Wall;
+                Wall od = subWallList[i];
                 ods.Add(od);
             }
             subWallList.Clear();

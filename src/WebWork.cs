@@ -251,7 +251,7 @@ namespace Dranonor
             RenderTexture.active = null;
             mainCam.aspect = oldAspect;
             Destroy(rt);
-            ((SavePanel)SavePanel.Instance).enabled = true;
+            SavePanel.Instance.enabled = true;
         }
         IEnumerator UploadJsonToService(string url, string param, bool newScene)
         {
@@ -322,18 +322,18 @@ namespace Dranonor
             if (printScreenTextureType == 0 && width > 1920)
             {
                 float bz = (width - 1920) / width;
-                width = (int)1920;
+                width = 1920;
                 height = height - (height * bz);
             }
             if (printScreenTextureType == 1)
             {
-                width = (int)3072;
-                height = (int)1728;
+                width = 3072;
+                height = 1728;
             }
             if (printScreenTextureType == 2)
             {
-                width = (int)4096;
-                height = (int)2304;
+                width = 4096;
+                height = 2304;
             }
             RenderTexture rt = new RenderTexture(Mathf.FloorToInt(width), Mathf.FloorToInt(height), 24);
             float oldAspect = mainCam.aspect;

@@ -259,7 +259,7 @@ namespace Dranonor.Export{
             
             for (int j = 0; j < wallList.Count; j++)
             {
-                StraightWall straightWall = wallList[j] as StraightWall;
+                StraightWall straightWall = wallList[j];
                 straightWall.GetSubMeshPointList(subMeshIndex, ref pointList);
                 
             }
