@@ -54,8 +54,7 @@ namespace Dranonor {
 			
 		public override IMemento CreateMemento ()
 		{
-			BuildingMemento mem = new BuildingMemento (this);
-			return mem;
+			return new BuildingMemento (this);
 		}
 
 		public override void RestoreMemento (IMemento mem)

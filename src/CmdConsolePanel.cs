@@ -96,9 +96,7 @@ public class CmdConsolePanel : MonoBehaviour
         {
             return null;
         }
-        LitJson.JsonData data = new LitJson.JsonData(usedCmdText.text);
-
-        return data;
+        return new LitJson.JsonData(usedCmdText.text);
     }
     public void Recover(LitJson.JsonData data)
     {

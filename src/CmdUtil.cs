@@ -499,8 +499,7 @@ namespace Dranonor
             wallDP.PrefabBundleID = bundleID;
             CmdCreateWall cmdCreateWall = new CmdCreateWall(start, end, floor, wallDP);
             CommandManager.Instance.Execute(cmdCreateWall);
-            PrefabWall wall = cmdCreateWall.GetResult() as PrefabWall;
-            return wall;
+            return cmdCreateWall.GetResult() as PrefabWall;
         }
         /// <summary>
         /// 根据墙体信息创建一面墙体
@@ -516,8 +515,7 @@ namespace Dranonor
             wallDP.PrefabBundleID = bundleID;
             CmdCreateWall cmdCreateWall = new CmdCreateWall(start, end, floor, wallDP);
             CommandManager.Instance.Execute(cmdCreateWall);
-            PrefabWall wall = cmdCreateWall.GetResult() as PrefabWall;
-            return wall;
+            return cmdCreateWall.GetResult() as PrefabWall;
         }
         /// <summary>
         /// 根据墙体信息创建一面墙体
@@ -534,8 +532,7 @@ namespace Dranonor
             wallDP.PrefabBundleID = bundleID;
             CmdCreateWall cmdCreateWall = new CmdCreateWall(start, end, floor, wallDP, findFitCorner);
             CommandManager.Instance.Execute(cmdCreateWall);
-            PrefabWall wall = cmdCreateWall.GetResult() as PrefabWall;
-            return wall;
+            return cmdCreateWall.GetResult() as PrefabWall;
         }
         /// <summary>
         /// 根据墙体信息创建一面墙体
@@ -552,8 +549,7 @@ namespace Dranonor
             wallDP.PrefabBundleID = bundleID;
             CmdCreateWall cmdCreateWall = new CmdCreateWall(start, end, floor, wallDP, findFitCorner);
             CommandManager.Instance.Execute(cmdCreateWall);
-            PrefabWall wall = cmdCreateWall.GetResult() as PrefabWall;
-            return wall;
+            return cmdCreateWall.GetResult() as PrefabWall;
         }
         /// <summary>
         /// 根据墙体信息创建一面墙体
@@ -570,8 +566,7 @@ namespace Dranonor
             wallDP.PrefabBundleID = bundleID;
             CmdCreateWall cmdCreateWall = new CmdCreateWall(start, end, floor, wallDP, findFitCorner);
             CommandManager.Instance.Execute(cmdCreateWall);
-            PrefabWall wall = cmdCreateWall.GetResult() as PrefabWall;
-            return wall;
+            return cmdCreateWall.GetResult() as PrefabWall;
         }
         /// <summary>
         /// 删除墙体
@@ -630,8 +625,7 @@ namespace Dranonor
         {
             CmdCreateRoute cmdCreateRoute = new CmdCreateRoute(path, color, FloorPlan.current);
             CommandManager.Instance.Execute(cmdCreateRoute);
-            Route route = cmdCreateRoute.GetResult();
-            return route;
+            return cmdCreateRoute.GetResult();
         }
         /// <summary>
         /// 按指定路径创建管道
@@ -644,8 +638,7 @@ namespace Dranonor
         {
             CmdCreatePipeLine cmdCreatePipeLine = new CmdCreatePipeLine(type, path, color, FloorPlan.current);
             CommandManager.Instance.Execute(cmdCreatePipeLine);
-            PipeLine pipeline = cmdCreatePipeLine.GetResult();
-            return pipeline;
+            return cmdCreatePipeLine.GetResult();
         }
         /// <summary>
         /// 按指定路径创建漏点水
@@ -658,8 +651,7 @@ namespace Dranonor
         {
             var cmdCreateLeakWaterLien = new CmdCreateLeakWaterLine(path, color, tex, FloorPlan.current);
             CommandManager.Instance.Execute(cmdCreateLeakWaterLien);
-            LeakWaterLine leakWaterLine = cmdCreateLeakWaterLien.GetResult();
-            return leakWaterLine;
+            return cmdCreateLeakWaterLien.GetResult();
         }
     }
 }

@@ -288,8 +288,7 @@ public class ConfigManager {
 			JsonData jd = (JsonData)regCondition;
 			return ParseRegCondition(Util.GetValueByJsonData(jd, true, true));
 		}
-		KeyValuePair<string, object> kv = new KeyValuePair<string, object> (regType, regCondition);
-		return kv;
+		return new KeyValuePair<string, object> (regType, regCondition);
 	}
 
 	public string[] ParsePath (object name) {

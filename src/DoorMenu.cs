@@ -93,12 +93,11 @@ namespace Dranonor
 
         private bool NeedUpdate(DoorOrWinDecorateParam d1, DoorOrWinDecorateParam d2)
         {
-            bool ret = !(d1.IsClosed == d2.IsClosed
+            return !(d1.IsClosed == d2.IsClosed
                 && d1.OpenDirIndex == d2.OpenDirIndex
                 && d1.BundleID == d2.BundleID
                 && d1.SuspendPercent == d2.SuspendPercent
                 && d1.IsWindow == d2.IsWindow);
-            return ret;
         }
 
         #region listener

@@ -292,8 +292,7 @@ namespace Dranonor
 
         public override IMemento CreateMemento()
         {
-            DoorOrWindowMemento mem = new DoorOrWindowMemento(this);
-            return mem;
+            return new DoorOrWindowMemento(this);
         }
 
         public override void RestoreMemento(IMemento mem)
@@ -351,15 +350,13 @@ namespace Dranonor
         {
             Vector3 dir = mWall.GetDirection();
             Vector3 pos = gameObject.transform.position;
-            Vector3 startPos = pos - dir * Size.x / 2.0f;
-            return startPos;
+            return pos - dir * Size.x / 2.0f;
         }
         public Vector3 GetEndPos()
         {
             Vector3 dir = mWall.GetDirection();
             Vector3 pos = gameObject.transform.position;
-            Vector3 endPos = pos + dir * Size.x / 2.0f;
-            return endPos;
+            return pos + dir * Size.x / 2.0f;
         }
 
         public void Refresh()
@@ -1015,8 +1012,7 @@ namespace Dranonor
             }
             float width = secondPts.x - firstPts.x;
             float height = secondPts.z - firstPts.z;
-            Rect rect = new Rect(firstPts.x, firstPts.z, width, height);
-            return rect;
+            return new Rect(firstPts.x, firstPts.z, width, height);
         }
 
         public override void Clear()

@@ -235,8 +235,7 @@ namespace Dranonor
 
         public override IMemento CreateMemento()
         {
-            FloorMemento mem = new FloorMemento(this);
-            return mem;
+            return new FloorMemento(this);
         }
         public override void RestoreMemento(IMemento mem)
         {

@@ -575,8 +575,7 @@ namespace Dranonor
 
         public override IMemento CreateMemento()
         {
-            FloorPlanMemento mem = new FloorPlanMemento(this);
-            return mem;
+            return new FloorPlanMemento(this);
         }
 
         public override void RestoreMemento(IMemento mem)
@@ -646,8 +645,7 @@ namespace Dranonor
 
         public Vector3 GetSize()
         {
-            var scale = this.body.transform.GetChild(0).localScale;
-            return scale;
+            return this.body.transform.GetChild(0).localScale;
         }
 
 

@@ -72,9 +72,7 @@ namespace Dranonor
                         - (q2.x - q1.x) * (p2.y - p1.y) * q1.y)
                               / dx;
 
-            Vector3 intersectPos = new Vector3(x, constY, z);
-
-            return intersectPos;
+            return new Vector3(x, constY, z);
         }
 
         /// <summary>
@@ -678,14 +676,12 @@ namespace Dranonor
             float B = 2 * (pt2.x - pt1.x) * (C1 - A1) - 2 * (pt3.x - pt1.x) * (B1 - A1);
             float C = 4 * ((pt2.x - pt1.x) * (pt3.z - pt1.z) - (pt3.x - pt1.x) * (pt2.z - pt1.z));
 
-            Vector3 center = new Vector3
+            return new Vector3
             {
                 x = A / C,
                 y = pt1.y,
                 z = B / C
             };
-
-            return center;
         }
 
         #region 判断点P是否在多边形内部

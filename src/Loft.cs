@@ -180,8 +180,7 @@ namespace Dranonor
         #region implementation of IMementoSupport
         public override IMemento CreateMemento()
         {
-            LoftMemento mom = new LoftMemento(this);
-            return mom;
+            return new LoftMemento(this);
         }
 
         public override void RestoreMemento(IMemento mem)

@@ -125,8 +125,7 @@ namespace Dranonor
 
         public override IMemento CreateMemento()
         {
-            LoftPointMemento mom = new LoftPointMemento(this);
-            return mom;
+            return new LoftPointMemento(this);
 
 
         }

@@ -151,8 +151,7 @@ namespace Dranonor
             }
 
             if (objectDict.ContainsKey(id)) {
-                T obj = objectDict[id] as T;
-                return obj;
+                return objectDict[id] as T;
             }
 
             return null;

@@ -233,8 +233,7 @@ namespace Dranonor
 		
 		public override IMemento CreateMemento()
 		{
-			PlacementMemento mem = new PlacementMemento(this);
-			return mem;
+			return new PlacementMemento(this);
 		}
 		
 		public override void RestoreMemento(IMemento mem)

@@ -175,8 +175,7 @@ namespace Dranonor
         //创建Memento来记录这个对象的数据
         public override IMemento CreateMemento()
         {
-            PlacementGroupMemento m = new PlacementGroupMemento(this);
-            return m;
+            return new PlacementGroupMemento(this);
         }
         //Restore数据
         public override void RestoreMemento(IMemento mem)

@@ -86,8 +86,7 @@ namespace Dranonor
 
         public override IMemento CreateMemento()
         {
-            PrefabWallMemento state = new PrefabWallMemento(this);
-            return state;
+            return new PrefabWallMemento(this);
         }
 
         public override void RestoreMemento(IMemento mem)

@@ -99,8 +99,7 @@ namespace Dranonor
 		//{ memento
         public override IMemento CreateMemento()
         {
-            RoomMemento mem = new RoomMemento(this);
-            return mem;
+            return new RoomMemento(this);
         }
 
         public override void RestoreMemento(IMemento mem)
@@ -318,8 +317,7 @@ namespace Dranonor
             }
             float width = (float)(max.x - min.x);
             float height = (float)(max.z - min.z);
-            Rect r = new Rect((float)min.x, (float)min.z, width, height);
-            return r;
+            return new Rect((float)min.x, (float)min.z, width, height);
         }
 			
         protected override void NotifyParentChanged()

@@ -86,8 +86,7 @@ namespace Dranonor
             }
             jsonWriter.WriteObjectEnd();
 
-            string temp = jsonWriter.ToString();
-            return temp;
+            return jsonWriter.ToString();
         }
 
         //加载json文件

@@ -297,11 +297,10 @@ public class SliceData
             value21 = x2 < DATA_HEIGHT ? data[x2, y1] : 0;
             value22 = y2 < DATA_WIDTH && x2 < DATA_HEIGHT ? data[x2, y2] : 0;
 
-            float value = value11 * (_x - n) * (_y - m) / dist1 / dist2 +
+            return value11 * (_x - n) * (_y - m) / dist1 / dist2 +
                           value12 * (n - x) * (_y - m) / dist1 / dist2 +
                           value21 * (_x - n) * (m - y) / dist1 / dist2 +
                           value22 * (n - x) * (m - y) / dist1 / dist2;
-            return value;
         }
     }
 

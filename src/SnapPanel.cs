@@ -109,8 +109,7 @@ namespace Dranonor {
 			float x = Mathf.Floor( pos.x / blockSnap );
 			float y = pos.y;
 			float z = Mathf.Floor( pos.z / blockSnap );
-			Vector3 t = new Vector3( x * blockSnap, y, z * blockSnap );
-			return t;
+			return new Vector3( x * blockSnap, y, z * blockSnap );
 		}
 		
 	}

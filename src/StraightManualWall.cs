@@ -622,8 +622,7 @@ namespace Dranonor
 
 			v0.y = base.ParentObject.transform.position.y;
 			v1.y = base.ParentObject.transform.position.y;
-			Vector3[] vs = new Vector3[]{v0 + halfThick*v2, v0 + halfThick*v3, v1 + halfThick*v3, v1 + halfThick*v2};
-			return vs;
+			return new Vector3[]{v0 + halfThick*v2, v0 + halfThick*v3, v1 + halfThick*v3, v1 + halfThick*v2};
 		}
 
 		/// <summary>
@@ -1549,8 +1548,7 @@ namespace Dranonor
 		public override IMemento CreateMemento()
 		{
 			//创建墙的快照对象
-			WallMemento memento = new StraightWallMemento(this);
-			return memento;
+			return new StraightWallMemento(this);
 		}
 		
 		

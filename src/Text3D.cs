@@ -99,8 +99,7 @@ namespace Dranonor
         //——————————————————————————————记忆状态
         public override IMemento CreateMemento()
         {
-            Text3DMemento m = new Text3DMemento(this);
-            return m;
+            return new Text3DMemento(this);
         }
 
         public override void RestoreMemento(IMemento mem)

@@ -169,9 +169,7 @@ namespace Dranonor
                 return false;
 
             Vector2 p = GuiToPanelPoint(point);
-            bool overHandle = handleRect.Contains(p) || centerRect.Contains(p);
-
-            return overHandle;
+            return handleRect.Contains(p) || centerRect.Contains(p);
         }
 
         public override void DrawGUI()

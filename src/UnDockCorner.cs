@@ -82,8 +82,7 @@ namespace Dranonor
 
 		public Wall GetResult()
 		{
-			Wall newWall = ObjectManager.Instance.FindObject<Wall>(mNewWallID);
-			return newWall;
+			return ObjectManager.Instance.FindObject<Wall>(mNewWallID);
 		}
 
 		public override void Execute()

@@ -83,9 +83,7 @@ namespace Dranonor
                 return null;
             }
 
-            BaseObject result = objectDict[userId];
-
-            return result;
+            return objectDict[userId];
         }
 
         public List<BaseObject> FindObjects(string userId)

@@ -240,8 +240,7 @@ namespace Dranonor
         }
         public override IMemento CreateMemento()
         {
-            WallMemento mem = new WallMemento(this);
-            return mem;
+            return new WallMemento(this);
         }
         public override void RestoreMemento(IMemento mem)
         {
@@ -393,8 +392,7 @@ namespace Dranonor
         }
         public virtual WallDecorateParam GetDecorateParam()
         {
-            WallDecorateParam param = new WallDecorateParam { Thick = this.Thick, Height = this.Height, ShowStatus = IsShowStatus };
-            return param;
+            return new WallDecorateParam { Thick = this.Thick, Height = this.Height, ShowStatus = IsShowStatus };
         }
         public virtual void SetWallDecorateParam(WallDecorateParam param)
         {
@@ -456,8 +454,7 @@ namespace Dranonor
             startPos.y = this.ParentObject.transform.position.y;
             endPos.y = this.ParentObject.transform.position.y;
 
-            Vector3[] result = new Vector3[] { startPos, endPos };
-            return result;
+            return new Vector3[] { startPos, endPos };
         }
 
         public virtual void BuildDoorOrWins()
@@ -865,8 +862,7 @@ namespace Dranonor
             Vector3 dir = GetDirection();
             Vector3 startToP = pos - StartCorner.Position;
             Vector3 projV = Vector3.Project(startToP, dir);
-            Vector3 targetPos = StartCorner.Position + projV;
-            return targetPos;
+            return StartCorner.Position + projV;
         }
 
         //墙壁写入Json

@@ -130,16 +130,14 @@ namespace Dranonor
 
 		public Rect Bound {
 			get{ 
-				Rect r = new Rect(Position.x, Position.z,0.3f, 0.3f);
-				return r; 
+				return new Rect(Position.x, Position.z,0.3f, 0.3f); 
 			}
 		}
 
 		public Vector3 RelativePosition{
 			get {
 				if (!mIsLoaded) {
-					Vector3 relativePosition = mLoadPos - parentObject.transform.position;
-					return relativePosition;
+					return mLoadPos - parentObject.transform.position;
 				} else {
 					return transform.localPosition;
 				}
@@ -287,8 +285,7 @@ namespace Dranonor
 		
 		public override IMemento CreateMemento()
 		{
-			WallCornerMemento mem = new WallCornerMemento(this);
-			return mem;
+			return new WallCornerMemento(this);
 		}
 
 		public override void RestoreMemento(IMemento mem)
@@ -329,8 +326,7 @@ namespace Dranonor
 		{
 			Vector3 firstWallDir = GetWallOtherCalPoint (wall_1) - Position;
 			Vector3 secWallDir = GetWallOtherCalPoint (wall_2) - Position;
-			float angle = GraphicAlgorithm.CalAngle (firstWallDir, secWallDir);
-			return angle;
+			return GraphicAlgorithm.CalAngle (firstWallDir, secWallDir);
 		}
 		
 		protected void SortWalls ()

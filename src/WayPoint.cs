@@ -144,8 +144,7 @@ namespace Dranonor
 
 		public override IMemento CreateMemento()
 		{
-			WayPointMemento mem = new WayPointMemento(this);
-			return mem;
+			return new WayPointMemento(this);
 		}
 
 		public override void RestoreMemento(IMemento mem)

@@ -25,8 +25,7 @@ namespace Dranonor
 		}
 
 		public override IMemento CreateMemento() {
-			WorldMemento mem = new WorldMemento (this);
-			return mem;
+			return new WorldMemento (this);
 		}
 
 		public override void RestoreMemento(IMemento mem) {
