@@ -419,8 +419,6 @@ public class BuildingState : MonoBehaviour
         pos.y = 0.0f;
         target.y = 0.0f;
 
-        float initY_cam = 0.0f + pos.y;
-        float initY_target = 0.0f + target.y;
         for (int i = 0; i < building.planList.Count; i++)
         {
             FloorPlan plan = building.planList[i];
@@ -606,7 +604,6 @@ public class BuildingState : MonoBehaviour
 
     private void OnGUI()
     {
-        Event evt = Event.current;
         if (GUIManager.Instance.isMouseOverAny())
             return;
     }

@@ -120,7 +120,6 @@ namespace Dranonor
                     }
                     else if (t.CompareTag("Loft"))
                     {
-                        Loft loft = t.GetComponent<Loft>();
                         pickedObj = t.gameObject;
                         return;
                     }

@@ -175,7 +175,6 @@ namespace Dranonor
 
         private void CatalogClickCallback(ClassInfo clsInfo, BundleObj bundleObj)
         {
-            string state = bundleObj.type.ToString();
             string currentFloorplanName = FloorPlan.current.ID;
             switch (bundleObj.type)
             {

@@ -57,7 +57,6 @@ namespace Dranonor
                 }
                 else if (bo.ClsID == 23) // Loft构成的管线
                 {
-                  LoftPoint loftPoint = bo as LoftPoint;
                   Loft parentLoft = bo.ParentObject as Loft;
                   if (parentLoft.PipePoints.Count == 2)
                   {

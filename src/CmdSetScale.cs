@@ -16,7 +16,6 @@ namespace Dranonor
         public override void Execute()
         {
             List<BaseObject> listObj = FindObjects();
-            ObjectManager pm = ObjectManager.Instance;
 
             for (int i = 0; i < listObj.Count; i++)
             {

@@ -288,8 +288,6 @@ namespace Dranonor
         {
             List<Wall> result = new List<Wall>();
             List<Wall> allWalls = new List<Wall>();
-            List<Vector3[]> delWallSegs = new List<Vector3[]>();
-            List<Wall> oldWalls = new List<Wall>();
             List<Wall> newWalls = new List<Wall>();
             for (int i = 0; i < walls.Count; i++)
             {

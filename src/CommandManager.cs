@@ -177,7 +177,6 @@ public class CommandManager : MonoBehaviour {
 	}
 
 	public string GetSerializeJsonStr() {
-		string jsonStr = string.Empty;
 		JsonWriter jw = new JsonWriter();
 		jw.WriteObjectStart();
 		jw.WritePropertyName("cmds");

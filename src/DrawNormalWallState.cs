@@ -210,9 +210,6 @@ namespace Dranonor
                         mCreatingWall.StartCorner.PickEnabled = true;
                         mCreatingWall.EndCorner.PickEnabled = true;
 
-                        List<Wall> walls = new List<Wall>();
-                        List<Vector2[]> rangeList = new List<Vector2[]>();
-
                         CmdUtil.MoveWallCornerByCmd(mCreatingWall.EndCorner, mCreatingWall.EndCorner.Position - mCreatingWall.StartCorner.Position);
 
                         if (mAdsorbWallCorner != null)

@@ -10,10 +10,10 @@ namespace Dranonor
     {
         protected override void SetupGUI()
         {
-            SettingPanel settingPanel = guiPanelRoot.AddComponent<SettingPanel>();
-            MainPanel mainPanel = guiPanelRoot.AddComponent<MainPanel>();
-            UndoPanel undoPanel = guiPanelRoot.AddComponent<UndoPanel>();
-            Switch3DPanel switch3DPanel = guiPanelRoot.AddComponent<Switch3DPanel>();
+            guiPanelRoot.AddComponent<SettingPanel>();
+            guiPanelRoot.AddComponent<MainPanel>();
+            guiPanelRoot.AddComponent<UndoPanel>();
+            guiPanelRoot.AddComponent<Switch3DPanel>();
 
             GameObject catalogPanelGO = new GameObject("CatalogPanel");
             catalogPanelGO.transform.parent = GUIManager.Instance.transform;
@@ -31,13 +31,13 @@ namespace Dranonor
             SimpleHandle simpleHandle = guiPanelRoot.AddComponent<SimpleHandle>();
             simpleHandle.Depth = GUIPanel.TopDepth + 1;
 
-            PromptPanel prompt = guiPanelRoot.AddComponent<PromptPanel>();
-            LevelPanel levelPanel = guiPanelRoot.AddComponent<LevelPanel>();
+            guiPanelRoot.AddComponent<PromptPanel>();
+            guiPanelRoot.AddComponent<LevelPanel>();
             PlanPanel planPanel = guiPanelRoot.AddComponent<PlanPanel>();
             planPanel.enabled = false;
-            SnapPanel snapPanel = guiPanelRoot.AddComponent<SnapPanel>();
-            ToolBoxPanel toolBoxPanel = guiPanelRoot.AddComponent<ToolBoxPanel>();
-            LoadPanel loadPanel = guiPanelRoot.AddComponent<LoadPanel>();
+            guiPanelRoot.AddComponent<SnapPanel>();
+            guiPanelRoot.AddComponent<ToolBoxPanel>();
+            guiPanelRoot.AddComponent<LoadPanel>();
             guiPanelRoot.AddComponent<SavePanel>();
             EffectPanel effectPanel = guiPanelRoot.AddComponent<EffectPanel>();
             effectPanel.enabled = false;
@@ -295,7 +295,6 @@ namespace Dranonor
                 sof = 0.05f;
             }
             moveOffset.Set(0, 0, 0);
-            bool needMove = false;
 
             if (TestCamEnabled)
             {

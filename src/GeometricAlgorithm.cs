@@ -219,7 +219,7 @@ public class GeometricAlgorithm
     /// check the angle between two vectors
     private static double AngleR(DVector3 v1, DVector3 v2)
     {
-        double result, dot_value, cos_value, module_vector_muti;
+        double result, dot_value, module_vector_muti;
         double x1 = v1.x, z1 = v1.z;
         double x2 = v2.x, z2 = v2.z;
         dot_value = x1 * x2 + z1 * z2;
@@ -1014,7 +1014,6 @@ public class GeometricAlgorithm
             // 3. find the closest temporary link. 
             DVector3 inside_point;
             inside_point = new DVector3();
-            bool closest_point_flag = false;
             for (int i = point_index_j + 1; i <= result.Count + point_index_j; i++)
             {
                 bool is_closest_point = true;

@@ -982,7 +982,6 @@ namespace Dranonor
                 float maxHeight = posB.y > posA.y ? posB.y : posA.y;
                 FloorPlan parent = Util.GetFloorPlanFromParent(objA);
                 maxHeight += parent.Height / 2;
-                Vector3 parentPos = parent.transform.position;
 
                 //生成线的初始pos
                 desPath = new Vector3[5];

@@ -159,7 +159,6 @@ namespace Dranonor
             //panel的高度
             var bgHeight = jsonDataRoot.ContainsKey("bgHeight") ? float.Parse(jsonDataRoot["bgHeight"].ToString()) : 100;
 
-            Vector2 drawPos = Vector2.zero;
             //panel的初始化位置
             if (jsonDataRoot.ContainsKey("pos"))
             {

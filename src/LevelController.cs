@@ -454,8 +454,6 @@ namespace Dranonor
 
 		void OnGUI() {
 			
-			Event e = Event.current;
-			
 			if (GUIManager.Instance.isMouseOverAny()) return;
 		}
 

@@ -130,8 +130,6 @@ namespace Dranonor
 			string tagName = (string)config["name"];
 			object valueControlled = getValue(obj ,config);
 
-			WidgetImage imageShower = GetImage(tagName);
-
 		}
 
 

@@ -306,7 +306,6 @@ namespace Dranonor {
                 }
                 
             }
-            Vector3 _movePos = mPickedPos;
             if (mLimitMoveWall) {//检查交叉
                 //移动墙的检查移动
                 Wall _tempWall = FloorPlan.current.GetOverlapWall(mSelectedWall);

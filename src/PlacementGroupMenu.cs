@@ -168,8 +168,6 @@ namespace Dranonor
                 return;
             }
 
-            List<BaseCommand> cmds = new List<BaseCommand>();
-
             if (group.description != oldDesc)
             {
             }

@@ -167,8 +167,6 @@ namespace Dranonor
             tipsStyle = new GUIStyle[1];
             tipsStyle[0] = new GUIStyle();
 
-            string lang = string.Empty;
-
             if (Language.language.Equals("en"))
             {
                 tipsStyle[0].normal.background = Resources.Load<Texture2D>("GUI/PromptPanel/Mouse_01_en");

@@ -462,7 +462,6 @@ namespace Dranonor
             else if (target.ClsID == 23)
             {
                 LoftPoint pt = target as LoftPoint;
-                Vector3 p = pt.GetPosition();
                 if (doingUp)
                 {
                     CommandManager.Instance.Push(new CmdMoveLoftPoint(pt, new Vector3(0, heightValue, 0)));

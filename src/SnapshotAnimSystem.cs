@@ -341,7 +341,6 @@ namespace Dranonor
                             List<JsonData> data = new List<JsonData>();
                         for (int i = 0; i < animObj.Count; i++)
                         {
-                            JsonData cur = animObj[i];
                             JsonData dataObj = new JsonData();
                             dataObj["snapshotData"] = animObj[i]["data"];
                             dataObj["idleTime"] = animObj[i]["time"];
@@ -562,8 +561,6 @@ namespace Dranonor
 
 
             int indx = url.LastIndexOf("/");
-            int indx1 = url.LastIndexOf(".");
-            string fileName = indx1 > indx ? url.Substring(indx + 1, indx1 - indx - 1) : url.Substring(indx + 1);
             path = url.Substring(0, indx);
             string animJson = string.Empty;
 

@@ -612,7 +612,6 @@ namespace Dranonor
 			Vector3 v2 = Vector3.Cross (Vector3.up, mDir);
 			v2.Normalize ();
 			Vector3 v3 = -v2;
-			Vector3 v2HalfThick = halfThick * v2;
 			
 			Vector3 doorOrWinSize = doorOrWin.Size;
 			Vector3 doorOrWinDir = this.GetDirection();        //墙窗方向
@@ -780,7 +779,6 @@ namespace Dranonor
 		{
 			Renderer rend = this.mMeshRender;
 			int materialIdx = 0;
-			int materialSize = useShadow ? 4 : 3;
 			if (this.mMeshMaterials == null)
 			{
 				this.mMeshMaterials = new Material[3];

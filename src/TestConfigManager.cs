@@ -11,7 +11,6 @@ namespace Dranonor {
             // 1、初始化加载bundle的源 （注意必须放在最前面，这样后面加载的bundle使用的是统一的host）
             string bundleHostUrl = "file:///" + Application.streamingAssetsPath + "/AssetBundles";
             //cs UI 的场景无法访问 plugins 目录，因此这里访问 streamingAssets 目录
-            string localBundleModelLibrary = Application.streamingAssetsPath + "/AssetBundles/BundleLib.json";
             BundleLibrary.Instance.HostUrl = bundleHostUrl;
 
             // 参数初始化

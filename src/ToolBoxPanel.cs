@@ -179,7 +179,6 @@ namespace Dranonor {
 
 
 		private void buttonAction(int curButton){
-			string plan = FloorPlan.current.ID;
 			if((FloorPlan.current.ParentObject is World) && string.IsNullOrEmpty(Brush.WALL_PREFAB_BUNDLEID) && string.IsNullOrEmpty(Brush.WALL_MAT_BUNDLEID)){
 				if(BundleLibrary.Instance.FindBundleObj(PrefabWall.DefaultPrefabWallBundleID)!=null){
 					Brush.WALL_PREFAB_BUNDLEID = PrefabWall.DefaultPrefabWallBundleID;

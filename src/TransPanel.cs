@@ -360,7 +360,6 @@ namespace Dranonor
 
             foreach (var item in Selector.Instance.SelectedList)
             {
-                Placement pm = item.GetComponent<Placement>();
                 Vector3 tp = item.transform.position - n;
                 item.transform.position = tp;
                 item.transform.RotateAround(Vector3.zero, Vector3.up, ang);

@@ -13,7 +13,7 @@ namespace Dranonor
             printScreenBtnStyle.normal.background = Resources.Load<Texture2D>("GUI/PrintScreen/CameraLogo");
             printScreenBtnStyle.hover.background = Resources.Load<Texture2D>("GUI/PrintScreen/CameraLogo_Down");
 
-            Switch3DPanel sp = guiPanelRoot.AddComponent<Switch3DPanel>();
+            guiPanelRoot.AddComponent<Switch3DPanel>();
 
             guiPanelRoot.AddComponent<LevelPanel>();
 

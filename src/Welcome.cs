@@ -68,11 +68,9 @@ public class Welcome : MonoBehaviour {
         int sceneSplit = sceneString.LastIndexOf('@');
         int sceneIDSplit = sceneString.LastIndexOf('#');
         int userIDSplit = sceneString.LastIndexOf('$');
-        int typeSplit = sceneString.LastIndexOf('~');
 
         string userSession = string.Empty;
         string sceneId = string.Empty;
-        string uid = string.Empty;
 
         string json = sceneString.Substring(0, sceneSplit);
         string userId = sceneString.Substring(sceneSplit + 1, sceneIDSplit - sceneSplit - 1);

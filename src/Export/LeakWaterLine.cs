@@ -22,8 +22,6 @@ namespace Dranonor.Export
 			// 参数定义
 			JsonData itemData = new JsonData();
 			JsonData manualData = new JsonData();
-			JsonData sectionData = new JsonData();
-			JsonData sectionPointListData = new JsonData();
 			JsonData pointListData = new JsonData();
 			float length = 0.0f;
 

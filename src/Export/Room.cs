@@ -164,7 +164,6 @@ namespace Dranonor.Export
             // 扩展信息
 			roomData[ExportDataKeys.SHAPECLASS] = "房间";
 			roomData["_OFFSET_"] = Util.ChangeVector3ToListF(offset);
-			JsonData pointListData = Util.ChangeVector3ToListF(offset);
 
 			JsonData vertexData = new JsonData();
 			JsonData floorVertex = new JsonData();

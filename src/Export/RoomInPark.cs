@@ -88,7 +88,6 @@ namespace Dranonor.Export
             Vector3[] vertices = mesh.vertices;
             Vector3[] normals = mesh.normals;
             Vector2[] uvs = mesh.uv;
-            List<Dictionary<string, System.Collections.IEnumerable>> points = new List<Dictionary<string, System.Collections.IEnumerable>>();
             int[] ids = mesh.triangles;
 
             for (int i = ids.Length - 1; i > -1; --i)

@@ -41,7 +41,6 @@ namespace Dranonor.Export
             {
                 return;
             }
-            List<Dictionary<string, System.Collections.IEnumerable>> points = new List<Dictionary<string, System.Collections.IEnumerable>>();
             int[] ids = mesh.GetTriangles(index);
             
             for (int i = ids.Length - 1; i > -1; --i)

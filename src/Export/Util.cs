@@ -79,7 +79,6 @@ namespace Dranonor.Export
         }
         public static float GetfloatFixedTo(float num)
         {
-            double tmp = Math.Round(num, 2);
             return (float)Math.Round(num, 2);
         }
     }
