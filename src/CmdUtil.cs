@@ -288,8 +288,6 @@ namespace Dranonor
         {
             List<Wall> result = new List<Wall>();
             List<Wall> allWalls = new List<Wall>();
-            List<Vector3[]> delWallSegs = new List<Vector3[]>();
-            List<Wall> oldWalls = new List<Wall>();
             List<Wall> newWalls = new List<Wall>();
             for (int i = 0; i < walls.Count; i++)
             {
@@ -499,8 +497,7 @@ namespace Dranonor
             wallDP.PrefabBundleID = bundleID;
             CmdCreateWall cmdCreateWall = new CmdCreateWall(start, end, floor, wallDP);
             CommandManager.Instance.Execute(cmdCreateWall);
-            PrefabWall wall = cmdCreateWall.GetResult() as PrefabWall;
-            return wall;
+            return cmdCreateWall.GetResult() as PrefabWall;
         }
         /// <summary>
         /// 根据墙体信息创建一面墙体
@@ -516,8 +513,7 @@ namespace Dranonor
             wallDP.PrefabBundleID = bundleID;
             CmdCreateWall cmdCreateWall = new CmdCreateWall(start, end, floor, wallDP);
             CommandManager.Instance.Execute(cmdCreateWall);
-            PrefabWall wall = cmdCreateWall.GetResult() as PrefabWall;
-            return wall;
+            return cmdCreateWall.GetResult() as PrefabWall;
         }
         /// <summary>
         /// 根据墙体信息创建一面墙体
@@ -534,8 +530,7 @@ namespace Dranonor
             wallDP.PrefabBundleID = bundleID;
             CmdCreateWall cmdCreateWall = new CmdCreateWall(start, end, floor, wallDP, findFitCorner);
             CommandManager.Instance.Execute(cmdCreateWall);
-            PrefabWall wall = cmdCreateWall.GetResult() as PrefabWall;
-            return wall;
+            return cmdCreateWall.GetResult() as PrefabWall;
         }
         /// <summary>
         /// 根据墙体信息创建一面墙体
@@ -552,8 +547,7 @@ namespace Dranonor
             wallDP.PrefabBundleID = bundleID;
             CmdCreateWall cmdCreateWall = new CmdCreateWall(start, end, floor, wallDP, findFitCorner);
             CommandManager.Instance.Execute(cmdCreateWall);
-            PrefabWall wall = cmdCreateWall.GetResult() as PrefabWall;
-            return wall;
+            return cmdCreateWall.GetResult() as PrefabWall;
         }
         /// <summary>
         /// 根据墙体信息创建一面墙体
@@ -570,8 +564,7 @@ namespace Dranonor
             wallDP.PrefabBundleID = bundleID;
             CmdCreateWall cmdCreateWall = new CmdCreateWall(start, end, floor, wallDP, findFitCorner);
             CommandManager.Instance.Execute(cmdCreateWall);
-            PrefabWall wall = cmdCreateWall.GetResult() as PrefabWall;
-            return wall;
+            return cmdCreateWall.GetResult() as PrefabWall;
         }
         /// <summary>
         /// 删除墙体
@@ -630,8 +623,7 @@ namespace Dranonor
         {
             CmdCreateRoute cmdCreateRoute = new CmdCreateRoute(path, color, FloorPlan.current);
             CommandManager.Instance.Execute(cmdCreateRoute);
-            Route route = cmdCreateRoute.GetResult();
-            return route;
+            return cmdCreateRoute.GetResult();
         }
         /// <summary>
         /// 按指定路径创建管道
@@ -644,8 +636,7 @@ namespace Dranonor
         {
             CmdCreatePipeLine cmdCreatePipeLine = new CmdCreatePipeLine(type, path, color, FloorPlan.current);
             CommandManager.Instance.Execute(cmdCreatePipeLine);
-            PipeLine pipeline = cmdCreatePipeLine.GetResult();
-            return pipeline;
+            return cmdCreatePipeLine.GetResult();
         }
         /// <summary>
         /// 按指定路径创建漏点水
@@ -658,8 +649,7 @@ namespace Dranonor
         {
             var cmdCreateLeakWaterLien = new CmdCreateLeakWaterLine(path, color, tex, FloorPlan.current);
             CommandManager.Instance.Execute(cmdCreateLeakWaterLien);
-            LeakWaterLine leakWaterLine = cmdCreateLeakWaterLien.GetResult();
-            return leakWaterLine;
+            return cmdCreateLeakWaterLien.GetResult();
         }
     }
 }

@@ -177,7 +177,6 @@ public class CommandManager : MonoBehaviour {
 	}
 
 	public string GetSerializeJsonStr() {
-		string jsonStr = string.Empty;
 		JsonWriter jw = new JsonWriter();
 		jw.WriteObjectStart();
 		jw.WritePropertyName("cmds");
@@ -288,8 +287,7 @@ public class ConfigManager {
 			JsonData jd = (JsonData)regCondition;
 			return ParseRegCondition(Util.GetValueByJsonData(jd, true, true));
 		}
-		KeyValuePair<string, object> kv = new KeyValuePair<string, object> (regType, regCondition);
-		return kv;
+		return new KeyValuePair<string, object> (regType, regCondition);
 	}
 
 	public string[] ParsePath (object name) {

@@ -575,8 +575,7 @@ namespace Dranonor
 
         public override IMemento CreateMemento()
         {
-            FloorPlanMemento mem = new FloorPlanMemento(this);
-            return mem;
+            return new FloorPlanMemento(this);
         }
 
         public override void RestoreMemento(IMemento mem)
@@ -646,8 +645,7 @@ namespace Dranonor
 
         public Vector3 GetSize()
         {
-            var scale = this.body.transform.GetChild(0).localScale;
-            return scale;
+            return this.body.transform.GetChild(0).localScale;
         }
 
 
@@ -1688,12 +1686,12 @@ namespace Dranonor
 
                     if (child["cls"].ToString() == "Placement")
                     {
-                        Placement u = this.manager.CreateObject<Placement>(objSID, this) as Placement;
+                        Placement u = this.manager.CreateObject<Placement>(objSID, this);
                         u.LoadJson(child);
                     }
                     else if (child["cls"].ToString() == "PlacementGroup")
                     {
-                        PlacementGroup g = this.manager.CreateObject<PlacementGroup >(objSID, this) as PlacementGroup;
+                        PlacementGroup g = this.manager.CreateObject<PlacementGroup >(objSID, this);
                         g.LoadJson(child);
                     }
 
@@ -1709,7 +1707,7 @@ namespace Dranonor
                     string objSID = kvp.Key.ToString();
                     JsonData child = kvp.Value;
 
-                    WallCorner c = this.manager.CreateObject<WallCorner>(objSID, this) as WallCorner;
+                    WallCorner c = this.manager.CreateObject<WallCorner>(objSID, this);
                     c.LoadJson(child);
 
                 }
@@ -1748,7 +1746,7 @@ namespace Dranonor
                     string objSID = kvp.Key.ToString();
                     JsonData child = kvp.Value;
 
-                    var u = this.manager.CreateObject<Route>(objSID, this) as Route;
+                    var u = this.manager.CreateObject<Route>(objSID, this);
                     u.LoadJson(child);
                 }
             }
@@ -1762,7 +1760,7 @@ namespace Dranonor
                     string objSID = kvp.Key.ToString();
                     JsonData child = kvp.Value;
 
-                    var u = this.manager.CreateObject<Text3D>(objSID, this) as Text3D;
+                    var u = this.manager.CreateObject<Text3D>(objSID, this);
                     u.LoadJson(child);
                 }
             }
@@ -1776,7 +1774,7 @@ namespace Dranonor
                     string objSID = kvp.Key.ToString();
                     JsonData child = kvp.Value;
 
-                    var u = this.manager.CreateObject<WayPoint>(objSID, this) as WayPoint;
+                    var u = this.manager.CreateObject<WayPoint>(objSID, this);
                     u.LoadJson(child);
                 }
             }
@@ -1790,7 +1788,7 @@ namespace Dranonor
                     string objSID = kvp.Key.ToString();
                     JsonData child = kvp.Value;
 
-                    var rp = this.manager.CreateObject<PipeLine>(objSID, this) as PipeLine;
+                    var rp = this.manager.CreateObject<PipeLine>(objSID, this);
                     rp.LoadJson(child);
                 }
             }
@@ -1804,7 +1802,7 @@ namespace Dranonor
                     string objSID = kvp.Key.ToString();
                     JsonData child = kvp.Value;
 
-                    var rp = this.manager.CreateObject<LeakWaterLine>(objSID, this) as LeakWaterLine;
+                    var rp = this.manager.CreateObject<LeakWaterLine>(objSID, this);
                     rp.LoadJson(child);
                 }
             }
@@ -1825,7 +1823,7 @@ namespace Dranonor
                         string objSID = kvp.Key.ToString();
                         JsonData child = kvp.Value;
 
-                        var u = this.manager.CreateObject<Room>(objSID, this) as Room;
+                        var u = this.manager.CreateObject<Room>(objSID, this);
                         u.LoadJson(child);
                     }
                 }
@@ -2088,17 +2086,17 @@ namespace Dranonor
 
                     if (int.Parse(child["clsId"].ToString()) == (int)BaseObject.ClassIndex.Placement)
                     {
-                        Placement u = this.manager.CreateObject<Placement>(objSID, this) as Placement;
+                        Placement u = this.manager.CreateObject<Placement>(objSID, this);
                         u.LoadJson_Simplify(child);
                     }
                     else if (int.Parse(child["clsId"].ToString()) == (int)BaseObject.ClassIndex.PlacementGroup)
                     {
-                        PlacementGroup g = this.manager.CreateObject<PlacementGroup>(objSID, this) as PlacementGroup;
+                        PlacementGroup g = this.manager.CreateObject<PlacementGroup>(objSID, this);
                         g.LoadJson_Simplify(child);
                     }
                     else if(int.Parse(child["clsId"].ToString()) == (int)BaseObject.ClassIndex.VideoProbe)
                     {
-                        VideoProbe videoProbe = this.manager.CreateObject<VideoProbe>(objSID, this) as VideoProbe;
+                        VideoProbe videoProbe = this.manager.CreateObject<VideoProbe>(objSID, this);
                         videoProbe.LoadJson_Simplify(child);
                     }
                 }
@@ -2113,7 +2111,7 @@ namespace Dranonor
                     string objSID = kvp.Key.ToString();
                     JsonData child = kvp.Value;
 
-                    WallCorner c = this.manager.CreateObject<WallCorner>(objSID, this) as WallCorner;
+                    WallCorner c = this.manager.CreateObject<WallCorner>(objSID, this);
                     
                     c.LoadJson_Simplify(child);
                 }
@@ -2153,7 +2151,7 @@ namespace Dranonor
                     string objSID = kvp.Key.ToString();
                     JsonData child = kvp.Value;
 
-                    var u = this.manager.CreateObject<Route>(objSID, this) as Route;
+                    var u = this.manager.CreateObject<Route>(objSID, this);
                     u.LoadJson_Simplify(child);
                 }
             }
@@ -2167,7 +2165,7 @@ namespace Dranonor
                     string objSID = kvp.Key.ToString();
                     JsonData child = kvp.Value;
 
-                    var u = this.manager.CreateObject<Text3D>(objSID, this) as Text3D;
+                    var u = this.manager.CreateObject<Text3D>(objSID, this);
                     u.LoadJson_Simplify(child);
                 }
             }
@@ -2181,7 +2179,7 @@ namespace Dranonor
                     string objSID = kvp.Key.ToString();
                     JsonData child = kvp.Value;
 
-                    var u = this.manager.CreateObject<WayPoint>(objSID, this) as WayPoint;
+                    var u = this.manager.CreateObject<WayPoint>(objSID, this);
                     u.LoadJson_Simplify(child);
                 }
             }
@@ -2195,7 +2193,7 @@ namespace Dranonor
                     string objSID = kvp.Key.ToString();
                     JsonData child = kvp.Value;
 
-                    var rp = this.manager.CreateObject<PipeLine>(objSID, this) as PipeLine;
+                    var rp = this.manager.CreateObject<PipeLine>(objSID, this);
                     rp.LoadJson_Simplify(child);
                 }
             }
@@ -2209,7 +2207,7 @@ namespace Dranonor
                     string objSID = kvp.Key.ToString();
                     JsonData child = kvp.Value;
 
-                    var rp = this.manager.CreateObject<LeakWaterLine>(objSID, this) as LeakWaterLine;
+                    var rp = this.manager.CreateObject<LeakWaterLine>(objSID, this);
                     rp.LoadJson_Simplify(child);
                 }
             }
@@ -2231,7 +2229,7 @@ namespace Dranonor
                         string objSID = kvp.Key.ToString();
                         JsonData child = kvp.Value;
 
-                        var u = this.manager.CreateObject<Room>(objSID, this) as Room;
+                        var u = this.manager.CreateObject<Room>(objSID, this);
                         u.LoadJson_Simplify(child);
                     }
                 }

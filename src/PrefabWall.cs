@@ -86,8 +86,7 @@ namespace Dranonor
 
         public override IMemento CreateMemento()
         {
-            PrefabWallMemento state = new PrefabWallMemento(this);
-            return state;
+            return new PrefabWallMemento(this);
         }
 
         public override void RestoreMemento(IMemento mem)
@@ -704,7 +703,7 @@ namespace Dranonor
             List<Wall> ods = new List<Wall>();
             for (int i = 0; i < subWallList.Count; i++)
             {
-                Wall od = subWallList[i] as Wall;
+                Wall od = subWallList[i];
                 ods.Add(od);
             }
             subWallList.Clear();

@@ -612,7 +612,6 @@ namespace Dranonor
 			Vector3 v2 = Vector3.Cross (Vector3.up, mDir);
 			v2.Normalize ();
 			Vector3 v3 = -v2;
-			Vector3 v2HalfThick = halfThick * v2;
 			
 			Vector3 doorOrWinSize = doorOrWin.Size;
 			Vector3 doorOrWinDir = this.GetDirection();        //墙窗方向
@@ -622,8 +621,7 @@ namespace Dranonor
 
 			v0.y = base.ParentObject.transform.position.y;
 			v1.y = base.ParentObject.transform.position.y;
-			Vector3[] vs = new Vector3[]{v0 + halfThick*v2, v0 + halfThick*v3, v1 + halfThick*v3, v1 + halfThick*v2};
-			return vs;
+			return new Vector3[]{v0 + halfThick*v2, v0 + halfThick*v3, v1 + halfThick*v3, v1 + halfThick*v2};
 		}
 
 		/// <summary>
@@ -781,7 +779,6 @@ namespace Dranonor
 		{
 			Renderer rend = this.mMeshRender;
 			int materialIdx = 0;
-			int materialSize = useShadow ? 4 : 3;
 			if (this.mMeshMaterials == null)
 			{
 				this.mMeshMaterials = new Material[3];
@@ -1549,8 +1546,7 @@ namespace Dranonor
 		public override IMemento CreateMemento()
 		{
 			//创建墙的快照对象
-			WallMemento memento = new StraightWallMemento(this);
-			return memento;
+			return new StraightWallMemento(this);
 		}
 		
 		

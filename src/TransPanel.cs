@@ -169,9 +169,7 @@ namespace Dranonor
                 return false;
 
             Vector2 p = GuiToPanelPoint(point);
-            bool overHandle = handleRect.Contains(p) || centerRect.Contains(p);
-
-            return overHandle;
+            return handleRect.Contains(p) || centerRect.Contains(p);
         }
 
         public override void DrawGUI()
@@ -362,7 +360,6 @@ namespace Dranonor
 
             foreach (var item in Selector.Instance.SelectedList)
             {
-                Placement pm = item.GetComponent<Placement>();
                 Vector3 tp = item.transform.position - n;
                 item.transform.position = tp;
                 item.transform.RotateAround(Vector3.zero, Vector3.up, ang);
