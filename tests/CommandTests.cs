@@ -282,6 +282,8 @@ namespace Dranonor.Tests
                 Near(new Vector3(4, 2, 3), Find<Placement>("p1").transform.position);
                 s.Do(Cmd("{'cmd':'Detach','uid':'rack1','target':'desk1'}"), "frames 2");
                 Assert.Same(Find<Placement>("p2").transform.parent, Find<Placement>("p1").transform.parent);
+                s.Do(Cmd("[{'cmd':'MoveTo','uid':'desk1','target':'ghost'},{'cmd':'DebugLog','msg':'stayed'}]"), "wait 1"); // no such target: done where it is
+                Assert.True(s.Printed("stayed"));
             }
         }
 
@@ -308,6 +310,8 @@ namespace Dranonor.Tests
                 Assert.Equal(new[] { Find<Placement>("p2").gameObject }, Selector.Instance.SelectedList);
                 s.Do(Cmd("[{'cmd':'Show','uid':'desk1','shown':false},{'cmd':'FadeIn','uid':'desk1','time':0.5}]"), "frames 2");
                 Assert.True(Find<Placement>("p1").IsShown);
+                s.Do(Cmd("[{'cmd':'CreatePlacement','id':'p3','uid':'rack1','bundleId':'" + Rack + "'},{'cmd':'Destroy','id':'p2'},{'cmd':'Show','uid':'rack1','shown':false}]"), "frames 2"); // two of one uid, one destroyed: the other still answers
+                Assert.False(Find<Placement>("p3").IsShown);
             }
         }
 

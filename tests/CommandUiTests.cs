@@ -208,11 +208,13 @@ namespace Dranonor.Tests
                 // a heat map placed by pos/width/height, coloured from the desks' values
                 s.Do(Cmd("[{'cmd':'SetValue','uid':'desk1','path':'PropertyDict/t','value':'12'},{'cmd':'SetValue','uid':'desk2','path':'PropertyDict/t','value':'33'},"
                     + "{'cmd':'CreateHeatmapObj','id':'h1','pos':[3,0,1],'width':8,'height':6,'sensors':['desk1','desk2'],'sensorValuePath':'PropertyDict/t'},"
-                    + "{'cmd':'CreateHeatmapObjFromProp','uid':'h2','pos':[3,0,9],'width':5,'height':5}]"), "frames 2");
+                    + "{'cmd':'CreateHeatmapObjFromProp','uid':'h2','pos':[3,0,9],'width':5,'height':5},"
+                    + "{'cmd':'CreateHeatmapObj','id':'h3','pos':[3,0,1],'sensors':['desk1'],'sensorValuePath':'PropertyDict/t','minValue':20,'maxValue':20}]"), "frames 2");
                 HeatmapObj heat = Find<HeatmapObj>("h1");
                 Assert.Equal(8f, heat.GetComponent<MeshFilter>().sharedMesh.bounds.size.x, 3);
                 Assert.Equal(1f, ((Texture2D)heat.GetComponent<MeshRenderer>().material.mainTexture).GetPixels().Min(c => c.a));
                 Assert.Equal(5f, UserObjectManager.Instance.FindObject("h2").GetComponent<MeshFilter>().sharedMesh.bounds.size.x, 3);
+                Assert.NotNull(Find<HeatmapObj>("h3").GetComponent<MeshRenderer>().material.mainTexture); // min and max alike: still coloured
             }
         }
 
@@ -240,7 +242,7 @@ namespace Dranonor.Tests
         }
 
         // The delete key's DestroySelection on loft points: a point of a two-point line takes its line away, others go alone;
-        // one undo brings the point back.
+        // one undo brings the point and the line back.
         [Fact]
         public void DeleteKeyOnLoftPointsDestroysTwoPointLinesAndUndoes()
         {
@@ -254,6 +256,7 @@ namespace Dranonor.Tests
                 Assert.Equal(2, Find<Loft>("p1").PipePoints.Count);
                 s.Do("key LeftControl Z", "frames 3");
                 Assert.Equal(3, Find<Loft>("p1").PipePoints.Count);
+                Assert.NotNull(Find<Loft>("r1"));
             }
         }
 

@@ -108,6 +108,15 @@ namespace Dranonor.Tests
                 Click(s, 0, 3);
                 Assert.Equal(Color.blue, route.GetDecorateParam().Color);
                 s.Do("key Escape");
+                Catalog(s, 3, "漏水线", "漏水线"); // a leak line left half drawn for the pipelines, then its tool again: Esc leaves it
+                Click(s, -3, -4);
+                Click(s, -1, -4);
+                Catalog(s, 3, "管线", "圆形");
+                s.Do("key Escape");
+                Catalog(s, 3, "漏水线", "漏水线");
+                s.Do("mouse " + At(-2, -4), "frames 2", "key Escape");
+                Assert.Equal("SelectState", CurState);
+                Assert.False(s.Printed("exception"));
                 Catalog(s, 3, "用户自定义贴图", "wood.jpg");
                 Assert.Equal("ChangeTextureState", CurState);
                 Click(s, 4, -4); // nothing there: nothing changes
@@ -167,6 +176,8 @@ namespace Dranonor.Tests
                 Assert.Equal(4, wps.Sum(w => saved[w.ID]["outPts"].Count));
                 s.Do("key LeftControl Z", "frames 1");
                 Assert.Equal(6, wps.Sum(w => w.outPts.Count));
+                s.Do("mouse " + At(-1.5f, -3.2f), "frames 1", "key Delete", "frames 1"); // the mouse 0.2 m off the edge along the x axis: that edge goes too
+                Assert.Equal(4, wps.Sum(w => w.outPts.Count));
                 Click(s, 0, 0, 1);
                 WayPoint second = wps.First(w => (w.transform.position - new Vector3(0, 0, -3)).magnitude < 0.3f);
                 Click(s, 0, -3);

@@ -245,6 +245,12 @@ namespace Dranonor.Tests
                 Click(s, 0, 0, 1);
                 Assert.Equal("SelectState", CurState);
                 Assert.Empty(World.current.GetComponentsInChildren<Placement>());
+                s.Do("click 1253 105", "click " + Ctl("人物"));
+                Click(s, 0, 0); // placed, then a left click where it stands: no copies, the model stays, no command left open
+                Click(s, 0, 0);
+                Assert.Equal("SelectState", CurState);
+                Assert.True(World.current.GetComponentsInChildren<Placement>().Single().gameObject.activeSelf);
+                Assert.True(CommandManager.Instance.IsCommitted());
                 Assert.False(s.Printed("exception"));
             }
         }
@@ -346,6 +352,9 @@ namespace Dranonor.Tests
                 s.Do("click 140 265"); // 测距: measuring holds the editor's states (BaseMapDistance.OnEnable)
                 Assert.Null(StateManager.Instance.CurState);
                 Assert.False(Selector.Instance.enabled);
+                Vector2 size = BaseMapPanel.Instance.GetSize();
+                s.Do("click 640 635", "click 640 635", "type 5000", "click " + Ctl2("确认")); // a line of no length (a double click into the length's field), confirmed: the map keeps its size
+                Assert.Equal(size, BaseMapPanel.Instance.GetSize());
                 s.Do("click " + Ctl2("返回")); // the measuring tool's back button shows the panel again
                 s.Do("click 140 335"); // 关闭: closing the panel gives the states back (OnDisable)
                 Assert.Equal("SelectState", CurState);
