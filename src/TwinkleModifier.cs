@@ -8,9 +8,6 @@ public class TwinkleModifier : MonoBehaviour {
 	private Dictionary<int, Color> rawColors = new Dictionary<int, Color>();
 	
 	void Start () {
-		if(rawColors == null)
-			rawColors = new Dictionary<int, Color>();
-		
 		if(target == null)
 			SetTarget(gameObject);
 		else
