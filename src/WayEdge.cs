@@ -19,19 +19,20 @@ namespace Dranonor{
 			Vector3 end = endWP.transform.position + new Vector3 (0, 1, 0);
 			float dist = Vector3.Cross (pos - start, pos - end).sqrMagnitude / (end - start).sqrMagnitude;
 			if (dist < 0.1f) {
-				float x1 = Mathf.Min (start.x, end.x) - Mathf.Sqrt (0.1f);
-				float x2 = Mathf.Max (start.x, end.x) + Mathf.Sqrt (0.1f);
+				float tolerance = Mathf.Sqrt (0.1f);
+				float x1 = Mathf.Min (start.x, end.x) - tolerance;
+				float x2 = Mathf.Max (start.x, end.x) + tolerance;
 				if (pos.x < x1 || pos.x > x2) {
 					return false;
 				}
 
-				float y1 = Mathf.Min (start.y, end.y) - Mathf.Sqrt (0.1f);
-				float y2 = Mathf.Max (start.y, end.y) + Mathf.Sqrt (0.1f);
+				float y1 = Mathf.Min (start.y, end.y) - tolerance;
+				float y2 = Mathf.Max (start.y, end.y) + tolerance;
 				if (pos.y < y1 || pos.y > y2) {
 					return false;
 				}
-				float z1 = Mathf.Min (start.z, end.z) - Mathf.Sqrt (0.1f);
-				float z2 = Mathf.Max (start.z, end.z) + Mathf.Sqrt (0.1f);
+				float z1 = Mathf.Min (start.z, end.z) - tolerance;
+				float z2 = Mathf.Max (start.z, end.z) + tolerance;
 				if (pos.z < z1 || pos.z > z2) {
 					return false;
 				}
