@@ -354,6 +354,12 @@ public class SliceData
         texture.Apply();
     }
 
+    // the colour scale spans max_data - min_data; a flat range maps every value to the first colour
+    private float DataRange()
+    {
+        return this.max_data > this.min_data ? this.max_data - this.min_data : 1f;
+    }
+
     public Texture2D GenTexture(float[,] data, int w, int h)
     {
         float max_data = float.MinValue;
@@ -395,7 +401,7 @@ public class SliceData
                 if(value >= max_data)
                     value = max_data - 0.001f;
 
-                Color color = color_table.GetColor((int)((value-min_data)*99/(this.max_data > this.min_data ? (this.max_data - this.min_data) : 1f)));
+                Color color = color_table.GetColor((int)((value-min_data)*99/DataRange()));
                 texture.SetPixel(i, j, color);
             }
         texture.Apply();
@@ -440,7 +446,7 @@ public class SliceData
                 if (value >= max_data)
                     value = max_data - 0.001f;
 
-                Color color = color_table.GetColor((int)((value - min_data) * 99 / (this.max_data > this.min_data ? (this.max_data - this.min_data) : 1f)));
+                Color color = color_table.GetColor((int)((value - min_data) * 99 / DataRange()));
                 texture.SetPixel(i, j, color);
             }
         texture.Apply();
@@ -484,7 +490,7 @@ public class SliceData
                 if (value >= max_data)
                     value = max_data - 0.001f;
 
-                Color color = color_table.GetColor((int)((value - min_data) * 99 / (this.max_data > this.min_data ? (this.max_data - this.min_data) : 1f)));
+                Color color = color_table.GetColor((int)((value - min_data) * 99 / DataRange()));
                 texture.SetPixel(i, j, color);
             }
         texture.Apply();
