@@ -44,7 +44,7 @@ namespace Dranonor
 						text3d.Text = inputStr;
 
 						string jsonParam = SceneLoader.Instance.SaveJson();
-						string updateUrl = "http://www.scene-server.example/rest/web/model/update/only/string";
+						string updateUrl = "https://www.scene-server.example/rest/web/model/update/only/string";
 						JsonWriter writer = new JsonWriter ();
 						writer.PrettyPrint = false;
 						writer.WriteObjectStart ();

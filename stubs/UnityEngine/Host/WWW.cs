@@ -183,11 +183,15 @@ namespace UnityEngine
         {
             Uri uri = new Uri(address);
             string mapped;
+            UriBuilder b = new UriBuilder(uri);
             if (!Host.HostMap.TryGetValue(uri.Authority, out mapped) && !Host.HostMap.TryGetValue(uri.Host, out mapped))
             {
                 mapped = uri.Authority;
             }
-            UriBuilder b = new UriBuilder(uri);
+            else
+            {
+                b.Scheme = Uri.UriSchemeHttp; // the server stand-in on this machine answers a named https host in plain HTTP
+            }
             int colon = mapped.LastIndexOf(':');
             b.Host = colon > 0 && !mapped.EndsWith("]", StringComparison.Ordinal) ? mapped.Substring(0, colon) : mapped;
             if (colon > 0 && !mapped.EndsWith("]", StringComparison.Ordinal))
