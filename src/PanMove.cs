@@ -77,7 +77,7 @@ namespace Dranonor
 			{
 				if(!extCtrl)
 				{		
-					if (Input.touchCount == 2)
+					if (Input.touchCount == 2 || !SwipeRotation.enableRotation)
 					{
 						moveAction();
 					}

@@ -35,7 +35,7 @@ namespace Dranonor.Tests
         }
 
         // J38: the floor button's picker scrolls under a finger (its bar following), a touch on the scene closes it;
-        // two fingers spread bring the camera nearer, one finger turns it round its target; in 2D two fingers pinched widen the view.
+        // two fingers spread bring the camera nearer, one finger turns it round its target; in 2D two fingers pinched widen the view, one finger moves it.
         [Fact]
         public void PickerScrollPinchZoomAndSwipeRotation()
         {
@@ -69,6 +69,9 @@ namespace Dranonor.Tests
                 float size = Camera.main.orthographicSize;
                 s.Do(Pinch(400, 800, 500, 700).Split('\n'));
                 Assert.True(Camera.main.orthographicSize > size);
+                Vector3 at = Cam.position; // in 2D one finger moves the view
+                s.Do("touch 0 Began 600 400", "touch 0 Moved 650 400", "touch 0 Moved 700 400", "touch 0 Ended 700 400", "frames 2");
+                Assert.True((Cam.position - at).magnitude > 0.1f);
             }
         }
 
