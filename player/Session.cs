@@ -298,7 +298,7 @@ namespace Dranonor.Player
         }
 
         // An outside publisher (a device or data server) sends one message to the MQTT broker on this machine.
-        static void Publish(string topic, string payload)
+        public static void Publish(string topic, string payload)
         {
             using (MQTTnet.IMqttClient client = new MQTTnet.MqttClientFactory().CreateMqttClient())
             {

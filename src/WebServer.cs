@@ -4,6 +4,7 @@ using UnityEngine;
 using System.Net;
 using System;
 using System.Text;
+using System.Collections.Generic;
 using LitJson;
 
 namespace Dranonor
@@ -28,6 +29,8 @@ namespace Dranonor
 
 
         private MqttClient client;
+        // messages come on the client's receiving thread; the scene takes them in Update
+        private Queue<MqttMsgPublishEventArgs> received = new Queue<MqttMsgPublishEventArgs>();
 
 
         private bool simulated;
@@ -56,6 +59,15 @@ namespace Dranonor
     	
         }
 
+        void Update()
+        {
+            lock (received)
+            {
+                while (received.Count > 0)
+                    OnPublishReceived(client, received.Dequeue());
+            }
+        }
+
         public void Connect()
         {
             if (string.IsNullOrEmpty(host))
@@ -63,7 +75,7 @@ namespace Dranonor
 
             client = new MqttClient(IPAddress.Parse(host), port, false, null);
             client.MyConnectReceived += OnConnectedReceived;
-            client.MqttMsgPublishReceived += OnPublishReceived;
+            client.MqttMsgPublishReceived += (sender, e) => { lock (received) received.Enqueue(e); };
             string clientName = Guid.NewGuid().ToString();
             client.Connect(clientName,"YOUR_MQTT_USER", "YOUR_MQTT_PASSWORD");
             Debug.Log("MQTT Server Connected......");

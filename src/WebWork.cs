@@ -166,7 +166,6 @@ namespace Dranonor
             if (EffectPanel.Instance)
                 EffectPanel.Instance.enabled = false;
 
-            restoreObj.Clear();
             string[] names = { "uGUI/MiniMenuPanel", "uGUI/CmdConsolePanel", "uGUI/ViewPointMenu", "uGUI/ViewPointPanel", "uGUI/ViewPointAnimPanel" };
             for (int i = 0; i < names.Length; i++)
             {
@@ -217,6 +216,7 @@ namespace Dranonor
 
             for (int i = 0; i < restoreObj.Count; i++)
                 restoreObj[i].SetActive(true);
+            restoreObj.Clear();
         }
 
         public void StopCoroutines()

@@ -189,6 +189,19 @@ namespace Dranonor.Tests
             }
         }
 
+        // The editor's screenshot: its panel and the shot each hide the menus; after the upload they are back.
+        [Fact]
+        public void ScreenshotInTheEditorBringsBackTheMenusItHid()
+        {
+            using (Session s = Editor())
+            {
+                GameObject menu = GameObject.Find("uGUI/MiniMenuPanel"), console = GameObject.Find("uGUI/CmdConsolePanel");
+                s.Do("click 218 35", "wait 1", "click 629 679", "wait 1", "click 798 345", "wait 1");
+                Assert.True(s.Server.Files.ContainsKey("files/S1/screenShot.jpg"));
+                Assert.True(menu.activeSelf && console.activeSelf);
+            }
+        }
+
         [Fact]
         public void CatalogueFillsFromBundleLibAndPlacedModelsDownloadAtMostFiveAtOnce()
         {
@@ -250,6 +263,11 @@ namespace Dranonor.Tests
                 Assert.False(DataInfoPanel.Instance.Root.activeSelf);
 
                 s.Do("publish S1 {\"type\":\"动作\",\"data\":{\"cmd\":\"DebugLog\",\"msg\":\"action over mqtt\"}}", "until action over mqtt 5");
+                // a message reaches the scene in a frame, on the program's thread: between frames nothing changes
+                Session.Publish("S1", "{\"type\":\"电量\",\"objectid\":\"desk1\",\"data\":\"80\"}");
+                System.Threading.Thread.Sleep(1000);
+                Assert.False(desk.GetMonitorData().RealTimeData.ContainsKey("电量"));
+                Assert.True(Wait(s, () => desk.GetMonitorData().RealTimeData.ContainsKey("电量")));
                 s.Do("publish S1 {\"type\":\"告警\",\"objectid\":\"desk1\",\"data\":\"过热\"}", "publish S1 {\"type\":\"温度\",\"objectid\":\"rack1\",\"data\":\"31.5\"}",
                     "publish S1 {\"cmd\":\"DebugLog\",\"msg\":\"cmd over mqtt\"}", "until cmd over mqtt 5");
                 Assert.True(Wait(s, () => rack.GetMonitorData().RealTimeData.ContainsKey("温度") && desk.GetMonitorData().RealTimeData.ContainsKey("告警")));

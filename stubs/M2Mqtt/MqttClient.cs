@@ -104,24 +104,20 @@ namespace uPLibrary.Networking.M2Mqtt
             client.Dispose();
         }
 
-        // M2Mqtt raises it on its own thread; here it is handed to the frame loop's thread (UnityEngine.Host.Post), because the
-        // handlers (WebServer) change the program's single-threaded state (the command queue, placements' monitor data).
+        // Raised on the client's own receiving thread, as M2Mqtt raises it.
         private Task OnMessage(MqttApplicationMessageReceivedEventArgs e)
         {
             MqttApplicationMessage message = e.ApplicationMessage;
             MqttMsgPublishEventArgs args = new MqttMsgPublishEventArgs(message.Topic, message.Payload.ToArray(),
                 (byte)message.QualityOfServiceLevel, message.Retain);
-            UnityEngine.Host.Post(() =>
+            try
             {
-                try
-                {
-                    MqttMsgPublishReceived?.Invoke(this, args);
-                }
-                catch (Exception ex)
-                {
-                    Console.Error.WriteLine("MqttMsgPublishReceived handler failed: " + ex);
-                }
-            });
+                MqttMsgPublishReceived?.Invoke(this, args);
+            }
+            catch (Exception ex)
+            {
+                Console.Error.WriteLine("MqttMsgPublishReceived handler failed: " + ex);
+            }
             return Task.CompletedTask;
         }
     }

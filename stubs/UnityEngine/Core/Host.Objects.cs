@@ -29,14 +29,6 @@ namespace UnityEngine
             get { return GameObject.s_All.Where(g => !g.m_Destroyed && g.m_Transform.m_Parent is null).ToArray(); }
         }
 
-        // Work handed over by other threads (the MQTT client's receiving thread), run on the frame loop's thread each frame.
-        static readonly System.Collections.Concurrent.ConcurrentQueue<Action> s_Posted = new System.Collections.Concurrent.ConcurrentQueue<Action>();
-
-        public static void Post(Action work)
-        {
-            s_Posted.Enqueue(work);
-        }
-
         public static void Frame(float deltaTime)
         {
             Time.Advance(deltaTime);
@@ -54,10 +46,6 @@ namespace UnityEngine
                 {
                     Time.s_InFixedStep = false;
                 }
-            }
-            for (Action work; s_Posted.TryDequeue(out work);)
-            {
-                work();
             }
             if (EventSystems.EventSystem.current != null)
             {
