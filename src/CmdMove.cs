@@ -528,7 +528,7 @@ namespace Dranonor
             {
                 return true;
             }
-            if( !tween.isRunning)
+            if( !tween.isRunning && delay <= 0)
             {
                 return true;
             }

@@ -226,6 +226,9 @@ namespace Dranonor
                     writer.WritePropertyName("title");
                     writer.Write(thisTitle);
 
+                    writer.WritePropertyName("uid");
+                    writer.Write(thisUserID);
+
                     writer.WritePropertyName("floor");
                     writer.WriteArrayStart();
                     writer.Write(thisFloorParam.bundleID);
@@ -269,6 +272,9 @@ namespace Dranonor
 
                     writer.WritePropertyName("title");
                     writer.Write(otherTitle);
+
+                    writer.WritePropertyName("uid");
+                    writer.Write(otherUserID);
 
                     writer.WritePropertyName("floor");
                     writer.WriteArrayStart();
@@ -320,6 +326,7 @@ namespace Dranonor
             mID = src["id"].ToString();
 
             thisTitle = src["title"].ToString();
+            thisUserID = src["uid"] != null ? src["uid"].ToString() : null;
             LitJson.JsonData floor = src["floor"];
             thisFloorParam.bundleID = floor[0].ToString();
             thisFloorParam.height = float.Parse(floor[1].ToString());
@@ -352,6 +359,7 @@ namespace Dranonor
             otherID = dst["id"].ToString();
 
             otherTitle = dst["title"].ToString();
+            otherUserID = dst["uid"] != null ? dst["uid"].ToString() : null;
             LitJson.JsonData floor1 = dst["floor"];
             otherFloorParam.bundleID = floor1[0].ToString();
             otherFloorParam.height = float.Parse(floor1[1].ToString());

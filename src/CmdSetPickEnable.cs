@@ -51,6 +51,12 @@ namespace Dranonor
         {
             JsonWriter writer = new JsonWriter();
             writer.WriteObjectStart();
+            writer.WritePropertyName("cmd");
+            writer.Write("SetPickEnable");
+            writer.WritePropertyName("id");
+            writer.Write(sceneObjectId);
+            writer.WritePropertyName("enable");
+            writer.Write(newPickEnable);
             writer.WriteObjectEnd();
             return writer.ToString();
         }

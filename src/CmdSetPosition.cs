@@ -59,8 +59,25 @@ namespace Dranonor
 		{
 			JsonWriter writer = new JsonWriter();
 			writer.WriteObjectStart();
-			writer.WritePropertyName("id");
-			writer.Write(id);
+			writer.WritePropertyName("cmd");
+			writer.Write("SetPosition");
+			if (!string.IsNullOrEmpty(id))
+			{
+				writer.WritePropertyName("id");
+				writer.Write(id);
+			}
+			if (!string.IsNullOrEmpty(userId))
+			{
+				writer.WritePropertyName("uid");
+				writer.Write(userId);
+			}
+			writer.WritePropertyName("pos");
+			writer.Write(StringConverter.ToString(pos));
+			if (!string.IsNullOrEmpty(target))
+			{
+				writer.WritePropertyName("target");
+				writer.Write(target);
+			}
 			writer.WriteObjectEnd();
 			return writer.ToString();
 		}

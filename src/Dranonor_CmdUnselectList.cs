@@ -43,6 +43,8 @@ namespace Dranonor
             write.WriteObjectStart();
             write.WritePropertyName("cmd");
             write.Write(CmdName);
+            write.WritePropertyName("id");
+            write.Write(sceneObjectId);
             write.WriteObjectEnd();
             return write.ToString();
         }

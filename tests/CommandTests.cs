@@ -284,7 +284,41 @@ namespace Dranonor.Tests
                 Assert.Same(Find<Placement>("p2").transform.parent, Find<Placement>("p1").transform.parent);
                 s.Do(Cmd("[{'cmd':'MoveTo','uid':'desk1','target':'ghost'},{'cmd':'DebugLog','msg':'stayed'}]"), "wait 1"); // no such target: done where it is
                 Assert.True(s.Printed("stayed"));
+                // a path move with a delay holds the script until the object has gone along the path
+                s.Do(Cmd("[{'cmd':'MovePath','uid':'desk1','pointPath':[[0,0,0],[3,0,0]],'time':0.3,'delay':0.5},{'cmd':'DebugLog','msg':'path walked'}]"), "frames 3");
+                Assert.False(s.Printed("path walked"));
+                s.Do("wait 1.5");
+                Assert.True(s.Printed("path walked"));
+                Near(new Vector3(3, 0, 0), Find<Placement>("p1").transform.position);
             }
+        }
+
+        // J12: what a command writes (ToJson) runs again from the page.
+        [Fact]
+        public void CommandsWrittenByToJsonRunAgain()
+        {
+            using (var s = Editor(TwoDesks, "wait 2"))
+            {
+                BaseCommand pick = Read("CmdSetPickEnable", "{'uid':'desk1','enable':false}"), move = Read("CmdSetPosition", "{'uid':'rack1','pos':'4,0,4'}"),
+                    unselect = Read("CmdUnselectList", "{'uid':'desk1'}");
+                pick.Execute();
+                move.Execute();
+                pick.UnExecute();
+                move.UnExecute();
+                s.Do(Cmd("{'cmd':'SelectList','oldObjList':[],'newObjList':['p1','p2']}"), "frames 1");
+                unselect.Execute();
+                s.Do(Cmd("{'cmd':'SelectList','oldObjList':[],'newObjList':['p1','p2']}"), "cmd " + pick.ToJson(), "cmd " + move.ToJson(), "cmd " + unselect.ToJson(), "frames 2");
+                Assert.False(Find<Placement>("p1").PickEnabled);
+                Near(new Vector3(4, 0, 4), Find<Placement>("p2").transform.position);
+                Assert.Equal(new[] { "p2" }, Selector.Instance.SelectedList.Select(g => g.GetComponent<BaseObject>().ID));
+            }
+        }
+
+        static BaseCommand Read(string cls, string json)
+        {
+            BaseCommand cmd = New(cls);
+            cmd.FromJson(JsonMapper.ToObject(json.Replace('\'', '"')));
+            return cmd;
         }
 
         // J17: show/hide, picking, transparency and colour modifiers; an unknown uid changes nothing.
@@ -407,6 +441,15 @@ namespace Dranonor.Tests
                 s.Do("frames 2");
                 Assert.NotNull(Find<Room>("r1"));
                 Assert.Equal(new[] { "r1" }, FloorPlan.current.roomList.Where(r => r).Select(r => r.ID));
+                // a similar room's params, as GenerateAllRooms keeps them for the new room, carry its user id through JSON
+                room = Find<Room>("r1");
+                room.UserID = "hall-1";
+                string copied = new CmdRoomCopyParam(room, room).ToJson();
+                room.UserID = "other";
+                CmdRoomCopyParam copy = new CmdRoomCopyParam();
+                copy.FromJson(JsonMapper.ToObject(copied));
+                copy.Execute();
+                Assert.Equal("hall-1", room.UserID);
             }
         }
     }
