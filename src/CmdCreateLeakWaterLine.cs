@@ -104,6 +104,7 @@ namespace Dranonor
              }
             
              plColor = StringConverter.ParseColor(jsonData["color"].ToString());
+             tex = DefaultResources.LeakWaterLineTex;
         }
 
     }

@@ -55,6 +55,7 @@ namespace Dranonor.Tests
                 Assert.Equal(new[] { new Vector3(0, 0, 0), new Vector3(2, 0, 1), new Vector3(5, 0, 0) }, route.PipePoints.Select(p => p.GetPosition()));
                 Assert.Equal(new Color(0, 1, 1, 1), route.GetColor());
                 Assert.Equal(1f, Find<Loft>("l1").transform.position.y);
+                Assert.Same(DefaultResources.LeakWaterLineTex, Find<Loft>("l1").GetComponent<MeshRenderer>().materials[0].mainTexture); // as drawn by hand
                 Assert.Null(Find<Loft>("p1"));
                 Assert.True(s.Printed("not find Route nosuch"));
                 // section and alarm length as FillPipeLineState and LeakWaterLineMenu push them: Ctrl+Z undoes, their JSON runs from the page
