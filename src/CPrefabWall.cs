@@ -19,7 +19,7 @@ namespace Dranonor
         {
             base.GetConvertData(ref data);
             data.Add("showStatus", "true");
-            data.Add("localPosition", mLocalPos.ToString());
+            data.Add("localPosition", StringConverter.ToString(mLocalPos));
             data.Add("prefabBundleID", mBundleID.ToString());
         }
     }

@@ -114,6 +114,8 @@ namespace Dranonor.Tests
                 s.Do("click 110 536", "frames 2", "click 110 586", "wait 3");
                 string converted = File.ReadAllText(Directory.GetFiles(Application.dataPath + "/RmkExport")[0]);
                 Assert.Contains("\"fileSource\":\"rmk\"", converted);
+                Assert.Contains("\"prefabBundleID\":\"41974EEFC2D14D02BB5E330286171C78\"", converted); // the fence, its position written as every wall's
+                Assert.DoesNotContain("\"localPosition\":\"(", converted);
                 NoExceptions(s);
                 FloorPlan f1 = World.current.buildingList[0].planList[0];
                 Assert.Equal(2, World.current.buildingList[0].planList.Count);
