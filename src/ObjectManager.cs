@@ -345,9 +345,9 @@ namespace Dranonor
 
             if (OnDestroyObject != null) {
                 OnDestroyObject(baseObj);
-
-                RemoveFromAllGroup(baseObj);
             }
+
+            RemoveFromAllGroup(baseObj);
 			
             if (enableFireEvent) {
                 EventManager.Instance.FireEvent(baseObj, EventType.DestroyObject, new EventParamsDestroyObject(baseObj));

@@ -625,7 +625,7 @@ namespace Dranonor
                     this.timer.start();
                     frame["isIdleTime"] = true;
                 }
-                else if ((long)frame["time"] == 0 || this.timer.jumpTime((long)frame["time"]))
+                else if ((int)frame["time"] == 0 || this.timer.jumpTime((int)frame["time"]))
                 {
                     this._Play(this.curPlayFrameIndex);
                 }
